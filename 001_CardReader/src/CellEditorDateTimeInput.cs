@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using DevComponents.AdvTree;
 using DevComponents.DotNetBar;
-using DevComponents.DotNetBar.Keyboard;
 using DevComponents.Editors.DateTimeAdv;
 using DevComponents.Editors;
 using S = System;

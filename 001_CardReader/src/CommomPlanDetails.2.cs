@@ -8,7 +8,6 @@ using Microsoft.Reporting.WinForms;
 using DevComponents.DotNetBar.Controls;
 using DevComponents.DotNetBar;
 using DevComponents.Editors;
-using DevComponents.Schedule.Model;
 
 namespace CardReader
 {

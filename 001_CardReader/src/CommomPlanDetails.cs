@@ -6,7 +6,6 @@ using DevComponents.DotNetBar;
 using System.Data.SqlClient;
 using DevComponents.AdvTree;
 using DevComponents.DotNetBar.Controls;
-using DevComponents.DotNetBar.SuperGrid;
 using DevComponents.Editors.DateTimeAdv;
 
 namespace CardReader

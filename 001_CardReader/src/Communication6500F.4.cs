@@ -7,7 +7,6 @@ using System.Windows.Forms;
 
 using System.Data.SqlClient;
 
-using CardReader.Reader10105;
 
 namespace CardReader
 {
@@ -146,7 +145,7 @@ namespace CardReader
                                 tLoop.IsEnabled = false;
                                 isReading = false;
                                 xdd.lastCmd = XDevice.XCMD.cmdNone;
-                                MessageBox.Show(cStr.GetStr(this.mName, "InvalidDevice", "Invalid Device."), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                                MessageBox.Show(cStr.GetStr(mName, "InvalidDevice", "Invalid Device."), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Stop);
                                 panelProg.Visible = false;
                                 return;
 
@@ -188,7 +187,7 @@ namespace CardReader
                             xdd.lastCmd = XDevice.XCMD.cmdNone;
                             IsAutoTiming = true;
                             package = xdd.SetTimer(_DeviceID, DateTime.Now);
-                            MessageBox.Show(cStr.GetStr(this.mName, "SetTimeOK", "The timer of the device updated ok."), "", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            MessageBox.Show(cStr.GetStr(mName, "SetTimeOK", "The timer of the device updated ok."), "", MessageBoxButtons.OK, MessageBoxIcon.Information);
                         }
                         else
                         {
@@ -607,7 +606,7 @@ namespace CardReader
                     case XDevice.XCMD.cmdSetRouteName:
                         tLoop.IsEnabled = false;
                         isReading = false;
-                        MessageBox.Show(cStr.GetStr(this.mName, "SetSpotOK1", "Route settings updaed"), "", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        MessageBox.Show(cStr.GetStr(mName, "SetSpotOK1", "Route settings updaed"), "", MessageBoxButtons.OK, MessageBoxIcon.Information);
                         break;
                     // Each check-item reply sends the next row of the exception table. The route
                     // title is sent once the rows are used up or the table is empty.

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 namespace CardReader
 {
-    public class Communication6500F : Form
+    public partial class Communication6500F : Form
     {
         /// <summary>
         /// Field order and types mirror the Windows SYSTEM_INFO layout, so reordering or resizing

@@ -9,7 +9,6 @@ using System.Data.SqlClient;
 using DevComponents.DotNetBar.Controls;
 using DevComponents.DotNetBar;
 
-using CFingerprint;
 
 namespace CardReader
 {

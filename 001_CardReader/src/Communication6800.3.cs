@@ -14,7 +14,6 @@ using DevComponents.DotNetBar;
 using DevComponents.DotNetBar.Controls;
 using DevComponents.Editors;
 using DevComponents.Editors.DateTimeAdv;
-using DevComponents.Instrumentation;
 using DevComponents.AdvTree;
 
 namespace CardReader

@@ -2,13 +2,6 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 using System.Data.SqlClient;
-using Support;
-using DataAccessLayer.Config;
-using DataAccessLayer;
-using Lib_VB.Card;
-using Lib_Card;
-using Reader;
-using DataAccessLayer.Management;
 
 namespace CardReader
 {

@@ -1,4 +1,3 @@
-using DevComponents.DotNetBar.Rendering;
 using System;
 using System.Linq;
 using System.Windows.Forms;
