@@ -63,6 +63,15 @@ namespace CardReader
                 return m_Server;
             }
         }
+
+        /// <summary>
+        /// True only when Connection.cdt holds &lt;WindowAccount&gt;1&lt;/WindowAccount&gt;, which
+        /// CreateConnectionFile never writes.
+        /// </summary>
+        public bool isWindowAccount
+        {
+            get { return cStr.GetSet(m_Path + @"\Data\Connection.cdt", "Database/Connection", "WindowAccount", "0") == "1"; }
+        }
         #endregion
 
         /// <summary>

@@ -6,7 +6,7 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using Comm6091;
-using G = Comm6091.XDevice;
+using G = CardReader.G;
 using System.Threading;
 using System.Runtime.InteropServices;
 using System.IO;

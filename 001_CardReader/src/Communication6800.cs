@@ -10,6 +10,7 @@ using System.Windows.Threading;
 using System.Data.SqlClient;
 using DevComponents.DotNetBar;
 using System.Threading;
+using SYSTEM_INFO = CardReader.Communication6500F.SYSTEM_INFO;
 
 namespace CardReader
 {

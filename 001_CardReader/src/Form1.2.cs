@@ -5,6 +5,7 @@ using System.Data.SqlClient;
 using System.Collections.Generic;
 using System.Drawing;
 using CardReader;
+using SYSTEM_INFO = CardReader.Communication6500F.SYSTEM_INFO;
 
 namespace CardReader
 {

@@ -10,6 +10,7 @@ namespace CardReader
     using System.Windows.Forms;
     using System.Windows.Threading;
     using System.Threading;
+    using SYSTEM_INFO = CardReader.Communication6500F.SYSTEM_INFO;
 
     public partial class Form1 : Form
     {

@@ -591,6 +591,8 @@ namespace CardReader
 			Form frm = new RouteMemberEditor();
 			((RouteMemberEditor)frm).pRouteID = int.Parse(advTree1.SelectedNode.Name);
 			frm.ShowDialog();
+			// The dialog writes the spots itself; the route is shown again as a click on it does.
+			advTree1_NodeClick(advTree1, new TreeNodeMouseEventArgs(advTree1.SelectedNode, MouseButtons.Left, 1, 0, 0, 0));
 		}
 
 		private void dataGridViewX1_CellMouseDown(object sender, DataGridViewCellMouseEventArgs e)

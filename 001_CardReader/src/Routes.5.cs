@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Data;
 using System.Data.Sql;
 using DevComponents.AdvTree;
+using ColumnHeader = DevComponents.AdvTree.ColumnHeader;
 using System.Data.OleDb;
 using DevComponents.DotNetBar.Controls;
 using DevComponents.DotNetBar;

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Data.OleDb;
 using System.Data;
+using Client = CardReader;
 
 namespace CardReader
 {

@@ -1,0 +1,293 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using Xunit;
+
+namespace CardReader.Tests
+{
+    /// <summary>
+    /// The reader window against the VDevice stand-in. The serial check always refuses, so the jobs
+    /// start where the read chain stands once it has passed: reader selected, ID, type and route known.
+    /// </summary>
+    public class Communication6500FTests : IDisposable
+    {
+        const uint ID = 258;
+        readonly string state = Path.Combine(Path.GetTempPath(), "vdevice-" + Guid.NewGuid().ToString("N") + ".xml");
+        readonly List<string> boxes = new List<string>();
+        readonly List<Exception> errors = new List<Exception>();
+        readonly System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 50 };
+        readonly string cnn = TestDb.Fresh();
+        DialogResult answer = DialogResult.OK;
+        Communication6500F w;
+
+        public Communication6500FTests()
+        {
+            UserInfo.UserID = 1;
+            UserInfo.UserRight = new Rights();
+            Environment.SetEnvironmentVariable("VDEVICE_STATE", state);
+            Application.ThreadException += OnError;
+            // Message boxes are answered and their texts kept; a ChooseRoute dialog gets route 1 and a serial.
+            closer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                    if (text != null) { boxes.Add((string)text.GetValue(f)); f.DialogResult = answer; }
+                    if (f is ChooseRoute && f.Visible && f.DialogResult == DialogResult.None)
+                    {
+                        DevComponents.AdvTree.AdvTree tree = Get<DevComponents.AdvTree.AdvTree>(f, "advTree1");
+                        tree.SelectedNode = tree.Nodes[0].Nodes[0];
+                        Get<TextBox>(f, "textBox1").Text = "SN-0001";
+                        Call(f, "button1_Click", null, EventArgs.Empty);
+                    }
+                }
+            };
+        }
+
+        void OnError(object sender, ThreadExceptionEventArgs e) { errors.Add(e.Exception); }
+
+        public void Dispose()
+        {
+            Application.ThreadException -= OnError;
+            closer.Dispose();
+            if (w != null) w.Dispose();
+            File.Delete(state);
+        }
+
+        static T Get<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        static object Call(object o, string name, params object[] args)
+        {
+            return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+        }
+
+        T Get<T>(string name) { return Get<T>(w, name); }
+
+        void Sql(string sql, params object[] values)
+        {
+            using (SqlConnection c = new SqlConnection(cnn))
+            using (SqlCommand cmd = new SqlCommand(sql, c))
+            {
+                for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
+                c.Open();
+                cmd.ExecuteNonQuery();
+            }
+        }
+
+        int Count(string sql)
+        {
+            using (SqlConnection c = new SqlConnection(cnn))
+            using (SqlCommand cmd = new SqlCommand(sql, c))
+            {
+                c.Open();
+                return Convert.ToInt32(cmd.ExecuteScalar());
+            }
+        }
+
+        void Pump(Func<bool> done)
+        {
+            DateTime end = DateTime.Now.AddSeconds(20);
+            while (!done() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(5); }
+            Assert.True(done(), "the exchange did not finish " + string.Join("; ", errors.Select(x => x.Message).Concat(boxes)));
+        }
+
+        XElement Reader() { return XDocument.Load(state).Root.Element("Reader"); }
+
+        static string Record(string user, string spot, string time, string exceptions = "")
+        {
+            return "<Record User='" + user + "' Spot='" + spot + "' Time='" + time + "' Exceptions='" + exceptions + "'/>";
+        }
+
+        void Open(G.DEVICE_TYPE type, string content = "", int pageSize = 1)
+        {
+            File.WriteAllText(state, "<VDevice><Reader ID='" + ID + "' Type='" + (uint)type + "' Version='1.5' PageSize='" + pageSize + "'>" + content + "</Reader></VDevice>");
+            w = new Communication6500F();
+            w.Show();
+            closer.Start();
+            Application.DoEvents();
+        }
+
+        // What the read chain holds after the serial check: the reader opened, its ID and type, the route.
+        void PastSerialCheck(G.DEVICE_TYPE type)
+        {
+            Assert.True(Get<VDevice>("vdevice").DeviceSelect(0));
+            w.GetType().GetField("_DeviceID", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(w, ID);
+            w.GetType().GetField("_DeviceType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(w, (uint)type);
+            w.GetType().GetField("_RouteID", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(w, 1UL);
+            UserInfo.DeviceType = type;
+            Call(w, "InitDataTable", type);
+            Get<Label>("label7").Text = "Route A";
+        }
+
+        void ReadRecords()
+        {
+            Call(w, "GetRouteExceptions", 1UL);
+            XDevice xdd = Get<XDevice>("xdd");
+            Call(w, "WritePort", xdd.GetRecordCount(ID), xdd.lastCmd);
+        }
+
+        void Select(string tab)
+        {
+            DevComponents.DotNetBar.TabControl tc = Get<DevComponents.DotNetBar.TabControl>("tabControl1");
+            tc.SelectedTabIndex = tc.Tabs.IndexOf(Get<DevComponents.DotNetBar.TabItem>(tab));
+        }
+
+        void SeedRoute()
+        {
+            Sql("INSERT INTO Route (RouteID, Name, ParentID) VALUES (@p0, @p1, @p2)", 1, "Route A", 0);
+            Sql("INSERT INTO Cards (ID, CardID, Name, Type, Removed) VALUES (@p0, @p1, @p2, 1, 0)", 2, "00A1B2C3", "Gate");
+            Sql("INSERT INTO Cards (ID, CardID, Name, Type, Removed) VALUES (@p0, @p1, @p2, 1, 0)", 3, "00A1B2C4", "Store");
+            Sql("INSERT INTO Users (UserID, UserName, CardID, Removed) VALUES (@p0, @p1, @p2, 0)", 2, "Bob", "12345678");
+            Sql("INSERT INTO Users (UserID, UserName, CardID, Removed) VALUES (@p0, @p1, @p2, 0)", 3, "Ann", "0000ABCD");
+            Sql("INSERT INTO ExceptionTable (InnerID, ExceptionID, ExceptionName) VALUES (@p0, @p0, @p1)", 1, "Broken");
+            Sql("INSERT INTO ExceptionTable (InnerID, ExceptionID, ExceptionName) VALUES (@p0, @p0, @p1)", 2, "Dirty");
+            Sql("INSERT INTO RouteExceptions (RouteExceptionID, RouteID, ExceptionID, Orders) VALUES (@p0, 1, @p1, @p0)", 7, 1);
+            Sql("INSERT INTO RouteExceptions (RouteExceptionID, RouteID, ExceptionID, Orders) VALUES (@p0, 1, @p1, @p0)", 8, 2);
+        }
+
+        [Fact]
+        public void RecordPagesBecomeGridRowsAndAreSavedIntoOrigin()
+        {
+            SeedRoute();
+            Open(G.DEVICE_TYPE.Z6500, Record("12345678", "00A1B2C3", "2024-03-05 08:09:10", "7 8")
+                + Record("12345678", "00A1B2C4", "2024-03-05 08:19:10") + Record("99999999", "00000001", "2024-03-05 08:29:10"), 2);
+            PastSerialCheck(G.DEVICE_TYPE.Z6500);
+            ReadRecords();
+            Pump(() => Get<DataGridView>("dataGridViewX1").Rows.Count == 3 && !Get<bool>("isSaving"));
+
+            DataGridViewRow r = Get<DataGridView>("dataGridViewX1").Rows[0];
+            Assert.Equal(new object[] { 1, "00A1B2C3", "Gate", new DateTime(2024, 3, 5, 8, 9, 10), "12345678", "Bob", "Broken" + Environment.NewLine + "Dirty" },
+                r.Cells.Cast<DataGridViewCell>().Take(7).Select(c => c.Value).ToArray());
+            Assert.Equal("", Get<DataGridView>("dataGridViewX1").Rows[2].Cells[2].Value);
+            Assert.Equal(3, Count("SELECT COUNT(*) FROM Origin WHERE MeterID = 258 AND RouteID = 1"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM Origin WHERE CardID = '00A1B2C4' AND PatrolMan = '12345678' AND [Time] = '2024-03-05 08:19:10'"));
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM OriginData INNER JOIN Origin ON Origin.OriginID = OriginData.OriginID WHERE Origin.CardID = '00A1B2C3' AND OriginData.ItemID = 0 AND OriginData.PatrolData IN (7, 8)"));
+        }
+
+        [Fact]
+        public void CameraReaderGivesOneRowPerRecordRequest()
+        {
+            Open(G.DEVICE_TYPE.Z6800CAMERA, Record("12345678", "00A1B2C3", "2024-03-05 08:09:10") + Record("12345678", "00A1B2C4", "2024-03-05 08:19:10"));
+            PastSerialCheck(G.DEVICE_TYPE.Z6800CAMERA);
+            ReadRecords();
+            Pump(() => Get<System.Data.DataTable>("Results").Rows.Count == 2);
+            // Saving a camera reader goes through SaveZ62Data, which saves only 10105 records.
+            Get<System.Windows.Forms.Timer>("tSaveing").Enabled = false;
+
+            Assert.Equal(2, Get<int>("OpIndex"));
+            Assert.Equal(new object[] { 1, 2 }, Get<System.Data.DataTable>("Results").Rows.Cast<System.Data.DataRow>().Select(x => x["Index"]).ToArray());
+        }
+
+        [Fact]
+        public void RouteUploadStoresSpotsCheckItemsAndTitleInTheReader()
+        {
+            SeedRoute();
+            Sql("INSERT INTO RouteSetting (SetID, RouteID, LocusID, Orders, isFingerCheck) VALUES (1, 1, 2, 1, 0), (2, 1, 3, 2, 1)");
+            Sql("INSERT INTO SpotExceptions (RouteID, SpotID, RouteExceptionID, Orders) VALUES (1, 2, 7, 1), (1, 2, 8, 2), (1, 3, 8, 1)");
+            Open(G.DEVICE_TYPE.Z6500);
+            PastSerialCheck(G.DEVICE_TYPE.Z6500);
+            Call(w, "LoadRouteSetting", 1UL);
+            Call(w, "LoadRouteExceptions", 1UL);
+            Select("tabRouteInfo");
+            Call(w, "btnUpload_Click", null, EventArgs.Empty);
+            Pump(() => boxes.Contains("Route settings updaed"));
+
+            XElement r = Reader();
+            Assert.Equal(new[] { "0|00A1B2C3|Gate|0|7 8", "1|00A1B2C4|Store|1|8" }, r.Elements("Spot").Select(s =>
+                string.Join("|", (string)s.Attribute("Slot"), (string)s.Attribute("Card"), (string)s.Attribute("Name"), (string)s.Attribute("Confirm"), (string)s.Attribute("Items"))));
+            Assert.Equal(new[] { "0: ", "7:Broken", "8:Dirty" }, r.Elements("CheckItem").Select(s => s.Attribute("Slot").Value + ":" + s.Attribute("Name").Value));
+            Assert.Equal("Route A", (string)r.Attribute("Title"));
+        }
+
+        [Fact]
+        public void UserUploadStoresTheCheckedInspectorsInTheReader()
+        {
+            SeedRoute();
+            Open(G.DEVICE_TYPE.Z6500);
+            PastSerialCheck(G.DEVICE_TYPE.Z6500);
+            Select("tabInspectorInfo");
+            Call(w, "LoadPatrolMan", "0");
+            foreach (DataGridViewRow row in Get<DataGridView>("dgUsers").Rows) row.Cells[0].Value = true;
+            Call(w, "btnUpload_Click", null, EventArgs.Empty);
+            Pump(() => boxes.Contains("The special users updated ok."));
+
+            XElement r = Reader();
+            Assert.Equal(new[] { "Bob|12345678", "Ann|0000ABCD" }, r.Elements("User").Select(u => u.Attribute("Name").Value + "|" + u.Attribute("Card").Value));
+            Assert.Equal("0", (string)r.Attribute("CurrentUser"));
+        }
+
+        [Fact]
+        public void SetTimerSetsTheReaderClock()
+        {
+            Open(G.DEVICE_TYPE.Z6500);
+            PastSerialCheck(G.DEVICE_TYPE.Z6500);
+            Call(w, "btnSetTimer_Click", null, EventArgs.Empty);
+            Pump(() => boxes.Contains("The timer of the device updated ok."));
+
+            TimeSpan off = DateTime.Parse((string)Reader().Attribute("Clock")) - DateTime.Now;
+            Assert.True(Math.Abs(off.TotalSeconds) < 60);
+        }
+
+        [Fact]
+        public void ClearEmptiesTheReader()
+        {
+            Open(G.DEVICE_TYPE.Z6500, Record("12345678", "00A1B2C3", "2024-03-05 08:09:10"));
+            PastSerialCheck(G.DEVICE_TYPE.Z6500);
+            answer = DialogResult.Yes;
+            Call(w, "btnClearDevice_Click", null, EventArgs.Empty);
+            Pump(() => boxes.Contains("All the data in the device have been cleared."));
+
+            Assert.Empty(Reader().Elements("Record"));
+        }
+
+        [Fact]
+        public void ClearIsRefusedWithoutTheClearMeterRight()
+        {
+            Open(G.DEVICE_TYPE.Z6500, Record("12345678", "00A1B2C3", "2024-03-05 08:09:10"));
+            PastSerialCheck(G.DEVICE_TYPE.Z6500);
+            UserInfo.UserID = 2;
+            answer = DialogResult.Yes;
+            Call(w, "btnClearDevice_Click", null, EventArgs.Empty);
+            Pump(() => boxes.Count > 0);
+
+            Assert.Equal(new[] { "Sorry, You have insufficient jurisdiction!" }, boxes);
+            Assert.Single(Reader().Elements("Record"));
+        }
+
+        [Fact]
+        public void ReaderWhoseSerialDoesNotMatchIsRefused()
+        {
+            SeedRoute();
+            Sql("INSERT INTO Meters (ID, MeterID, RouteID, SN) VALUES (1, @p0, 1, @p1)", (long)ID, "ABCD-1234");
+            Open(G.DEVICE_TYPE.Z6500, Record("12345678", "00A1B2C3", "2024-03-05 08:09:10"));
+            Call(w, "btnInitialize_Click", null, EventArgs.Empty);
+            Pump(() => boxes.Contains("Invalid Device."));
+
+            Assert.Equal(ID.ToString(), Get<Label>("label5").Text);
+            Assert.Equal("Unknown", Get<Label>("label7").Text);
+            Assert.Equal("Unknown", Get<Label>("label8").Text);
+            Assert.Equal(0UL, Get<ulong>("_RouteID"));
+            Assert.Empty(Get<System.Data.DataTable>("Results").Rows.Cast<object>());
+        }
+
+        [Fact]
+        public void UnknownReaderIsBoundWithItsSerialInMetersSN()
+        {
+            SeedRoute();
+            Open(G.DEVICE_TYPE.Z6500);
+            Call(w, "btnInitialize_Click", null, EventArgs.Empty);
+            Pump(() => Get<Label>("label8").Text == "0");
+
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM Meters WHERE MeterID = 258 AND RouteID = 1 AND SN = 'SN-0001'"));
+        }
+    }
+}

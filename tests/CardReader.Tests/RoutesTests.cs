@@ -1,0 +1,347 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DevComponents.AdvTree;
+using Xunit;
+
+namespace CardReader.Tests
+{
+    /// <summary>
+    /// The two route editors, Routes (check-item routes, plans) and Route010105 (exception routes),
+    /// driven through their own handlers against a fresh database.
+    /// </summary>
+    public class RoutesTests : IDisposable
+    {
+        readonly string cnn = TestDb.Fresh();
+        readonly List<string> boxes = new List<string>();
+        readonly Timer closer = new Timer { Interval = 50 };
+        DialogResult answer = DialogResult.OK;
+        // Run on the next dialog the code opens; a dialog left open after it is cancelled.
+        Action<Form> dialog;
+        Form w;
+
+        public RoutesTests()
+        {
+            UserInfo.UserID = 1;
+            UserInfo.GroupID = 1;
+            UserInfo.UserRight = new Rights { SetRoute = true, Plan = true, EditCheckItem = true };
+            UserInfo.RoutePermit = new List<string>();
+            closer.Tick += delegate
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
+                {
+                    FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                    if (text != null) { boxes.Add((string)text.GetValue(f)); f.DialogResult = answer; }
+                    else if (dialog != null) { Action<Form> a = dialog; dialog = null; a(f); }
+                    else f.DialogResult = DialogResult.Cancel;
+                }
+            };
+            closer.Start();
+        }
+
+        public void Dispose()
+        {
+            closer.Dispose();
+            if (w != null) w.Dispose();
+        }
+
+        static T Get<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        static void Set(object o, string name, object value)
+        {
+            o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
+        }
+
+        static void Call(object o, string name, object sender = null, EventArgs e = null)
+        {
+            MethodInfo m = o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance);
+            m.Invoke(o, m.GetParameters().Length == 0 ? null : new object[] { sender, e ?? EventArgs.Empty });
+        }
+
+        void Sql(string sql)
+        {
+            using (SqlConnection c = new SqlConnection(cnn))
+            using (SqlCommand cmd = new SqlCommand(sql, c))
+            {
+                c.Open();
+                cmd.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>Every row as its columns joined by '|'; times of day as HH:mm.</summary>
+        List<string> Rows(string sql)
+        {
+            List<string> res = new List<string>();
+            using (SqlConnection c = new SqlConnection(cnn))
+            using (SqlCommand cmd = new SqlCommand(sql, c))
+            {
+                c.Open();
+                using (SqlDataReader r = cmd.ExecuteReader())
+                    while (r.Read())
+                        res.Add(string.Join("|", Enumerable.Range(0, r.FieldCount).Select(i => r[i] is DateTime ? ((DateTime)r[i]).ToString("HH:mm") : r[i].ToString())));
+            }
+            return res;
+        }
+
+        void Seed()
+        {
+            Sql("INSERT INTO Route (RouteID, Name, ParentID) VALUES (1, 'North', 0), (2, 'North Gate', 1), (3, 'South', 0)");
+            Sql("INSERT INTO Cards (ID, CardID, Name, Removed) VALUES (2, '00000102', 'Gate', 0), (3, '00000103', 'Hall', 0), (4, '00000104', 'Yard', 0)");
+        }
+
+        T Open<T>() where T : Form, new()
+        {
+            w = new T();
+            w.Show();
+            Application.DoEvents();
+            return (T)w;
+        }
+
+        /// <summary>Selects a node of a tree, and clicks it when the form acts on clicks.</summary>
+        void Pick(string tree, string name, string click = null)
+        {
+            AdvTree t = Get<AdvTree>(w, tree);
+            Node n = t.FindNodeByName(name);
+            t.SelectedNode = n;
+            if (click != null) Call(w, click, t, new TreeNodeMouseEventArgs(n, MouseButtons.Left, 1, 0, 0, 0));
+        }
+
+        [Fact]
+        public void NewRouteIsMadeUnderTheSelectedRouteWithAccessForItsMakersGroup()
+        {
+            Seed();
+            UserInfo.UserID = 5;
+            Open<Routes>();
+            Pick("advTree1", "1");
+            dialog = f =>
+            {
+                Get<TextBox>(f, "textBoxX1").Text = " West ";
+                Call(f, "buttonX2_Click", null);
+            };
+            Call(w, "buttonX1_Click");
+
+            Assert.Equal(new[] { "West|1" }, Rows("SELECT Name, ParentID FROM Route WHERE RouteID = 4"));
+            Assert.Equal(new[] { "4" }, Rows("SELECT RouteID FROM Manage WHERE ManageGroupID = 1 AND AllowAccess = 1 AND RouteType = 0"));
+            Node made = Get<AdvTree>(w, "advTree1").FindNodeByName("4");
+            Assert.Equal("West", made.Text);
+            Assert.Equal("1", made.Parent.Name);
+            Assert.Contains("4", UserInfo.RoutePermit);
+        }
+
+        [Fact]
+        public void SpotsAddedInTheMemberDialogAreTheRouteSpotsInOrder()
+        {
+            Seed();
+            Open<Routes>();
+            Pick("advTree1", "1", "advTree1_NodeClick");
+            dialog = f =>
+            {
+                ListView other = Get<ListView>(f, "listViewEx2");
+                other.Items[2].Selected = true;
+                Call(f, "buttonX1_Click", null);
+                other.Items[0].Selected = true;
+                other.Items[1].Selected = true;
+                Call(f, "buttonX1_Click", null);
+                f.DialogResult = DialogResult.OK;
+            };
+            Call(w, "buttonX4_Click");
+
+            Assert.Equal(new[] { "4|1", "2|2", "3|3" }, Rows("SELECT LocusID, Orders FROM RouteSetting WHERE RouteID = 1 ORDER BY Orders"));
+            AdvTree spots = Get<AdvTree>(w, "advTree3");
+            Assert.Equal(new[] { "Yard", "Gate", "Hall" }, Enumerable.Range(0, spots.Nodes.Count).Select(i => spots.Nodes[i].Cells[2].Text).ToArray());
+        }
+
+        [Fact]
+        public void RemovingASpotTakesWhatIsSetOnItAndRenumbersTheRest()
+        {
+            Seed();
+            Sql("INSERT INTO RouteSetting (SetID, RouteID, LocusID, Orders) VALUES (1, 1, 2, 1), (2, 1, 3, 2), (3, 1, 4, 3), (4, 3, 2, 1)");
+            Sql("INSERT INTO RouteCheckItem (RouteCheckItemID, RouteID, LocusID, ItemID, ItemType, DefaultValue, MaxValue, MinValue, RouteUnitID) VALUES (1, 1, 2, 0, 0, 5, 9, 1, 0), (2, 3, 2, 0, 0, 5, 9, 1, 0)");
+            Sql("INSERT INTO SpotOptionItemGroup (SpotOptionItemGroupID, ItemID, SpotID, RouteID, LogicOptionID, Orders) VALUES (1, 1, 2, 1, 0, 0), (1, 1, 2, 3, 0, 0)");
+            Sql("INSERT INTO SpotExceptions (RouteID, SpotID, RouteExceptionID, Orders) VALUES (1, 2, 0, 1), (3, 2, 0, 1)");
+            using (RouteMemberEditor f = new RouteMemberEditor())
+            {
+                f.pRouteID = 1;
+                f.Show();
+                Get<ListView>(f, "listViewEx1").Items[0].Selected = true;
+                Call(f, "buttonX2_Click", null);
+            }
+
+            Assert.Equal(new[] { "3|1", "4|2" }, Rows("SELECT LocusID, Orders FROM RouteSetting WHERE RouteID = 1 ORDER BY Orders"));
+            foreach (string table in new[] { "RouteCheckItem", "SpotOptionItemGroup", "SpotExceptions" })
+                Assert.Equal(new[] { "3" }, Rows("SELECT RouteID FROM " + table));
+        }
+
+        [Fact]
+        public void PlanTemplateIsSavedUnderANewNameAndTheTemplatePlanLoads()
+        {
+            Seed();
+            Sql("INSERT INTO RouteSetting (SetID, RouteID, LocusID, Orders) VALUES (1, 1, 2, 1)");
+            Sql("INSERT INTO PlanDetails (PlanDetailsID, PlanID, RouteID, LocusID, PatrolManID, BTime, ETime, PlanMonth) VALUES (1, 1, 1, 2, 0, '2000-01-03 08:00:00', '2000-01-03 09:00:00', 1), (2, 2, 1, 2, 0, '2024-05-03 08:00:00', '2024-05-03 09:00:00', 5)");
+            Routes r = Open<Routes>();
+            Pick("advTree1", "1", "advTree1_NodeClick");
+            Get<DevComponents.Editors.DateTimeAdv.DateTimeInput>(r, "dateTimeInput1").Value = new DateTime(2024, 1, 1, 22, 0, 0);
+            Get<DevComponents.Editors.DateTimeAdv.DateTimeInput>(r, "dateTimeInput2").Value = new DateTime(2024, 1, 1, 6, 0, 0);
+            Get<CheckBox>(r, "checkBoxX1").Checked = true;
+            Get<CheckBox>(r, "checkBoxX6").Checked = true;
+            dialog = f => { Get<TextBox>(f, "textBoxX1").Text = "Night"; Call(f, "buttonX2_Click", null); };
+            Call(r, "buttonX30_Click");
+            // The same name again is refused by the dialog, and nothing more is saved.
+            dialog = f => { Get<TextBox>(f, "textBoxX1").Text = "night"; Call(f, "buttonX2_Click", null); };
+            Call(r, "buttonX30_Click");
+
+            Assert.Equal(new[] { "1|1|22:00|06:00" }, Rows("SELECT NextDay, InspectorMode, FromTime, ToTime FROM PlanTemplates WHERE TemplateName = 'Night' AND RouteID = 1"));
+            Assert.Single(boxes);
+
+            Call(r, "buttonX50_Click");
+            DataGridView grid = Get<DataGridView>(r, "dataGridViewX3");
+            Assert.Equal(new[] { "Gate" }, grid.Rows.Cast<DataGridViewRow>().Select(x => x.Cells[2].Value.ToString()).ToArray());
+            Assert.True(Get<bool>(r, "bInTemplate"));
+        }
+
+        [Fact]
+        public void WheelOverThePlanTreeKeepsTheEditedTimesOfTheSpot()
+        {
+            Seed();
+            Sql("INSERT INTO RouteSetting (SetID, RouteID, LocusID, Orders) VALUES (1, 1, 2, 1), (2, 1, 3, 2)");
+            Routes r = Open<Routes>();
+            Pick("advTree1", "1", "advTree1_NodeClick");
+            Get<DevComponents.Editors.DateTimeAdv.DateTimeInput>(r, "dateTimeInput1").Value = new DateTime(2024, 1, 1, 8, 0, 0);
+            Get<DevComponents.Editors.DateTimeAdv.DateTimeInput>(r, "dateTimeInput2").Value = new DateTime(2024, 1, 1, 9, 0, 0);
+            Call(r, "buttonX32_Click");
+            Call(r, "buttonX26_Click_1");
+            AdvTree plan = Get<AdvTree>(r, "advTree2");
+            Node spot = plan.Nodes[0].Nodes[1];
+            plan.SelectedNode = spot;
+            Get<DevComponents.Editors.DateTimeAdv.DateTimeInput>(r, "dt1").Value = new DateTime(2024, 1, 1, 8, 15, 0);
+            Get<DevComponents.Editors.DateTimeAdv.DateTimeInput>(r, "dt2").Value = new DateTime(2024, 1, 1, 8, 45, 0);
+            Set(r, "Edit", true);
+            Call(r, "advTree2_MouseWheel", plan, new MouseEventArgs(MouseButtons.None, 0, 0, 0, -120));
+
+            Assert.Equal(new DateTime(1, 1, 1, 8, 15, 0).ToLongTimeString(), spot.Cells[2].Text);
+            Assert.Equal(new DateTime(1, 1, 1, 8, 45, 0).ToLongTimeString(), spot.Cells[3].Text);
+            Assert.Equal("2", spot.Tag);
+            Assert.False(Get<Control>(r, "dt1").Visible);
+            Assert.Equal(new DateTime(1, 1, 1, 8, 0, 0).ToLongTimeString(), plan.Nodes[0].Nodes[0].Cells[2].Text);
+        }
+
+        [Fact]
+        public void TheUnitEditorOffersTheUnitsAndKeepsTheChosenOne()
+        {
+            Sql("INSERT INTO UnitTable (UnitID, UnitName) VALUES (3, 'kPa'), (4, 'mm')");
+            Routes r = Open<Routes>();
+            ListView detail = Get<ListView>(r, "listViewEx2");
+            foreach (string s in new[] { "Max", "Min", "Default", "Unit" })
+                detail.Items.Add(new ListViewItem(new[] { s, "0" }));
+            detail.Items[3].Selected = true;
+            ComboBox units = Get<ComboBox>(r, "comboBoxEx6");
+            Assert.Equal(new[] { "kPa", "mm" }, units.Items.Cast<object>().Select(o => o.ToString()).ToArray());
+            units.SelectedIndex = 1;
+            detail.Items[3].Selected = false;
+            detail.Items[0].Selected = true;
+
+            Assert.Equal("mm", detail.Items[3].SubItems[1].Text);
+            Assert.Equal("4", detail.Items[3].Tag);
+        }
+
+        void SeedExceptionRoute()
+        {
+            Seed();
+            Sql("INSERT INTO RouteSetting (SetID, RouteID, LocusID, Orders) VALUES (1, 1, 2, 1), (2, 1, 3, 2), (3, 2, 4, 1)");
+            Sql("INSERT INTO ExceptionTable (InnerID, ExceptionID, ExceptionName) VALUES (1, 1, 'Broken'), (2, 2, 'Dirty'), (3, 3, 'Lost')");
+        }
+
+        /// <summary>Ticks the rows of the exception picker whose name is given.</summary>
+        void Tick(params string[] names)
+        {
+            DataGridView g = Get<DataGridView>(w, "dgAvairableExceptions");
+            foreach (DataGridViewRow row in g.Rows)
+                row.Cells[0].Value = names.Contains(row.Cells[3].Value.ToString());
+        }
+
+        [Fact]
+        public void RouteExceptionsAreAddedReorderedAndBoundToASpot()
+        {
+            SeedExceptionRoute();
+            Route010105 r = Open<Route010105>();
+            Pick("tvwRoute", "1");
+            Call(r, "btnAddItem_Click", Get<Control>(r, "btnAddItemG"));
+            Tick("Broken", "Dirty");
+            Call(r, "btnAddSelectedExceptions_Click");
+            Get<ListView>(r, "lstRouteExceptions").Items[0].Checked = true;
+            Call(r, "btnMoveItemDownG_Click");
+            Pick("tvwSpots", "3");
+            Call(r, "btnAddItem_Click", Get<Control>(r, "btnAddItem"));
+            Tick("Broken");
+            Call(r, "btnAddSelectedExceptions_Click");
+
+            Assert.Equal(new[] { "Dirty", "Broken" }, Rows("SELECT ExceptionName FROM RouteExceptions INNER JOIN ExceptionTable ON ExceptionID = InnerID WHERE RouteID = 1 ORDER BY Orders"));
+            Assert.Equal(new[] { "Broken|3|1" }, Rows("SELECT ExceptionName, SpotID, SpotExceptions.Orders FROM SpotExceptions INNER JOIN RouteExceptions ON SpotExceptions.RouteID = RouteExceptions.RouteID AND SpotExceptions.RouteExceptionID = RouteExceptions.RouteExceptionID INNER JOIN ExceptionTable ON ExceptionID = InnerID"));
+            Assert.Equal("1", Get<AdvTree>(r, "tvwSpots").FindNodeByName("3").Cells[3].Text);
+            Assert.Equal("1", Get<ListView>(r, "lstRouteExceptions").Items[1].SubItems[2].Text);
+        }
+
+        [Fact]
+        public void CopiedSpotExceptionsArePastedOnceOnAnotherSpot()
+        {
+            SeedExceptionRoute();
+            Sql("INSERT INTO RouteExceptions (RouteExceptionID, RouteID, ExceptionID, Orders) VALUES (0, 1, 3, 0), (1, 1, 1, 1)");
+            Sql("INSERT INTO SpotExceptions (RouteID, SpotID, RouteExceptionID, Orders) VALUES (1, 2, 1, 1), (1, 2, 0, 2)");
+            Route010105 r = Open<Route010105>();
+            Pick("tvwRoute", "1");
+            Pick("tvwSpots", "2");
+            Call(r, "btnCopyItem_Click");
+            Pick("tvwSpots", "3");
+            Call(r, "btnPasteItem_Click");
+            Call(r, "btnPasteItem_Click");
+
+            Assert.Equal(new[] { "1", "0" }, Rows("SELECT RouteExceptionID FROM SpotExceptions WHERE RouteID = 1 AND SpotID = 3 ORDER BY Orders"));
+            Assert.Equal(new[] { "Broken", "Lost" }, Get<ListView>(r, "lstExceptions").Items.Cast<ListViewItem>().Select(i => i.Text).ToArray());
+        }
+
+        [Fact]
+        public void RemovingARouteTakesItsSubRoutesAndTheirRows()
+        {
+            SeedExceptionRoute();
+            Sql("INSERT INTO RouteExceptions (RouteExceptionID, RouteID, ExceptionID, Orders) VALUES (0, 1, 1, 0), (0, 3, 1, 0)");
+            Sql("INSERT INTO SpotExceptions (RouteID, SpotID, RouteExceptionID, Orders) VALUES (1, 2, 0, 1)");
+            Sql("INSERT INTO PlanDetails (PlanDetailsID, PlanID, RouteID, LocusID, PatrolManID) VALUES (1, 1, 2, 4, 0), (2, 2, 3, 4, 0)");
+            Route010105 r = Open<Route010105>();
+            Pick("tvwRoute", "1");
+            answer = DialogResult.Yes;
+            Call(r, "btnRemoveRoute_Click");
+
+            Assert.Equal(new[] { "3" }, Rows("SELECT RouteID FROM Route"));
+            Assert.Empty(Rows("SELECT RouteID FROM RouteSetting"));
+            Assert.Equal(new[] { "3" }, Rows("SELECT RouteID FROM RouteExceptions"));
+            Assert.Empty(Rows("SELECT RouteID FROM SpotExceptions"));
+            Assert.Equal(new[] { "3" }, Rows("SELECT RouteID FROM PlanDetails"));
+            Assert.Null(Get<AdvTree>(r, "tvwRoute").FindNodeByName("2"));
+        }
+
+        [Fact]
+        public void WithoutTheSetRouteRightTheRouteIsNotChanged()
+        {
+            SeedExceptionRoute();
+            UserInfo.UserID = 5;
+            UserInfo.GroupID = 2;
+            UserInfo.UserRight = new Rights { SetRoute = false };
+            UserInfo.RoutePermit = new List<string> { "1", "2", "3" };
+            Route010105 r = Open<Route010105>();
+            Pick("tvwRoute", "1");
+            Assert.False(Get<Control>(r, "btnAddSpot").Enabled);
+            Call(r, "btnAddNewRoute_Click");
+            Call(r, "btnAddSpot_Click");
+
+            Assert.Equal(2, boxes.Count(b => b.Contains("insufficient")));
+            Assert.Equal(3, Rows("SELECT RouteID FROM Route").Count);
+            Assert.False(Get<Control>(r, "panelSpots").Visible);
+        }
+    }
+}
