@@ -416,7 +416,7 @@ namespace CardReader
 			this.tabControl1.Tabs.Add(this.tabItem1);
 			this.tabControl1.Tabs.Add(this.tabItem2);
 			this.tabControl1.Text = "tabControl1";
-			this.tabControl1.Visible = false;
+			this.tabControl1.Visible = true;
 			// tabControlPanel1
 			this.tabControlPanel1.Controls.Add(this.crystalReportViewer1);
 			this.tabControlPanel1.Dock = System.Windows.Forms.DockStyle.Fill;

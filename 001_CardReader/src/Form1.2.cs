@@ -496,9 +496,9 @@ namespace CardReader
                     }
 
                     cmd.Connection = cnn;
-                    // The serial number is stored in Comments, and a null serial is stored as an
-                    // empty string.
-                    cmd.CommandText = "Insert Into Meters (ID, MeterID, RouteID, Comments) values (" + ID + "," + DeviceID + "," + RouteID + ",@sn)";
+                    // The serial number is stored in SN, where GetDeviceRoute checks it, and a null
+                    // serial is stored as an empty string.
+                    cmd.CommandText = "Insert Into Meters (ID, MeterID, RouteID, SN) values (" + ID + "," + DeviceID + "," + RouteID + ",@sn)";
                     cmd.Parameters.AddWithValue("@sn", SerialNo ?? "");
 
                     cmd.ExecuteNonQuery();

@@ -204,6 +204,7 @@ namespace CardReader
             this.lstFingersFromDevice.Items.Clear();
 
             byte[] writedata = xdd.GetFingerprintList(this._DeviceID);
+            tLoop.IsEnabled = true;
             vdevice.Write(writedata);
         }
 

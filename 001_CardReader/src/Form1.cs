@@ -270,6 +270,7 @@ namespace CardReader
                 this.Results.Columns.Add("UserCard", typeof(string));
                 this.Results.Columns.Add("UserName", typeof(string));
                 this.Results.Columns.Add("Exceptions", typeof(string));
+                this.dataGridViewX1.DataSource = this.Results;
             }
             catch (Exception)
             {

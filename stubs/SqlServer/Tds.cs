@@ -180,7 +180,7 @@ sealed class TdsOut
                     {
                         var t = v is TimeSpan ts ? new DateTime(1900, 1, 1) + ts : v is DateOnly dd ? dd.ToDateTime(TimeOnly.MinValue) : Convert.ToDateTime(v);
                         B(8); w.Write((int)(t.Date - new DateTime(1900, 1, 1)).TotalDays);
-                        w.Write((uint)Math.Round(t.TimeOfDay.Ticks * 300.0 / TimeSpan.TicksPerSecond));
+                        w.Write((uint)Math.Min(Math.Round(t.TimeOfDay.Ticks * 300.0 / TimeSpan.TicksPerSecond), 25919999));
                         break;
                     }
                 case Kind.NVar:

@@ -114,7 +114,9 @@ namespace CardReader.Tests
             DataTable report = Get<DataTable>("Report");
             Assert.Equal(new[] { "S1 0 U1", "S2 0 U1", "S3 2 ", "S4 2 " },
                 report.DefaultView.Cast<DataRowView>().Select(r => r["SpotCard"] + " " + r["State"] + " " + r["Inspector"]).OrderBy(s => s));
-            Assert.IsType<CrystalDecisions.CrystalReports.Engine.ReportDocument>(Get<CrystalDecisions.Windows.Forms.CrystalReportViewer>("crystalReportViewer1").ReportSource);
+            CrystalDecisions.Windows.Forms.CrystalReportViewer viewer = Get<CrystalDecisions.Windows.Forms.CrystalReportViewer>("crystalReportViewer1");
+            Assert.True(viewer.Visible);
+            Assert.IsType<CrystalDecisions.CrystalReports.Engine.ReportDocument>(viewer.ReportSource);
 
             // The Miss box re-filters the rows already read; export needs the ExportReport right.
             Get<CheckBox>("checkBoxX3").Checked = true;
