@@ -28,9 +28,6 @@ namespace CardReader
             SqlDataAdapter objDS = new SqlDataAdapter();
             DateTime dtFromTime, dtToTime, dtUpper, dtLower, dtCurrent;
 
-            // With no plans nothing is written, and PlanTemp is left as it was.
-            if (Plans.Count == 0) return;
-
             // Each plan ends one second before the next plan on the same route starts, so two
             // plans never cover the same moment. Only neighbours are compared, so Plans must be
             // sorted by RouteID and then by ExecutionDate. Example: plans on one route starting 1

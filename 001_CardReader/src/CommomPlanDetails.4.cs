@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
@@ -335,7 +334,7 @@ namespace CardReader
                         cd.CheckTime = (DateTime)dr["Time"];
                         cd.Inspector = dr["PatrolMan"].ToString();
                         cd.InspID = dr["UserID"] as decimal? ?? dr["FingerUserID"] as decimal? ?? 0;
-                        cd.DeviceID = Convert.ToInt32(dr["MeterID"] as decimal? ?? 0);
+                        cd.DeviceID = (int)(uint)(dr["MeterID"] as decimal? ?? 0);
                         cd.isAgent = (dr["isAgent"] as int? ?? 0) != 0;
                         OriginSource.Add(cd);
                     }

@@ -353,7 +353,7 @@ namespace CardReader
             this.panel11.Controls.Add(this.buttonX18);
             this.panel11.Dock = System.Windows.Forms.DockStyle.Right;
             this.panel11.Name = "panel11";
-            this.panel11.Size = new System.Drawing.Size(480, 72);
+            this.panel11.Size = new System.Drawing.Size(400, 72);
             this.label11.AutoSize = true;
             this.label11.Location = new System.Drawing.Point(4, 8);
             this.label11.Name = "label11";

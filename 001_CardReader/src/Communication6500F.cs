@@ -563,6 +563,9 @@ namespace CardReader
                     break;
 
             }
+            // Mono's grid does not see columns added to the table it is bound to: bind it again.
+            dataGridViewX1.DataSource = null;
+            dataGridViewX1.DataSource = Results;
         }
 
 

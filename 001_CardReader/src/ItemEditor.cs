@@ -433,7 +433,7 @@ namespace CardReader
             {
                 this.comboBoxEx1.SelectedIndex = this.pItemType;
                 this.textBox1.Text = this.pItemName;
-                this.textBox2.Text = "";
+                this.textBox2.Text = this.pComments;
             }
         }
 

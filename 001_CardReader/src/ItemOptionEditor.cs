@@ -60,6 +60,8 @@ namespace CardReader
 
         private void ItemOptionEditor_Load(object sender, EventArgs e)
         {
+            LoadInterface();
+
             // Each control is set separately, so a control that rejects the font does not stop the
             // rest.
             for (int i = 0; i < this.Controls.Count; i++)
@@ -95,8 +97,7 @@ namespace CardReader
         }
 
         /// <summary>
-        /// Only this method sets DispatchDataToChild, and nothing in this dialog calls it, so the
-        /// flag keeps its default false here.
+        /// Only this method sets DispatchDataToChild; Load calls it before setting the title.
         /// </summary>
         private void LoadInterface()
         {

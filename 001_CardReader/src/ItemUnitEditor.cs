@@ -94,7 +94,7 @@ namespace CardReader
 
             //check if dispatch the data to child
             DispatchDataToChild = !(cStr.GetSet(Application.StartupPath + "\\Settings.xml",
-                 "Settings", "DispatchToChildRoute", "0").Equals("0"));
+                 "Settings", "DispatchDataToChildRoute", "0").Equals("0"));
         }
 
         /// <summary>

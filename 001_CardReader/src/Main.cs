@@ -32,27 +32,26 @@ namespace CardReader
             Rights r = UserInfo.UserRight;
             bool su = UserInfo.UserID == 1;
             bool reader = su || r.Download || r.Upload;
-            AddItem(mnuCommunication, "Reader6500F", "Reader Communication", reader, delegate { ShowChild<Communication6500F>(); });
-            AddItem(mnuCommunication, "Reader6800", "6800 Reader Communication", reader, delegate { ShowChild<Communication6800>(); });
-            AddItem(mnuCommunication, "Reader10105", "10105 Reader Communication", reader, delegate { ShowChild<Form1>(); });
-            AddItem(mnuCommunication, "ReaderF1", "F1 Reader Communication", reader, delegate { ShowChild<Communication2>(); });
-            AddItem(mnuRoutes, "Routes", "Patrol Routes", su || r.SetRoute, delegate { ShowChild<Routes>(); });
-            AddItem(mnuRoutes, "Route010105", "Exception Routes", su || r.SetRoute, delegate { ShowChild<Route010105>(); });
-            AddItem(mnuPersonnel, "Employees", "Inspectors and Teams", su || r.SetTeam, delegate { ShowChild<EmployeeManage>(); });
-            AddItem(mnuBaseData, "CheckItems", "Check Items", su || r.EditCheckItem || r.BaseData, delegate { ShowChild<ItemManage>(); });
-            AddItem(mnuBaseData, "SpotCards", "Spot Cards", su || r.BaseData, delegate { ShowChild<CardManage>(); });
-            AddItem(mnuBaseData, "Exceptions", "Exceptions", su || r.BaseData, delegate { ShowChild<ExceptionManage>(); });
-            AddItem(mnuPlans, "CommonPlan", "Patrol Plans", su || r.Plan, delegate { ShowChild<CommonPlan>(); });
-            AddItem(mnuReports, "DataQuery", "Data Query", true, delegate { ShowChild<DataQuery>(); });
-            AddItem(mnuReports, "OriginData", "Origin Data", true, delegate { ShowChild<OriginDataSGR>(); });
-            AddItem(mnuReports, "PlanDetails", "Plan Details", true, delegate { ShowChild<CommomPlanDetails>(); });
-            AddItem(mnuSystem, "Operators", "Operators and Groups", su || r.AddUser, delegate { ShowChild<ManageGroup>(); });
-            AddItem(mnuSystem, "ClearAll", "Initialize Database", su || r.Init, delegate { new ClearAll().ShowDialog(this); });
-            AddItem(mnuSystem, "Database", "Database Connection", su || r.SysSetting, delegate { new CreateConnection().ShowDialog(this); });
-            AddItem(mnuSystem, "Home", "Home Page", true, delegate { ShowChild<StartPage>(); });
+            AddWindow(mnuCommunication, "Reader6500F", "Reader Communication", reader, () => new Communication6500F());
+            AddWindow(mnuCommunication, "Reader6800", "6800 Reader Communication", reader, () => new Communication6800());
+            AddWindow(mnuCommunication, "Reader10105", "10105 Reader Communication", reader, () => new Form1());
+            AddWindow(mnuCommunication, "ReaderF1", "F1 Reader Communication", reader, () => new Communication2());
+            AddWindow(mnuRoutes, "Routes", "Patrol Routes", su || r.SetRoute, () => new Routes());
+            AddWindow(mnuRoutes, "Route010105", "Exception Routes", su || r.SetRoute, () => new Route010105());
+            AddWindow(mnuPersonnel, "Employees", "Inspectors and Teams", su || r.SetTeam, () => new EmployeeManage());
+            AddWindow(mnuBaseData, "CheckItems", "Check Items", su || r.BaseData, () => new ItemManage());
+            AddWindow(mnuBaseData, "SpotCards", "Spot Cards and Exceptions", su || r.BaseData, () => new CardManage());
+            AddWindow(mnuPlans, "CommonPlan", "Patrol Plans", su || r.Plan, () => new CommonPlan());
+            AddWindow(mnuReports, "DataQuery", "Data Query", true, () => new DataQuery());
+            AddWindow(mnuReports, "OriginData", "Origin Data", true, () => new OriginDataSGR());
+            AddWindow(mnuReports, "PlanDetails", "Plan Details", true, () => new CommomPlanDetails());
+            AddWindow(mnuSystem, "Operators", "Operators and Groups", su || r.AddUser, () => new ManageGroup());
+            AddItem(mnuSystem, "ClearAll", "Initialize Database", su || r.Init, delegate { using (ClearAll frm = new ClearAll()) frm.ShowDialog(this); });
+            AddItem(mnuSystem, "Database", "Database Connection", su || r.SysSetting, delegate { using (CreateConnection frm = new CreateConnection()) frm.ShowDialog(this); });
+            AddWindow(mnuSystem, "Home", "Home Page", true, () => new StartPage());
             AddItem(mnuSystem, "Exit", "E&xit", true, delegate { this.Close(); });
 
-            ShowChild<StartPage>();
+            ShowChild(() => new StartPage());
         }
 
         private void AddItem(ToolStripMenuItem menu, string key, string text, bool allowed, EventHandler click)
@@ -63,10 +62,15 @@ namespace CardReader
             menu.DropDownItems.Add(item);
         }
 
+        private void AddWindow<T>(ToolStripMenuItem menu, string key, string text, bool allowed, Func<T> create) where T : Form
+        {
+            AddItem(menu, key, text, allowed, delegate { ShowChild(create); });
+        }
+
         /// <summary>
         /// A window that is already open is brought to the front instead of opened twice.
         /// </summary>
-        private void ShowChild<T>() where T : Form, new()
+        private void ShowChild<T>(Func<T> create) where T : Form
         {
             foreach (Form child in this.MdiChildren)
             {
@@ -76,7 +80,7 @@ namespace CardReader
                     return;
                 }
             }
-            T frm = new T();
+            T frm = create();
             frm.MdiParent = this;
             frm.WindowState = FormWindowState.Maximized;
             frm.Show();

@@ -131,6 +131,7 @@ namespace CardReader.Tests
         void ReadRecords()
         {
             Call(w, "GetRouteExceptions", 1UL);
+            Call(w, "LoadFingerUsers", ID);
             XDevice xdd = Get<XDevice>("xdd");
             Call(w, "WritePort", xdd.GetRecordCount(ID), xdd.lastCmd);
         }
@@ -178,10 +179,10 @@ namespace CardReader.Tests
         {
             Open(G.DEVICE_TYPE.Z6800CAMERA, Record("12345678", "00A1B2C3", "2024-03-05 08:09:10") + Record("12345678", "00A1B2C4", "2024-03-05 08:19:10"));
             PastSerialCheck(G.DEVICE_TYPE.Z6800CAMERA);
+            // The save that follows goes through SaveZ62Data, which reads only 10105 records: not run here.
+            Get<System.Windows.Forms.Timer>("tSaveing").Interval = 600000;
             ReadRecords();
-            Pump(() => Get<System.Data.DataTable>("Results").Rows.Count == 2);
-            // Saving a camera reader goes through SaveZ62Data, which saves only 10105 records.
-            Get<System.Windows.Forms.Timer>("tSaveing").Enabled = false;
+            Pump(() => Get<System.Data.DataTable>("Results").Rows.Count == 2 && Get<System.Windows.Forms.Timer>("tSaveing").Enabled);
 
             Assert.Equal(2, Get<int>("OpIndex"));
             Assert.Equal(new object[] { 1, 2 }, Get<System.Data.DataTable>("Results").Rows.Cast<System.Data.DataRow>().Select(x => x["Index"]).ToArray());

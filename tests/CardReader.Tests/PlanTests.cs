@@ -50,6 +50,7 @@ namespace CardReader.Tests
         {
             closer.Dispose();
             if (w != null) w.Dispose();
+            UserInfo.DeviceType = 0;
         }
 
         void Sql(string sql, params object[] values)
@@ -85,6 +86,20 @@ namespace CardReader.Tests
         void Call(string name)
         {
             w.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(w, new object[] { null, EventArgs.Empty });
+            Application.DoEvents();
+        }
+
+        /// <summary>Opens CommomPlanDetails and searches route 2 on 2024-03-04.</summary>
+        void Query()
+        {
+            w = new CommomPlanDetails();
+            w.Show();
+            Application.DoEvents();
+            DevComponents.DotNetBar.Controls.ComboTree tree = Get<DevComponents.DotNetBar.Controls.ComboTree>("comboTree1");
+            tree.SelectedNode = tree.AdvTree.FindNodeByName("2");
+            Get<DateTimePicker>("dateTimeInput1").Value = new DateTime(2024, 3, 4);
+            Get<DateTimePicker>("dateTimeInput2").Value = new DateTime(2024, 3, 4, 23, 59, 59);
+            Get<Button>("buttonX1").PerformClick();
             Application.DoEvents();
         }
 
@@ -142,22 +157,23 @@ namespace CardReader.Tests
                 Sql("INSERT INTO Origin (OriginID, UserID, CardID, PatrolMan, [Time], MeterID, RouteID, isAgent) VALUES (@p0, 1, @p1, @p2, @p3, 258, 2, 0)",
                     i + 1, scans[i, 0], scans[i, 1], "2024-03-04 " + scans[i, 2] + ":00");
             UserInfo.DeviceType = device;
-
-            w = new CommomPlanDetails();
-            w.Show();
-            Application.DoEvents();
-            DevComponents.DotNetBar.Controls.ComboTree tree = Get<DevComponents.DotNetBar.Controls.ComboTree>("comboTree1");
-            tree.SelectedNode = tree.AdvTree.FindNodeByName("2");
-            Get<DateTimePicker>("dateTimeInput1").Value = new DateTime(2024, 3, 4);
-            Get<DateTimePicker>("dateTimeInput2").Value = new DateTime(2024, 3, 4, 23, 59, 59);
-            Get<Button>("buttonX1").PerformClick();
-            Application.DoEvents();
+            Query();
 
             Assert.Empty(boxes);
             Assert.Equal(4, Get<ListView>("listViewEx1").Items.Count);
             DataView result = (DataView)Get<Microsoft.Reporting.WinForms.ReportViewer>("rp").LocalReport.DataSources[0].Value;
             Assert.Equal(new[] { "S1 1 0", "S2 2 0", "S3 0 0", "S4 1 1" },
                 result.Cast<DataRowView>().Select(r => r["CardID"] + " " + r["StateIndex"] + " " + r["isAgent"]).OrderBy(s => s));
+            Assert.True(Get<Button>("buttonX1").Enabled);
+        }
+
+        [Fact]
+        public void CommomPlanDetailsWithoutScheduleSaysSoAndSearchStaysEnabled()
+        {
+            UserInfo.DeviceType = G.DEVICE_TYPE.F1;
+            Query();
+
+            Assert.Equal(new[] { "There is not any schedual in given time period" }, boxes);
             Assert.True(Get<Button>("buttonX1").Enabled);
         }
     }

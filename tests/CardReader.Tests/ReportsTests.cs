@@ -106,7 +106,8 @@ namespace CardReader.Tests
             Scan(2, "S2", 2, "2024-03-04 09:10:00");
             Scan(3, "S3", 2, "2024-03-04 09:40:00");
             // The program looks for its report file beside itself; under the test host that is elsewhere.
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PatrolReportCommonPlan.rpt"), Path.Combine(Application.StartupPath, "PatrolReportCommonPlan.rpt"), true);
+            string rpt = Path.Combine(Application.StartupPath, "PatrolReportCommonPlan.rpt");
+            if (!File.Exists(rpt)) File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PatrolReportCommonPlan.rpt"), rpt);
 
             Search(new DataQuery());
 

@@ -281,8 +281,8 @@ namespace CardReader.Tests
             Tick("Broken");
             Call(r, "btnAddSelectedExceptions_Click");
 
-            Assert.Equal(new[] { "Dirty", "Broken" }, Rows("SELECT ExceptionName FROM RouteExceptions INNER JOIN ExceptionTable ON ExceptionID = InnerID WHERE RouteID = 1 ORDER BY Orders"));
-            Assert.Equal(new[] { "Broken|3|1" }, Rows("SELECT ExceptionName, SpotID, SpotExceptions.Orders FROM SpotExceptions INNER JOIN RouteExceptions ON SpotExceptions.RouteID = RouteExceptions.RouteID AND SpotExceptions.RouteExceptionID = RouteExceptions.RouteExceptionID INNER JOIN ExceptionTable ON ExceptionID = InnerID"));
+            Assert.Equal(new[] { "Dirty", "Broken" }, Rows("SELECT ExceptionName FROM RouteExceptions INNER JOIN ExceptionTable ON RouteExceptions.ExceptionID = InnerID WHERE RouteID = 1 ORDER BY Orders"));
+            Assert.Equal(new[] { "Broken|3|1" }, Rows("SELECT ExceptionName, SpotID, SpotExceptions.Orders FROM SpotExceptions INNER JOIN RouteExceptions ON SpotExceptions.RouteID = RouteExceptions.RouteID AND SpotExceptions.RouteExceptionID = RouteExceptions.RouteExceptionID INNER JOIN ExceptionTable ON RouteExceptions.ExceptionID = InnerID"));
             Assert.Equal("1", Get<AdvTree>(r, "tvwSpots").FindNodeByName("3").Cells[3].Text);
             Assert.Equal("1", Get<ListView>(r, "lstRouteExceptions").Items[1].SubItems[2].Text);
         }

@@ -203,7 +203,8 @@ namespace DevComponents.DotNetBar
         public bool Visible
         {
             get { return visible; }
-            set { visible = value; Button.Available = value; if (Owner != null) Owner.CheckSelection(); }
+            // Mono lays the strip out again only when asked, so a tab shown later would stay off it.
+            set { visible = value; Button.Available = value; if (Button.Owner != null) Button.Owner.PerformLayout(); if (Owner != null) Owner.CheckSelection(); }
         }
     }
 

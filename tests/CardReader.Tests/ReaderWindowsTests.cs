@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using Xunit;
+
+namespace CardReader.Tests
+{
+    /// <summary>
+    /// The older reader windows (Communication6800, Form1, Communication2) against the VDevice stand-in:
+    /// what each adds to the paths that Communication6500FTests covers.
+    /// </summary>
+    public class ReaderWindowsTests : IDisposable
+    {
+        const uint ID = 258;
+        readonly string state = Path.Combine(Path.GetTempPath(), "vdevice-" + Guid.NewGuid().ToString("N") + ".xml");
+        readonly List<string> boxes = new List<string>();
+        readonly System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 50 };
+        readonly string cnn = TestDb.Fresh();
+        readonly Dictionary<string, string> cardNames = new Dictionary<string, string>();
+        Form w;
+
+        public ReaderWindowsTests()
+        {
+            UserInfo.UserID = 1;
+            UserInfo.UserRight = new Rights();
+            Environment.SetEnvironmentVariable("VDEVICE_STATE", state);
+            // Message boxes are answered Yes and kept; ChooseRoute gets route 1 and a serial; the save-cards
+            // dialog gets the names in cardNames.
+            closer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                    if (text != null) { boxes.Add((string)text.GetValue(f)); f.DialogResult = DialogResult.Yes; }
+                    if (!f.Visible || f.DialogResult != DialogResult.None)
+                        continue;
+                    if (f is ChooseRoute)
+                    {
+                        DevComponents.AdvTree.AdvTree tree = Get<DevComponents.AdvTree.AdvTree>(f, "advTree1");
+                        tree.SelectedNode = tree.Nodes[0].Nodes[0];
+                        Get<TextBox>(f, "textBox1").Text = "SN-0001";
+                        Call(f, "button1_Click", null, EventArgs.Empty);
+                    }
+                    if (f is CommunicationSaveCards)
+                    {
+                        foreach (DataGridViewRow row in Get<DataGridView>(f, "dgCards").Rows)
+                            row.Cells[2].Value = cardNames[(string)row.Cells[0].Value];
+                        Call(f, "buttonX1_Click", null, EventArgs.Empty);
+                    }
+                }
+            };
+        }
+
+        public void Dispose()
+        {
+            closer.Dispose();
+            if (w != null) w.Dispose();
+            File.Delete(state);
+        }
+
+        static T Get<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        static void Set(object o, string name, object value)
+        {
+            o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
+        }
+
+        static object Call(object o, string name, params object[] args)
+        {
+            return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+        }
+
+        T Get<T>(string name) { return Get<T>(w, name); }
+
+        void Sql(string sql, params object[] values)
+        {
+            using (SqlConnection c = new SqlConnection(cnn))
+            using (SqlCommand cmd = new SqlCommand(sql, c))
+            {
+                for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
+                c.Open();
+                cmd.ExecuteNonQuery();
+            }
+        }
+
+        int Count(string sql)
+        {
+            using (SqlConnection c = new SqlConnection(cnn))
+            using (SqlCommand cmd = new SqlCommand(sql, c))
+            {
+                c.Open();
+                return Convert.ToInt32(cmd.ExecuteScalar());
+            }
+        }
+
+        void Pump(Func<bool> done)
+        {
+            DateTime end = DateTime.Now.AddSeconds(20);
+            while (!done() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(5); }
+            Assert.True(done(), "the exchange did not finish " + string.Join("; ", boxes));
+        }
+
+        XElement Reader() { return XDocument.Load(state).Root.Element("Reader"); }
+
+        void Open(Form window, string content = "")
+        {
+            File.WriteAllText(state, "<VDevice><Reader ID='" + ID + "' Type='65797' Version='1.5'>" + content + "</Reader></VDevice>");
+            w = window;
+            w.Show();
+            closer.Start();
+            Application.DoEvents();
+        }
+
+        // Where the read chain stands once the serial check has passed: reader opened, its ID and route known.
+        void PastSerialCheck()
+        {
+            Assert.True(Get<VDevice>("vdevice").DeviceSelect(0));
+            Set(w, "_DeviceID", ID);
+            Set(w, "_RouteID", 1UL);
+        }
+
+        void SeedRoute()
+        {
+            Sql("INSERT INTO Route (RouteID, Name, ParentID) VALUES (1, 'Route A', 0)");
+            Sql("INSERT INTO Cards (ID, CardID, Name, Type, Removed) VALUES (2, '00A1B2C3', 'Gate', 1, 0)");
+            Sql("INSERT INTO Users (UserID, UserName, CardID, Removed) VALUES (2, 'Bob', '12345678', 0)");
+            Sql("INSERT INTO ExceptionTable (InnerID, ExceptionID, ExceptionName) VALUES (1, 1, 'Broken'), (2, 2, 'Dirty')");
+            Sql("INSERT INTO RouteExceptions (RouteExceptionID, RouteID, ExceptionID, Orders) VALUES (7, 1, 1, 7), (8, 1, 2, 8)");
+        }
+
+        [Fact]
+        public void Comm6800_SpotCheckItemsComeFromGetRouteCheckItem()
+        {
+            SeedRoute();
+            Sql("INSERT INTO RouteSetting (SetID, RouteID, LocusID, Orders, isFingerCheck) VALUES (1, 1, 2, 1, 0)");
+            Sql("INSERT INTO ItemTable (ItemID, ItemName, ItemType) VALUES (1, 'Temperature', 0), (2, 'Door', 1)");
+            Sql("INSERT INTO CheckTable (CheckTableID, RouteID, ItemID) VALUES (1, 1, 1), (2, 1, 2)");
+            Sql("INSERT INTO RouteCheckItem (RouteCheckItemID, RouteID, LocusID, ItemID, ItemType, DefaultValue, MaxValue, MinValue, Orders)"
+                + " VALUES (1, 1, 2, 1, 0, 20, 30, 10, 1), (2, 1, 2, 2, 1, 1, 0, 0, 2)");
+            Open(new Communication6800());
+            PastSerialCheck();
+            Call(w, "LoadBindRouteData", 1UL);
+            Get<DevComponents.DotNetBar.TabControl>("tabControl1").SelectedTabIndex = 1;
+            DataGridView spots = Get<DataGridView>("dataGridViewX2");
+            spots.Rows[0].Selected = true;
+            Call(w, "dataGridViewX2_CellMouseClick", null, new DataGridViewCellMouseEventArgs(2, 0, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
+
+            ListView items = Get<ListView>("listViewEx1");
+            Assert.Equal(new[] { "Temperature|Numeric", "Door|Option" }, items.Items.Cast<ListViewItem>().Select(i => i.Text + "|" + i.SubItems[1].Text));
+            items.Items[0].Selected = true;
+            Application.DoEvents();
+            Assert.Equal(new[] { "Max Value|30", "Min Value|10", "Default Value|20" }, Get<ListView>("listViewEx2").Items.Cast<ListViewItem>()
+                .Take(3).Select(i => i.Text + "|" + decimal.Parse(i.SubItems[1].Text).ToString("0")));
+        }
+
+        [Fact]
+        public void Comm6800_UpdateFingerprintsWritesTheCheckedTemplatesIntoTheReader()
+        {
+            byte[] a = Enumerable.Repeat((byte)0xA1, 2048).ToArray(), b = Enumerable.Repeat((byte)0x7F, 2048).ToArray();
+            Sql("INSERT INTO FingerData (MeterID, FingerListID, FingerData) VALUES (258, 3, @p0), (258, 5, @p1), (258, 6, @p1)", a, b);
+            Open(new Communication6800(), "<Finger Slot='9'>00</Finger>");
+            PastSerialCheck();
+            Get<ComboBox>("cboFingerDevice").SelectedIndex = 0;
+            ListView list = Get<ListView>("lstFingerFromDB");
+            Assert.Equal(new[] { "3", "5", "6" }, list.Items.Cast<ListViewItem>().Select(i => i.Text));
+            list.Items[0].Checked = list.Items[1].Checked = true;
+            Call(w, "btnUpdateFingerToDevice_Click", null, EventArgs.Empty);
+            Pump(() => boxes.Contains("The special fingerprints updated ok."));
+
+            Assert.Equal(new[] { "9:00", "3:" + BitConverter.ToString(a).Replace("-", ""), "5:" + BitConverter.ToString(b).Replace("-", "") },
+                Reader().Elements("Finger").Select(f => f.Attribute("Slot").Value + ":" + f.Value));
+        }
+
+        [Fact]
+        public void Form1_ExceptionUploadStoresTheRouteExceptionsAsCheckItems()
+        {
+            SeedRoute();
+            Open(new Form1());
+            PastSerialCheck();
+            Call(w, "LoadRouteExceptions", 1UL);
+            Get<DevComponents.DotNetBar.TabControl>("tabControl1").SelectedTabIndex = 3;
+            Call(w, "btnUpload_Click", null, EventArgs.Empty);
+            Pump(() => Get<XDevice>("xdd").lastCmd == XDevice.XCMD.cmdNone);
+
+            Assert.Equal(new[] { "0:Undefined", "7:Broken", "8:Dirty" }, Reader().Elements("CheckItem").Select(s => s.Attribute("Slot").Value + ":" + s.Attribute("Name").Value));
+        }
+
+        [Fact]
+        public void Form1_SaveCardsStoresTheNamedUnknownCardsOfTheRecordsRead()
+        {
+            SeedRoute();
+            cardNames["00C0FFEE"] = "Back Door";
+            cardNames["0000BEEF"] = "Carl";
+            Open(new Form1(), "<Record User='12345678' Spot='00A1B2C3' Time='2024-03-05 08:09:10'/>"
+                + "<Record User='0000BEEF' Spot='00C0FFEE' Time='2024-03-05 08:19:10'/>");
+            Call(w, "btnInitialize_Click", null, EventArgs.Empty);
+            Pump(() => Get<Button>("btnSaveCards").Enabled);
+            Assert.Equal(new[] { "Gate|Bob", "|" }, Get<DataGridView>("dataGridViewX1").Rows.Cast<DataGridViewRow>().Select(r => r.Cells[2].Value + "|" + r.Cells[5].Value));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM Meters WHERE MeterID = 258 AND RouteID = 1 AND SN = 'SN-0001'"));
+
+            Call(w, "btnSaveCards_Click", null, EventArgs.Empty);
+
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM Cards WHERE CardID = '00C0FFEE' AND Name = 'Back Door' AND Removed = 0"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM Users WHERE CardID = '0000BEEF' AND UserName = 'Carl' AND Removed = 0"));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM Cards WHERE CardID = '0000BEEF'") + Count("SELECT COUNT(*) FROM Users WHERE CardID = '00C0FFEE'"));
+        }
+
+        [Fact]
+        public void Communication2_OpensWithItsDatabaseConnection()
+        {
+            w = new Communication2();
+            w.Show();
+            SqlConnection c = Get<SqlConnection>("cnn");
+            Assert.Equal(ConnectionState.Open, c.State);
+            Assert.Equal(new SqlConnectionStringBuilder(cnn).InitialCatalog, c.Database);
+        }
+    }
+}
