@@ -1102,6 +1102,7 @@ namespace CardReader
                         itm.SubItems.Add(dReader["UserName"].ToString());
                         itm.SubItems.Add(dReader["CardID"].ToString());
                         itm.SubItems.Add(dReader["FingerCount"].ToString());
+                        itm.Tag = dReader["TeamID"].ToString();
                         itm.SubItems.Add(dReader["TeamName"].ToString());
                         itm.SubItems.Add(dReader["Remark"].ToString());
                         itm.Selected = false;

@@ -21,16 +21,6 @@ namespace CardReader
         public ManageGroupEditor()
         {
             InitializeComponent();
-            try
-            {
-                CConnection con = new CConnection(Application.StartupPath);
-                cnn.ConnectionString = con.getConnection();
-                cnn.Open();
-            }
-            catch (Exception Err)
-            {
-                MessageBox.Show(Err.Message);
-            }
         }
 
         private void ManageGroupEditor_FormClosing(object sender, FormClosingEventArgs e)
@@ -59,6 +49,10 @@ namespace CardReader
             textBoxX2.Text = sDesc;
             try
             {
+                // Opened here, not in the constructor: UserEditor makes an editor it only shows
+                // for "Add New Group...".
+                cnn.ConnectionString = new CConnection(Application.StartupPath).getConnection();
+                cnn.Open();
                 LoadTree(advTree1, "Select RouteID AS ID, Name, ParentID from Route");
                 LoadTree(advTree2, "Select TeamID AS ID, TeamName AS Name, ParentID from PatrolTeam");
                 if (iGroupID != 0)

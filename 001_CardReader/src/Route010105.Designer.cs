@@ -221,7 +221,7 @@ namespace CardReader
             // The drop-down hosts sit behind the button that opens them, so the list drops below it.
             this.textBoxDropDown1.ButtonDropDown.Visible = false;
             this.textBoxDropDown1.DropDownControl = this.panelSpots;
-            this.textBoxDropDown1.Location = new System.Drawing.Point(2, 33);
+            this.textBoxDropDown1.Location = new System.Drawing.Point(2, 4);
             this.textBoxDropDown1.Name = "textBoxDropDown1";
             this.textBoxDropDown1.Size = new System.Drawing.Size(90, 25);
             this.textBoxDropDown1.TabIndex = 6;
@@ -318,7 +318,7 @@ namespace CardReader
             this.tableLayoutPanel2.Dock = System.Windows.Forms.DockStyle.Fill;
             this.tableLayoutPanel2.Name = "tableLayoutPanel2";
             this.tableLayoutPanel2.RowCount = 2;
-            this.tableLayoutPanel2.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 66F));
+            this.tableLayoutPanel2.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 92F));
             this.tableLayoutPanel2.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
             this.tableLayoutPanel2.TabIndex = 0;
             this.panel3.Controls.Add(this.btnAddItem);
@@ -350,7 +350,7 @@ namespace CardReader
             this.btnClearExceptions.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
             this.btnClearExceptions.ColorTable = DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
             this.btnClearExceptions.Enabled = false;
-            this.btnClearExceptions.Location = new System.Drawing.Point(162, 4);
+            this.btnClearExceptions.Location = new System.Drawing.Point(2, 62);
             this.btnClearExceptions.Name = "btnClearExceptions";
             this.btnClearExceptions.Size = new System.Drawing.Size(76, 25);
             this.btnClearExceptions.TabIndex = 2;
@@ -397,7 +397,7 @@ namespace CardReader
             this.tableLayoutPanel3.Dock = System.Windows.Forms.DockStyle.Fill;
             this.tableLayoutPanel3.Name = "tableLayoutPanel3";
             this.tableLayoutPanel3.RowCount = 2;
-            this.tableLayoutPanel3.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 66F));
+            this.tableLayoutPanel3.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 92F));
             this.tableLayoutPanel3.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
             this.tableLayoutPanel3.TabIndex = 0;
             this.panel1.Controls.Add(this.btnAddItemG);
@@ -430,7 +430,7 @@ namespace CardReader
             this.btnClearExceptionsG.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
             this.btnClearExceptionsG.ColorTable = DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
             this.btnClearExceptionsG.Enabled = false;
-            this.btnClearExceptionsG.Location = new System.Drawing.Point(162, 4);
+            this.btnClearExceptionsG.Location = new System.Drawing.Point(2, 62);
             this.btnClearExceptionsG.Name = "btnClearExceptionsG";
             this.btnClearExceptionsG.Size = new System.Drawing.Size(76, 25);
             this.btnClearExceptionsG.TabIndex = 2;
@@ -454,7 +454,7 @@ namespace CardReader
             this.btnMoveItemDownG.TabIndex = 4;
             this.btnMoveItemDownG.Text = "Move Down";
             this.btnMoveItemDownG.Click += new System.EventHandler(this.btnMoveItemDownG_Click);
-            this.textBoxDropDown3.Location = new System.Drawing.Point(162, 33);
+            this.textBoxDropDown3.Location = new System.Drawing.Point(82, 62);
             this.textBoxDropDown3.Name = "textBoxDropDown3";
             this.textBoxDropDown3.Size = new System.Drawing.Size(76, 25);
             this.textBoxDropDown3.TabIndex = 5;
@@ -477,7 +477,7 @@ namespace CardReader
             this.columnHeader4.Width = 70;
             this.textBoxDropDown2.ButtonDropDown.Visible = false;
             this.textBoxDropDown2.DropDownControl = this.panelExceptions;
-            this.textBoxDropDown2.Location = new System.Drawing.Point(383, 86);
+            this.textBoxDropDown2.Location = new System.Drawing.Point(383, 112);
             this.textBoxDropDown2.Name = "textBoxDropDown2";
             this.textBoxDropDown2.Size = new System.Drawing.Size(1, 1);
             this.textBoxDropDown2.TabIndex = 5;
@@ -591,7 +591,7 @@ namespace CardReader
             this.panelExceptions.Controls.Add(this.label15);
             this.panelExceptions.Controls.Add(this.btnAddSelectedExceptions);
             this.panelExceptions.Controls.Add(this.btnCancelAddException);
-            this.panelExceptions.Location = new System.Drawing.Point(383, 87);
+            this.panelExceptions.Location = new System.Drawing.Point(383, 113);
             this.panelExceptions.Name = "panelExceptions";
             this.panelExceptions.Size = new System.Drawing.Size(380, 390);
             this.panelExceptions.TabIndex = 4;

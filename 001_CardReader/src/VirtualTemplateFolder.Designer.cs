@@ -51,10 +51,10 @@ namespace CardReader
             // textBoxX1
             // 
             this.textBoxX1.Border.Class = "TextBoxBorder";
-            this.textBoxX1.Location = new System.Drawing.Point(105, 170);
+            this.textBoxX1.Location = new System.Drawing.Point(110, 170);
             this.textBoxX1.MaxLength = 50;
             this.textBoxX1.Name = "textBoxX1";
-            this.textBoxX1.Size = new System.Drawing.Size(170, 20);
+            this.textBoxX1.Size = new System.Drawing.Size(165, 20);
             this.textBoxX1.TabIndex = 3;
             this.textBoxX1.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.textBoxX1_KeyPress);
             // 

@@ -234,6 +234,15 @@ namespace Comm065
                 return mDeviceID;
             }
         } 
+
+        /// <summary>
+        /// 串口名称
+        /// </summary>
+        public string PortName
+        {
+            get { return serialPort1.PortName; }
+            set { serialPort1.PortName = value; }
+        }
         #endregion
 
         #region 方法
@@ -242,25 +251,32 @@ namespace Comm065
         /// </summary>
         public void GetDeviceID()
         {
-
+            Send(CMD65.cmdGetDeviceID, new byte[0]);
         }
         /// <summary>
         /// 获取记录总数
         /// </summary>
         public void GetRecordCount()
         {
+            Send(CMD65.cmdGetRecordCount, new byte[0]);
         }
         /// <summary>
         /// 设置时间
         /// </summary>
         public void SetTimer(DateTime time)
         {
+            // Laid out as 004 answers its 0x22: the year as four single digits, then month, day,
+            // hour, minute and second.
+            Send(CMD65.cmdSetTimer, new byte[] { (byte)(time.Year / 1000), (byte)(time.Year / 100 % 10), (byte)(time.Year / 10 % 10), (byte)(time.Year % 10), (byte)time.Month, (byte)time.Day, (byte)time.Hour, (byte)time.Minute, (byte)time.Second });
         }
         /// <summary>
         /// 读取记录
         /// </summary>
         public void GetData(int Index)
         {
+            mSpot = false;
+            mIndex = Index;
+            Send(CMD65.cmdGetData, ToByteArray(Index));
         }
 
         /// <summary>
@@ -268,7 +284,145 @@ namespace Comm065
         /// </summary>
         public void GetSpot(int Index)
         {
+            // No command reads the spot list, so the spot is taken from record Index.
+            mSpot = true;
+            mIndex = Index;
+            Send(CMD65.cmdGetData, ToByteArray(Index));
+        }
 
+        private CMD65 mCmd;
+        private bool mSpot;
+        private int mIndex;
+        private int mWait;
+        private List<byte> mReply = new List<byte>();
+
+        /// <summary>
+        /// 发送命令
+        /// </summary>
+        private void Send(CMD65 cmd, byte[] data)
+        {
+            mCmd = cmd;
+            mReply.Clear();
+            mWait = 0;
+            if (!serialPort1.IsOpen)
+                serialPort1.Open();
+            serialPort1.DiscardInBuffer();
+            byte[] frame = GenCmd(cmd, data);
+            serialPort1.Write(frame, 0, frame.Length);
+            timer1.Start();
+        }
+
+        /// <summary>
+        /// 等待应答
+        /// </summary>
+        private void timer1_Tick(object sender, EventArgs e)
+        {
+            int n = serialPort1.BytesToRead;
+            if (n > 0)
+            {
+                byte[] b = new byte[n];
+                serialPort1.Read(b, 0, n);
+                mReply.AddRange(b);
+                mWait = 0;
+            }
+            byte[] d = GetPackage(mReply);
+            // timer1 ticks every 100 ms; ten ticks with nothing new are a timeout.
+            if (d == null && ++mWait <= 10)
+                return;
+            timer1.Stop();
+            // The reply is laid out as 002's event args read 6091 replies: 7F, address, result,
+            // length, payload, 16-bit sum, 7F.
+            int Result = d == null ? 1 : 0;
+            int len = d == null ? 0 : d.Length - 9;
+            if (d != null && (len < 0 || d[3] != 0 || ((d[4] << 8) | d[5]) != len || CheckSum(d.Skip(1).Take(len + 5).ToArray()) != (short)((d[len + 6] << 8) | d[len + 7])))
+                Result = 2;
+            switch (mCmd)
+            {
+                case CMD65.cmdGetDeviceID:
+                    // As in 004's frames, the device's ID is the frame address.
+                    if (Result == 0)
+                        mDeviceID = (d[1] << 8) | d[2];
+                    virOnGetDeviceID65(new GetDeviceID65EventArgs(Result, mDeviceID));
+                    break;
+                case CMD65.cmdGetRecordCount:
+                    int Count = 0;
+                    for (int i = 6; Result == 0 && i < len + 6; i++)
+                        Count = (Count << 8) | d[i];
+                    virOnGetRecordCount65(new GetRecordCount65EventArgs(Result, Count));
+                    break;
+                case CMD65.cmdSetTimer:
+                    virOnSetTimer65(new SetTimer65EventArgs(Result));
+                    break;
+                case CMD65.cmdGetData:
+                    List<Record65> records = GetRecords(d, len, ref Result);
+                    if (!mSpot)
+                    {
+                        virOnGetData65(new GetData65EventArgs(Result, records));
+                        break;
+                    }
+                    ListSpotEventArgs args = new ListSpotEventArgs();
+                    args.Result = Result;
+                    if (records.Count > 0)
+                    {
+                        args.Spot = new SpotItem65();
+                        args.Spot.SpotCard = records[0].SpotCard;
+                    }
+                    virOnListSpotItems65(args);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// 解析记录
+        /// </summary>
+        private List<Record65> GetRecords(byte[] d, int len, ref int Result)
+        {
+            // Records in 6091's 174-byte layout (002's CPatrolData): inspector card at 6, spot
+            // card at 14, time at 18. That layout has no exception code.
+            List<Record65> records = new List<Record65>();
+            if (Result == 0 && len % 174 != 0)
+                Result = 2;
+            try
+            {
+                for (int i = 6; Result == 0 && i < len + 6; i += 174)
+                {
+                    Record65 r = new Record65();
+                    r.InspectorCard = BitConverter.ToString(d, i + 6, 4).Replace("-", "");
+                    r.SpotCard = BitConverter.ToString(d, i + 14, 4).Replace("-", "");
+                    r.CheckTime = new DateTime(2000 + d[i + 18], d[i + 19], d[i + 20], d[i + 21], d[i + 22], d[i + 23]);
+                    r.Index = mIndex + records.Count;
+                    records.Add(r);
+                }
+            }
+            catch (ArgumentOutOfRangeException)
+            {
+                Result = 2;
+                records.Clear();
+            }
+            return records;
+        }
+
+        /// <summary>
+        /// 提取数据包
+        /// </summary>
+        private byte[] GetPackage(List<byte> data)
+        {
+            // The first whole 7F..7F frame, unescaped; null until its closing 7F has arrived.
+            int start = data.IndexOf(0x7f);
+            int end = start < 0 ? -1 : data.IndexOf(0x7f, start + 1);
+            if (end < 0)
+                return null;
+            List<byte> rt = new List<byte>();
+            rt.Add(0x7f);
+            for (int i = start + 1; i < end; i++)
+            {
+                if (data[i] == 0x7e && i + 1 < end && (data[i + 1] == 0x5e || data[i + 1] == 0x5d))
+                    rt.Add(data[++i] == 0x5e ? (byte)0x7f : (byte)0x7e);
+                else
+                    rt.Add(data[i]);
+            }
+            rt.Add(0x7f);
+            return rt.ToArray();
         }
 
         /// <summary>
@@ -276,8 +430,25 @@ namespace Comm065
         /// </summary>
         private byte[] GenCmd(CMD65 cmd, byte[] data)
         {
-            // This overload always returns null. Callers must not rely on the returned value.
             byte[] temp = null;
+            byte[] body = ConcatData(cmd, data);
+            body = body.Concat(ToByteArray(CheckSum(body))).ToArray();
+            // Framed by 7F; a 7F or 7E inside goes out as 7E 5E or 7E 5D, as 004's GetPackage
+            // reads it.
+            List<byte> frame = new List<byte>();
+            frame.Add(0x7f);
+            foreach (byte b in body)
+            {
+                if (b == 0x7f || b == 0x7e)
+                {
+                    frame.Add(0x7e);
+                    frame.Add(b == 0x7f ? (byte)0x5e : (byte)0x5d);
+                }
+                else
+                    frame.Add(b);
+            }
+            frame.Add(0x7f);
+            temp = frame.ToArray();
             return temp;
         }
 
@@ -292,12 +463,13 @@ namespace Comm065
             // Only the low byte of the enum value is kept, so cmdGetData becomes the single byte
             // 0x23.
             byte[] command = ToByteArray((byte)(cmd));
-            // Two extra bytes are reserved after address and command. Nothing here fills them and
-            // the data argument is not copied, so for ID 0x0102 and cmdGetData the result is 01 02
-            // 23 00 00.
-            byte[] temp = new byte[address.Length + command.Length + 2];
+            // The data length follows as two bytes, high byte first, then the data, so for ID
+            // 0x0102, cmdGetData and no data the result is 01 02 23 00 00.
+            byte[] temp = new byte[address.Length + command.Length + 2 + data.Length];
             address.CopyTo(temp, 0);
             Array.Copy(command, 0, temp, address.Length, command.Length);
+            ToByteArray((ushort)data.Length).CopyTo(temp, address.Length + command.Length);
+            data.CopyTo(temp, address.Length + command.Length + 2);
             return temp;
         }
         /// <summary>

@@ -75,8 +75,8 @@ namespace WebPatrolServer
                     // Each connection gets its own 1000-byte buffer. A frame longer than that
                     // arrives across several callbacks, and each one is parsed on its own.
                     args.SetBuffer(new byte[1000], 0, 1000);
-                    clientSocket.ReceiveAsync(args);
                     args.Completed += new EventHandler<SocketAsyncEventArgs>(args_Completed);
+                    clientSocket.ReceiveAsync(args);
                 }
                 catch (Exception ex) 
                 {

@@ -15,7 +15,7 @@ static class Program
 {
     static string Env(string n, string d) => Environment.GetEnvironmentVariable(n) is { Length: > 0 } v ? v : d;
     public static readonly string User = Env("SQLSTANDIN_USER", "sa"), Password = Env("SQLSTANDIN_PASSWORD", "Patrol#2026");
-    static readonly string Cs = Env("SQLSTANDIN_PG", "Host=/var/run/postgresql;Database=patrol;Username=" + Environment.UserName);
+    static readonly string Cs = Env("SQLSTANDIN_PG", "Host=/var/run/postgresql;Database=patrol;Maximum Pool Size=1000;Username=" + Environment.UserName);
     static NpgsqlDataSource ds;
 
     public static NpgsqlConnection Open() => ds.OpenConnection();
@@ -124,7 +124,11 @@ static class Program
         {
             var c = l.AcceptTcpClient();
             c.NoDelay = true;
-            new Thread(() => { using (c) new Session(new TdsPipe(c.GetStream())).Run(); }) { IsBackground = true }.Start();
+            new Thread(() =>
+            {
+                try { using (c) new Session(new TdsPipe(c.GetStream())).Run(); }
+                catch (Exception e) { Console.Error.WriteLine(e.Message); }
+            }) { IsBackground = true }.Start();
         }
     }
 }

@@ -20,9 +20,9 @@ namespace CardReader.Tests
         readonly HashSet<Form> handled = new HashSet<Form>();
         readonly Timer closer = new Timer { Interval = 50 };
         DialogResult answer = DialogResult.No;
-        // Run on the next dialog the code opens; any other dialog is cancelled.
+        // Run on the next dialog the code opens, from its own message loop (a timer does not tick
+        // again inside its own handler under Mono); any other dialog is cancelled.
         Action<Form> dialog;
-        Form w;
 
         public PeopleTests()
         {
@@ -37,7 +37,7 @@ namespace CardReader.Tests
                 {
                     FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                     if (text != null) { boxes.Add((string)text.GetValue(f)); f.DialogResult = answer; }
-                    else if (dialog != null) { Action<Form> a = dialog; dialog = null; handled.Add(f); a(f); }
+                    else if (dialog != null) { Action<Form> a = dialog; dialog = null; handled.Add(f); f.BeginInvoke(new Action(() => a(f))); }
                     else f.DialogResult = DialogResult.Cancel;
                 }
             };
@@ -47,7 +47,9 @@ namespace CardReader.Tests
         public void Dispose()
         {
             closer.Dispose();
-            if (w != null) w.Dispose();
+            // Closed, not only disposed, so that each form's FormClosing closes its connection.
+            foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                f.Close();
         }
 
         static T Get<T>(object o, string name)
@@ -87,10 +89,15 @@ namespace CardReader.Tests
 
         T Open<T>() where T : Form, new()
         {
-            w = new T();
-            w.Show();
+            return Shown(new T());
+        }
+
+        /// <summary>Under Mono the Load event may come only with the next messages.</summary>
+        static T Shown<T>(T f) where T : Form
+        {
+            f.Show();
             Application.DoEvents();
-            return (T)w;
+            return f;
         }
 
         void ClickNode(Form f, string tree, string name)
@@ -127,11 +134,9 @@ namespace CardReader.Tests
             Assert.Equal(new[] { "1|2|1" }, Rows("SELECT PatrolTeamID, MemberID, Orders FROM PatrolTeamMember"));
             Assert.Equal("Alice", Get<ListView>(m, "listView1").Items["2"].SubItems[1].Text);
 
-            CommonPlan plan = new CommonPlan();
-            plan.Show();
+            CommonPlan plan = Shown(new CommonPlan());
             Call(plan, "LoadPatrolTeam");
             Assert.Equal("1", Get<AdvTree>(plan, "advTree2").FindNodeByName("2").Parent.Name);
-            plan.Dispose();
         }
 
         [Fact]
@@ -139,25 +144,19 @@ namespace CardReader.Tests
         {
             SeedTeam();
             Sql("INSERT INTO Cards (ID, CardID, Name, Removed) VALUES (2, '00000300', 'Gate', 0)");
-            using (EmployeeEditor f = new EmployeeEditor { iTeam = "1", iListIndex = 1 })
-            {
-                f.Show();
-                Get<TextBox>(f, "textBoxX1").Text = "Eve";
-                Get<TextBox>(f, "textBoxX2").Text = "300";
-                Call(f, "buttonX1_Click");
-                Assert.Single(boxes);
-                Assert.NotEqual(DialogResult.OK, f.DialogResult);
-            }
+            EmployeeEditor f = Shown(new EmployeeEditor { iTeam = "1", iListIndex = 1 });
+            Get<TextBox>(f, "textBoxX1").Text = "Eve";
+            Get<TextBox>(f, "textBoxX2").Text = "300";
+            Call(f, "buttonX1_Click");
+            Assert.Single(boxes);
+            Assert.NotEqual(DialogResult.OK, f.DialogResult);
             Assert.Empty(Rows("SELECT UserID FROM Users WHERE UserName = 'Eve'"));
 
-            using (EmployeeEditor f = new EmployeeEditor { iEmployeeID = 2, sEmployeeName = "Bob", sOldCardID = "00000500", iTeam = "1", iListIndex = 1 })
-            {
-                f.Show();
-                Assert.Equal("old hand", Get<TextBox>(f, "textBoxX3").Text);
-                Get<TextBox>(f, "textBoxX1").Text = "Robert";
-                Call(f, "buttonX1_Click");
-                Assert.Equal(DialogResult.OK, f.DialogResult);
-            }
+            EmployeeEditor e = Shown(new EmployeeEditor { iEmployeeID = 2, sEmployeeName = "Bob", sOldCardID = "00000500", iTeam = "1", iListIndex = 1 });
+            Assert.Equal("old hand", Get<TextBox>(e, "textBoxX3").Text);
+            Get<TextBox>(e, "textBoxX1").Text = "Robert";
+            Call(e, "buttonX1_Click");
+            Assert.Equal(DialogResult.OK, e.DialogResult);
             Assert.Equal(new[] { "Robert|00000500|old hand" }, Rows("SELECT UserName, CardID, Remark FROM Users WHERE UserID = 2"));
         }
 
@@ -212,13 +211,10 @@ namespace CardReader.Tests
             Assert.Equal(new[] { "guard|2" }, Rows("SELECT [Name], ManageGroupID FROM Operator WHERE ID > 1"));
 
             UserInfo.UserID = 0;
-            using (Login l = new Login())
-            {
-                l.Show();
-                Get<TextBox>(l, "textBoxX1").Text = "guard";
-                Get<TextBox>(l, "textBoxX2").Text = "pw";
-                Call(l, "buttonX1_Click");
-            }
+            Login l = Shown(new Login());
+            Get<TextBox>(l, "textBoxX1").Text = "guard";
+            Get<TextBox>(l, "textBoxX2").Text = "pw";
+            Call(l, "buttonX1_Click");
             Assert.Equal(2, UserInfo.GroupID);
             Assert.Equal(new List<string> { "2" }, UserInfo.RoutePermit);
             Assert.Equal(new List<string> { "1" }, UserInfo.TeamPermit);
@@ -231,17 +227,14 @@ namespace CardReader.Tests
             Sql("INSERT INTO PatrolTeam (TeamID, TeamName, ParentID) VALUES (1, 'Day', 0)");
             Sql("INSERT INTO ManageGroup (ManageGroupID, ManageGroupName, Description) VALUES (2, 'Guards', '')");
             Sql("INSERT INTO Manage (ManageGroupID, RouteID, AllowAccess, RouteType) VALUES (2, 1, 1, 0), (2, 1, 1, 1), (2, 2, 0, 0)");
-            using (ManageGroupEditor f = new ManageGroupEditor { iGroupID = 2, sName = "Guards", sDesc = "" })
-            {
-                f.Show();
-                AdvTree routes = Get<AdvTree>(f, "advTree1");
-                Assert.True(routes.FindNodeByName("1").Checked);
-                Assert.False(routes.FindNodeByName("2").Checked);
-                Assert.True(Get<AdvTree>(f, "advTree2").FindNodeByName("1").Checked);
-                routes.FindNodeByName("1").Checked = false;
-                Get<TextBox>(f, "textBoxX2").Text = "gate staff";
-                Call(f, "buttonX1_Click");
-            }
+            ManageGroupEditor f = Shown(new ManageGroupEditor { iGroupID = 2, sName = "Guards", sDesc = "" });
+            AdvTree routes = Get<AdvTree>(f, "advTree1");
+            Assert.True(routes.FindNodeByName("1").Checked);
+            Assert.False(routes.FindNodeByName("2").Checked);
+            Assert.True(Get<AdvTree>(f, "advTree2").FindNodeByName("1").Checked);
+            routes.FindNodeByName("1").Checked = false;
+            Get<TextBox>(f, "textBoxX2").Text = "gate staff";
+            Call(f, "buttonX1_Click");
             Assert.Equal(new[] { "Guards|gate staff" }, Rows("SELECT ManageGroupName, Description FROM ManageGroup WHERE ManageGroupID = 2"));
             Assert.Equal(new[] { "1|1|1" }, Rows("SELECT RouteID, AllowAccess, RouteType FROM Manage WHERE ManageGroupID = 2"));
         }
@@ -253,13 +246,10 @@ namespace CardReader.Tests
             Sql("INSERT INTO Route (RouteID, Name, ParentID) VALUES (1, 'North', 0)");
             Sql("INSERT INTO Cards (ID, CardID, Name, Removed) VALUES (2, '00000300', 'Gate', 0)");
             answer = DialogResult.Yes;
-            using (ClearAll f = new ClearAll())
-            {
-                f.Show();
-                Get<CheckBox>(f, "cbUser").Checked = true;
-                Get<CheckBox>(f, "cbRoute").Checked = true;
-                Call(f, "buttonX1_Click");
-            }
+            ClearAll f = Shown(new ClearAll());
+            Get<CheckBox>(f, "cbUser").Checked = true;
+            Get<CheckBox>(f, "cbRoute").Checked = true;
+            Call(f, "buttonX1_Click");
             Assert.Single(boxes);
             Assert.Equal(new[] { "1" }, Rows("SELECT UserID FROM Users"));
             Assert.Empty(Rows("SELECT RouteID FROM Route"));

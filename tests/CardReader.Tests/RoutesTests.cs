@@ -19,8 +19,10 @@ namespace CardReader.Tests
         readonly List<string> boxes = new List<string>();
         readonly Timer closer = new Timer { Interval = 50 };
         DialogResult answer = DialogResult.OK;
-        // Run on the next dialog the code opens; a dialog left open after it is cancelled.
+        // Run on the next dialog the code opens (after this tick, so the boxes it opens are answered
+        // too); a dialog left open after it is cancelled.
         Action<Form> dialog;
+        Form busy;
         Form w;
 
         public RoutesTests()
@@ -35,8 +37,14 @@ namespace CardReader.Tests
                 {
                     FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                     if (text != null) { boxes.Add((string)text.GetValue(f)); f.DialogResult = answer; }
-                    else if (dialog != null) { Action<Form> a = dialog; dialog = null; a(f); }
-                    else f.DialogResult = DialogResult.Cancel;
+                    else if (dialog != null)
+                    {
+                        Action<Form> a = dialog;
+                        dialog = null;
+                        busy = f;
+                        f.BeginInvoke((MethodInvoker)delegate { a(f); busy = null; });
+                    }
+                    else if (f != busy) f.DialogResult = DialogResult.Cancel;
                 }
             };
             closer.Start();

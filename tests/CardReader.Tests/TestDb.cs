@@ -27,6 +27,8 @@ namespace CardReader.Tests
 
         public static string Fresh()
         {
+            // the previous test's pooled sessions each hold a server connection
+            SqlConnection.ClearAllPools();
             string db = "t" + DateTime.Now.ToString("HHmmss") + "_" + (++count) + "_" + Guid.NewGuid().ToString("N").Substring(0, 6);
             using (SqlConnection cn = new SqlConnection(CnnStr("master")))
             {
