@@ -139,6 +139,20 @@ namespace CardReader
 
         private void buttonX17_Click(object sender, EventArgs e)
         {
+            // The option goes into listViewEx3 only; buttonX16 writes the list. The first option
+            // added is bold, the default.
+            if (this.comboBoxEx5.Text.Trim().Length == 0)
+            {
+                return;
+            }
+            ListViewItem item = this.listViewEx3.Items.Add(this.comboBoxEx5.Text.Trim());
+            if (this.listViewEx3.Items.Count == 1)
+            {
+                item.Font = new Font(item.Font.FontFamily, item.Font.Size, FontStyle.Bold);
+                this.defStr = item.Text;
+            }
+            this.comboBoxEx5.Text = "";
+            this.comboBoxEx5.Focus();
         }
 
         private void comboBoxEx5_KeyUp(object sender, KeyEventArgs e)
@@ -304,6 +318,56 @@ namespace CardReader
 
         private void buttonX16_Click(object sender, EventArgs e)
         {
+            // Page 0 makes a numeric item with its unit and values, page 1 an option item with
+            // the options of listViewEx3 in their order; the default option is the bold one.
+            if (!UserInfo.UserRight.EditCheckItem || this.advTree1.SelectedNode == null || this.advTree3.SelectedNode == null || this.comboBoxEx1.Text.Trim().Length == 0)
+            {
+                return;
+            }
+            int itemType = this.tabControl1.SelectedTabIndex == 0 ? 0 : 1;
+            double max = this.doubleInput1.Value, min = this.doubleInput2.Value, def = this.doubleInput3.Value;
+            if (itemType == 0 && (max < min || def > max || def < min))
+            {
+                this.ShowMessage(1, cStr.GetStr(mName, "ValueError", "Max >= Default >= Min"));
+                return;
+            }
+            if (itemType == 1 && this.listViewEx3.Items.Count == 0)
+            {
+                this.ShowMessage(1, cStr.GetStr(mName, "NoOption", "Add an option first"));
+                return;
+            }
+            int routeID = System.Convert.ToInt32(this.advTree1.SelectedNode.Name);
+            int spotID = System.Convert.ToInt32(this.advTree3.SelectedNode.Name);
+            int itemID = this.GetNewRouteCheckTableID(this.GenNewItemTableID(this.comboBoxEx1.Text.Trim(), itemType), routeID);
+            if (itemID < 0)
+            {
+                return;
+            }
+            int unitID = 0;
+            if (itemType == 0 && this.comboBoxEx2.Text.Trim().Length > 0)
+            {
+                unitID = this.GetNewUnitTableID(this.comboBoxEx2.Text.Trim(), this.GenNewUnitTableID(this.comboBoxEx2.Text.Trim()), routeID);
+            }
+            if (itemType == 1)
+            {
+                max = min = def = 0;
+                for (int i = 0; i < this.listViewEx3.Items.Count; i++)
+                {
+                    int logicID = this.GetNewOptionTableID(this.GenNewLogicTableID(this.listViewEx3.Items[i].Text), routeID);
+                    this.WriteSpotOptionItemGroup(this.GetNewSpotOptionItemID(routeID), routeID, spotID, itemID, logicID, i + 1);
+                    if (this.listViewEx3.Items[i].Font.Bold)
+                    {
+                        def = logicID;
+                    }
+                }
+            }
+            this.WriteRouteCheckItemTable(this.GetNewCheckItemTableID(), routeID, spotID, itemID, itemType, unitID, def, max, min);
+            this.advTree3.SelectedNode.Cells[3].Text = (System.Convert.ToInt32(this.advTree3.SelectedNode.Cells[3].Text) + 1).ToString();
+            this.ShowMessage(0, cStr.GetStr(mName, "ItemAdded", "Item added"));
+            this.comboBoxEx1.Text = "";
+            this.listViewEx3.Items.Clear();
+            this.defStr = "";
+            this.LoadCheckItems();
         }
 
         /// <summary>

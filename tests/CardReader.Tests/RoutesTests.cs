@@ -258,6 +258,43 @@ namespace CardReader.Tests
             Assert.Equal("4", detail.Items[3].Tag);
         }
 
+        [Fact]
+        public void ANumericAndAnOptionItemAreAddedToTheSelectedSpot()
+        {
+            Seed();
+            Sql("INSERT INTO RouteSetting (SetID, RouteID, LocusID, Orders) VALUES (1, 1, 2, 1), (2, 1, 3, 2)");
+            Routes r = Open<Routes>();
+            Pick("advTree1", "1", "advTree1_NodeClick");
+            Pick("advTree3", "3");
+            Get<DevComponents.DotNetBar.Controls.TextBoxDropDown>(r, "textBoxDropDown2").ShowDropDown();
+            Get<ComboBox>(r, "comboBoxEx1").Text = "Pressure";
+            Get<ComboBox>(r, "comboBoxEx2").Text = "kPa";
+            Get<DevComponents.Editors.DoubleInput>(r, "doubleInput1").Value = 9;
+            Get<DevComponents.Editors.DoubleInput>(r, "doubleInput2").Value = 1;
+            Get<DevComponents.Editors.DoubleInput>(r, "doubleInput3").Value = 5;
+            Call(r, "buttonX16_Click");
+            Get<ComboBox>(r, "comboBoxEx1").Text = "Door";
+            Get<DevComponents.DotNetBar.TabControl>(r, "tabControl1").SelectedTabIndex = 1;
+            foreach (string o in new[] { "Open", "Shut" })
+            {
+                Get<ComboBox>(r, "comboBoxEx5").Text = o;
+                Call(r, "buttonX17_Click");
+            }
+            Get<ListView>(r, "listViewEx3").Items[1].Selected = true;
+            Call(r, "buttonX21_Click");
+            Call(r, "buttonX16_Click");
+
+            const string items = "SELECT ItemName, RouteCheckItem.ItemType, CAST(DefaultValue AS int), CAST(MaxValue AS int), CAST(MinValue AS int), ISNULL(UnitName, '') FROM RouteCheckItem INNER JOIN CheckTable ON CheckTableID = RouteCheckItem.ItemID AND CheckTable.RouteID = RouteCheckItem.RouteID INNER JOIN ItemTable ON ItemTable.ItemID = CheckTable.ItemID LEFT JOIN RouteUnit ON RouteUnit.RouteUnitID = RouteCheckItem.RouteUnitID AND RouteUnit.RouteID = RouteCheckItem.RouteID AND RouteCheckItem.ItemType = 0 LEFT JOIN UnitTable ON UnitTable.UnitID = RouteUnit.UnitID WHERE RouteCheckItem.RouteID = 1 AND LocusID = 3 ORDER BY RouteCheckItemID";
+            List<string> rows = Rows(items);
+            Assert.Equal("Pressure|0|5|9|1|kPa", rows[0]);
+            const string options = "SELECT LogicName, RouteLogicItemID FROM SpotOptionItemGroup INNER JOIN RouteCheckItem ON RouteCheckItem.ItemID = SpotOptionItemGroup.ItemID AND RouteCheckItem.RouteID = SpotOptionItemGroup.RouteID AND RouteCheckItem.LocusID = SpotID INNER JOIN RouteLogicItems ON RouteLogicItemID = LogicOptionID AND RouteLogicItems.RouteID = SpotOptionItemGroup.RouteID INNER JOIN LogicTable ON LogicTable.LogicID = RouteLogicItems.LogicID WHERE SpotID = 3 AND RouteCheckItem.ItemType = 1 ORDER BY SpotOptionItemGroup.Orders";
+            List<string> opts = Rows(options);
+            Assert.Equal(new[] { "Open", "Shut" }, opts.Select(o => o.Split('|')[0]).ToArray());
+            Assert.Equal("Door|1|" + opts[1].Split('|')[1] + "|0|0|", rows[1]);
+            Assert.Equal("2", Get<AdvTree>(r, "advTree3").FindNodeByName("3").Cells[3].Text);
+            Assert.Empty(boxes);
+        }
+
         void SeedExceptionRoute()
         {
             Seed();
