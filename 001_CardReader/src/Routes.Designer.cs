@@ -436,6 +436,7 @@ namespace CardReader
             this.advTree3.Size = new System.Drawing.Size(775, 250);
             this.advTree3.Styles.Add(this.elementStyle3);
             this.advTree3.TabIndex = 1;
+            this.advTree3.AfterNodeSelect += new DevComponents.AdvTree.AdvTreeNodeEventHandler(this.advTree3_AfterNodeSelect);
             this.nodeConnector3.LineColor = System.Drawing.SystemColors.ControlText;
             this.elementStyle3.Name = "elementStyle3";
             this.elementStyle3.TextColor = System.Drawing.SystemColors.ControlText;
@@ -522,6 +523,7 @@ namespace CardReader
             this.btnAddCheckItem.Size = new System.Drawing.Size(90, 25);
             this.btnAddCheckItem.TabIndex = 0;
             this.btnAddCheckItem.Text = "Add Item";
+            this.btnAddCheckItem.Click += new System.EventHandler(this.btnAddCheckItem_Click);
             this.textBoxDropDown2.ButtonDropDown.Visible = false;
             this.textBoxDropDown2.DropDownControl = this.panel8;
             this.textBoxDropDown2.Location = new System.Drawing.Point(4, 5);
@@ -713,6 +715,7 @@ namespace CardReader
             this.btnSelAllCheckItem.Size = new System.Drawing.Size(65, 25);
             this.btnSelAllCheckItem.TabIndex = 2;
             this.btnSelAllCheckItem.Text = "All";
+            this.btnSelAllCheckItem.Click += new System.EventHandler(this.btnSelAllCheckItem_Click);
             this.btnSelReverseCheckItems.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
             this.btnSelReverseCheckItems.ColorTable = DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
             this.btnSelReverseCheckItems.Location = new System.Drawing.Point(78, 306);
@@ -720,6 +723,7 @@ namespace CardReader
             this.btnSelReverseCheckItems.Size = new System.Drawing.Size(65, 25);
             this.btnSelReverseCheckItems.TabIndex = 3;
             this.btnSelReverseCheckItems.Text = "Reverse";
+            this.btnSelReverseCheckItems.Click += new System.EventHandler(this.btnSelReverseCheckItems_Click);
             this.btnSelNoneCheckItem.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
             this.btnSelNoneCheckItem.ColorTable = DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
             this.btnSelNoneCheckItem.Location = new System.Drawing.Point(148, 306);
@@ -727,6 +731,7 @@ namespace CardReader
             this.btnSelNoneCheckItem.Size = new System.Drawing.Size(65, 25);
             this.btnSelNoneCheckItem.TabIndex = 4;
             this.btnSelNoneCheckItem.Text = "None";
+            this.btnSelNoneCheckItem.Click += new System.EventHandler(this.btnSelNoneCheckItem_Click);
             this.label21.AutoSize = true;
             this.label21.Location = new System.Drawing.Point(8, 342);
             this.label21.Name = "label21";
@@ -744,6 +749,7 @@ namespace CardReader
             this.buttonX40.Size = new System.Drawing.Size(70, 25);
             this.buttonX40.TabIndex = 7;
             this.buttonX40.Text = "Create";
+            this.buttonX40.Click += new System.EventHandler(this.buttonX40_Click);
             this.label22.AutoSize = true;
             this.label22.Location = new System.Drawing.Point(8, 372);
             this.label22.Name = "label22";
@@ -771,6 +777,7 @@ namespace CardReader
             this.btnAddSelectedItemToSpot.Size = new System.Drawing.Size(70, 25);
             this.btnAddSelectedItemToSpot.TabIndex = 12;
             this.btnAddSelectedItemToSpot.Text = "Add";
+            this.btnAddSelectedItemToSpot.Click += new System.EventHandler(this.btnAddSelectedItemToSpot_Click);
             this.btnCancelAddCheckItem.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
             this.btnCancelAddCheckItem.ColorTable = DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
             this.btnCancelAddCheckItem.Location = new System.Drawing.Point(560, 366);
@@ -778,6 +785,7 @@ namespace CardReader
             this.btnCancelAddCheckItem.Size = new System.Drawing.Size(70, 25);
             this.btnCancelAddCheckItem.TabIndex = 13;
             this.btnCancelAddCheckItem.Text = "Cancel";
+            this.btnCancelAddCheckItem.Click += new System.EventHandler(this.btnCancelAddCheckItem_Click);
             this.panel4.Controls.Add(this.label3);
             this.panel4.Controls.Add(this.comboBoxEx1);
             this.panel4.Controls.Add(this.tabControl1);

@@ -295,6 +295,27 @@ namespace CardReader.Tests
             Assert.Empty(boxes);
         }
 
+        [Fact]
+        public void AnExistingItemTickedInThePickerIsAddedToTheSelectedSpot()
+        {
+            Seed();
+            Sql("INSERT INTO RouteSetting (SetID, RouteID, LocusID, Orders) VALUES (1, 1, 2, 1), (2, 1, 3, 2)");
+            Sql("INSERT INTO ItemTable (ItemID, ItemName, ItemType) VALUES (1, 'Pressure', 0), (2, 'Door', 1)");
+            Routes r = Open<Routes>();
+            Pick("advTree1", "1", "advTree1_NodeClick");
+            Pick("advTree3", "3");
+            Get<Button>(r, "btnAddCheckItem").PerformClick();
+            Assert.True(Get<Panel>(r, "panel8").Visible);
+            foreach (DataGridViewRow row in Get<DataGridView>(r, "dgUsableCheckItems").Rows)
+                row.Cells[0].Value = row.Cells["ItemName"].Value.ToString() == "Door";
+            Get<Button>(r, "btnAddSelectedItemToSpot").PerformClick();
+
+            Assert.Equal(new[] { "Door|1" }, Rows("SELECT ItemName, RouteCheckItem.ItemType FROM RouteCheckItem INNER JOIN CheckTable ON CheckTableID = RouteCheckItem.ItemID AND CheckTable.RouteID = RouteCheckItem.RouteID INNER JOIN ItemTable ON ItemTable.ItemID = CheckTable.ItemID WHERE RouteCheckItem.RouteID = 1 AND LocusID = 3"));
+            Assert.Equal("Door", Get<ListView>(r, "lstSpotCheckItems").Items[0].Text);
+            Assert.False(Get<Panel>(r, "panel8").Visible);
+            Assert.Empty(boxes);
+        }
+
         void SeedExceptionRoute()
         {
             Seed();
