@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Data.OleDb;
 using System.Windows.Forms;
 
@@ -65,6 +66,7 @@ namespace CardReader
         private void advTree3_AfterNodeSelect(object sender, DevComponents.AdvTree.AdvTreeNodeEventArgs e)
         {
             btnAddCheckItem.Enabled = advTree3.SelectedNode != null && UserInfo.UserRight.EditCheckItem;
+            btnRemoveCheckItem.Enabled = btnAddCheckItem.Enabled;
             LoadSpotCheckItems();
         }
 
@@ -185,6 +187,151 @@ namespace CardReader
         private void btnCancelAddCheckItem_Click(object sender, EventArgs e)
         {
             textBoxDropDown2.CloseDropDown();
+        }
+
+        private void btnSelAllSpots_Click(object sender, EventArgs e)
+        {
+            foreach (DataGridViewRow row in dataGridViewX2.Rows)
+            {
+                row.Cells[0].Value = true;
+            }
+        }
+
+        private void btnSelReverseSpots_Click(object sender, EventArgs e)
+        {
+            foreach (DataGridViewRow row in dataGridViewX2.Rows)
+            {
+                row.Cells[0].Value = !Convert.ToBoolean(row.Cells[0].Value);
+            }
+        }
+
+        private void btnSelNoneSpot_Click(object sender, EventArgs e)
+        {
+            foreach (DataGridViewRow row in dataGridViewX2.Rows)
+            {
+                row.Cells[0].Value = false;
+            }
+        }
+
+        /// <summary>
+        /// Removes the selected items of lstSpotCheckItems from the selected spot, the options of
+        /// each item first.
+        /// </summary>
+        private void btnRemoveCheckItem_Click(object sender, EventArgs e)
+        {
+            if (!UserInfo.UserRight.EditCheckItem || advTree1.SelectedNode == null || advTree3.SelectedNode == null || lstSpotCheckItems.SelectedItems.Count <= 0)
+            {
+                return;
+            }
+            OleDbCommand cmd = new OleDbCommand();
+            cmd.Connection = cnn;
+            int removed = 0;
+            try
+            {
+                foreach (ListViewItem item in lstSpotCheckItems.SelectedItems)
+                {
+                    cmd.Parameters.Clear();
+                    cmd.Parameters.AddWithValue("@RouteID", Convert.ToInt32(advTree1.SelectedNode.Name));
+                    cmd.Parameters.AddWithValue("@SpotID", Convert.ToInt32(advTree3.SelectedNode.Name));
+                    cmd.Parameters.AddWithValue("@RouteCheckItemID", Convert.ToInt32(item.Tag));
+                    cmd.CommandText = "DELETE FROM SpotOptionItemGroup WHERE RouteID=? AND SpotID=? AND ItemID IN (SELECT ItemID FROM RouteCheckItem WHERE RouteCheckItemID=?)";
+                    cmd.ExecuteNonQuery();
+                    cmd.CommandText = "DELETE FROM RouteCheckItem WHERE RouteID=? AND LocusID=? AND RouteCheckItemID=?";
+                    removed += cmd.ExecuteNonQuery();
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            cmd.Dispose();
+            advTree3.SelectedNode.Cells[3].Text = (Convert.ToInt32(advTree3.SelectedNode.Cells[3].Text) - removed).ToString();
+            LoadSpotCheckItems();
+        }
+
+        private void buttonX28_Click(object sender, EventArgs e)
+        {
+            if (advTree1.SelectedNode == null || advTree1.SelectedNode.Name.Equals("0") || advTree3.SelectedNode == null)
+            {
+                return;
+            }
+            CopyRouteIndex = Convert.ToInt32(advTree1.SelectedNode.Name);
+            CopyIndex = Convert.ToInt32(advTree3.SelectedNode.Name);
+        }
+
+        /// <summary>
+        /// Writes the items of the copied spot, read now, on each selected spot of the route, each
+        /// with its own CheckTable, option and unit ids on that route, as buttonX16_Click makes
+        /// them.
+        /// </summary>
+        private void buttonX33_Click(object sender, EventArgs e)
+        {
+            if (!UserInfo.UserRight.EditCheckItem || CopyIndex < 0 || advTree1.SelectedNode == null || advTree1.SelectedNode.Name.Equals("0") || advTree3.SelectedNode == null)
+            {
+                return;
+            }
+            int routeID = Convert.ToInt32(advTree1.SelectedNode.Name);
+            OleDbCommand cmd = new OleDbCommand();
+            cmd.Connection = cnn;
+            OleDbDataAdapter adp = new OleDbDataAdapter();
+            adp.SelectCommand = cmd;
+            DataTable items = new DataTable();
+            try
+            {
+                cmd.CommandText = "SELECT RouteCheckItem.ItemID, CheckTable.ItemID AS BaseItemID, RouteCheckItem.ItemType, DefaultValue, MaxValue, MinValue, RouteUnit.UnitID FROM RouteCheckItem INNER JOIN CheckTable ON CheckTable.CheckTableID = RouteCheckItem.ItemID AND CheckTable.RouteID = RouteCheckItem.RouteID LEFT OUTER JOIN RouteUnit ON RouteUnit.RouteUnitID = RouteCheckItem.RouteUnitID AND RouteUnit.RouteID = RouteCheckItem.RouteID AND RouteCheckItem.RouteUnitID <> 0 WHERE RouteCheckItem.RouteID=? AND RouteCheckItem.LocusID=? ORDER BY RouteCheckItem.RouteCheckItemID";
+                cmd.Parameters.AddWithValue("@RouteID", CopyRouteIndex);
+                cmd.Parameters.AddWithValue("@LocusID", CopyIndex);
+                adp.Fill(items);
+                cmd.CommandText = "SELECT SpotOptionItemGroup.LogicOptionID, RouteLogicItems.LogicID FROM SpotOptionItemGroup INNER JOIN RouteLogicItems ON RouteLogicItems.RouteLogicItemID = SpotOptionItemGroup.LogicOptionID AND RouteLogicItems.RouteID = SpotOptionItemGroup.RouteID WHERE SpotOptionItemGroup.RouteID=? AND SpotOptionItemGroup.SpotID=? AND SpotOptionItemGroup.ItemID=? ORDER BY SpotOptionItemGroup.Orders";
+                for (int n = 0; n < advTree3.SelectedNodes.Count; n++)
+                {
+                    DevComponents.AdvTree.Node spot = advTree3.SelectedNodes[n];
+                    int spotID = Convert.ToInt32(spot.Name), added = 0;
+                    if (routeID == CopyRouteIndex && spotID == CopyIndex)
+                    {
+                        continue;
+                    }
+                    foreach (DataRow row in items.Rows)
+                    {
+                        int itemID = GetNewRouteCheckTableID(Convert.ToInt32(row["BaseItemID"]), routeID);
+                        if (itemID < 0)
+                        {
+                            continue;
+                        }
+                        int itemType = Convert.ToInt32(row["ItemType"]);
+                        double copiedDef = Convert.ToDouble(row["DefaultValue"]), def = copiedDef;
+                        int unitID = row["UnitID"] == DBNull.Value ? 0 : GetNewUnitTableID("", Convert.ToInt32(row["UnitID"]), routeID);
+                        if (itemType == 1)
+                        {
+                            DataTable options = new DataTable();
+                            cmd.Parameters.Clear();
+                            cmd.Parameters.AddWithValue("@RouteID", CopyRouteIndex);
+                            cmd.Parameters.AddWithValue("@SpotID", CopyIndex);
+                            cmd.Parameters.AddWithValue("@ItemID", Convert.ToInt32(row["ItemID"]));
+                            adp.Fill(options);
+                            for (int i = 0; i < options.Rows.Count; i++)
+                            {
+                                int logicID = GetNewOptionTableID(Convert.ToInt32(options.Rows[i]["LogicID"]), routeID);
+                                WriteSpotOptionItemGroup(GetNewSpotOptionItemID(routeID), routeID, spotID, itemID, logicID, i + 1);
+                                if (Convert.ToDouble(options.Rows[i]["LogicOptionID"]) == copiedDef)
+                                {
+                                    def = logicID;
+                                }
+                            }
+                        }
+                        WriteRouteCheckItemTable(GetNewCheckItemTableID(), routeID, spotID, itemID, itemType, unitID, def, Convert.ToDouble(row["MaxValue"]), Convert.ToDouble(row["MinValue"]));
+                        added++;
+                    }
+                    spot.Cells[3].Text = (Convert.ToInt32(spot.Cells[3].Text) + added).ToString();
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            adp.Dispose();
+            cmd.Dispose();
+            LoadSpotCheckItems();
         }
     }
 }

@@ -419,6 +419,7 @@ namespace CardReader
             this.buttonX28.Size = new System.Drawing.Size(80, 25);
             this.buttonX28.TabIndex = 5;
             this.buttonX28.Text = "Copy Items";
+            this.buttonX28.Click += new System.EventHandler(this.buttonX28_Click);
             this.buttonX33.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
             this.buttonX33.ColorTable = DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
             this.buttonX33.Location = new System.Drawing.Point(468, 5);
@@ -426,6 +427,7 @@ namespace CardReader
             this.buttonX33.Size = new System.Drawing.Size(80, 25);
             this.buttonX33.TabIndex = 6;
             this.buttonX33.Text = "Paste Item";
+            this.buttonX33.Click += new System.EventHandler(this.buttonX33_Click);
             this.advTree3.AccessibleRole = System.Windows.Forms.AccessibleRole.Outline;
             this.advTree3.BackColor = System.Drawing.SystemColors.Window;
             this.advTree3.Dock = System.Windows.Forms.DockStyle.Top;
@@ -540,6 +542,7 @@ namespace CardReader
             this.btnRemoveCheckItem.Size = new System.Drawing.Size(90, 25);
             this.btnRemoveCheckItem.TabIndex = 1;
             this.btnRemoveCheckItem.Text = "Remove Item";
+            this.btnRemoveCheckItem.Click += new System.EventHandler(this.btnRemoveCheckItem_Click);
             this.tableLayoutPanel7.ColumnCount = 5;
             this.tableLayoutPanel7.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
             this.tableLayoutPanel7.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Absolute, 70F));
@@ -634,6 +637,7 @@ namespace CardReader
             this.btnSelAllSpots.Size = new System.Drawing.Size(65, 25);
             this.btnSelAllSpots.TabIndex = 2;
             this.btnSelAllSpots.Text = "All";
+            this.btnSelAllSpots.Click += new System.EventHandler(this.btnSelAllSpots_Click);
             this.btnSelReverseSpots.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
             this.btnSelReverseSpots.ColorTable = DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
             this.btnSelReverseSpots.Location = new System.Drawing.Point(78, 264);
@@ -641,6 +645,7 @@ namespace CardReader
             this.btnSelReverseSpots.Size = new System.Drawing.Size(65, 25);
             this.btnSelReverseSpots.TabIndex = 3;
             this.btnSelReverseSpots.Text = "Reverse";
+            this.btnSelReverseSpots.Click += new System.EventHandler(this.btnSelReverseSpots_Click);
             this.btnSelNoneSpot.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
             this.btnSelNoneSpot.ColorTable = DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
             this.btnSelNoneSpot.Location = new System.Drawing.Point(148, 264);
@@ -648,6 +653,7 @@ namespace CardReader
             this.btnSelNoneSpot.Size = new System.Drawing.Size(65, 25);
             this.btnSelNoneSpot.TabIndex = 4;
             this.btnSelNoneSpot.Text = "None";
+            this.btnSelNoneSpot.Click += new System.EventHandler(this.btnSelNoneSpot_Click);
             this.btnAddSelectedSpotToRoute.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
             this.btnAddSelectedSpotToRoute.ColorTable = DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
             this.btnAddSelectedSpotToRoute.Location = new System.Drawing.Point(246, 264);

@@ -316,6 +316,46 @@ namespace CardReader.Tests
             Assert.Empty(boxes);
         }
 
+        [Fact]
+        public void CopiedSpotItemsArePastedOnAnotherSpotAndOneIsRemovedWithItsOptions()
+        {
+            Seed();
+            Sql("INSERT INTO RouteSetting (SetID, RouteID, LocusID, Orders) VALUES (1, 1, 2, 1), (2, 1, 3, 2)");
+            Sql("INSERT INTO ItemTable (ItemID, ItemName, ItemType) VALUES (1, 'Pressure', 0), (2, 'Door', 1)");
+            Sql("INSERT INTO LogicTable (LogicID, LogicName) VALUES (1, 'Open'), (2, 'Shut')");
+            Sql("INSERT INTO CheckTable (CheckTableID, RouteID, ItemID) VALUES (1, 1, 1), (2, 1, 2)");
+            Sql("INSERT INTO RouteLogicItems (RouteLogicItemID, RouteID, LogicID) VALUES (1, 1, 1), (2, 1, 2)");
+            Sql("INSERT INTO RouteCheckItem (RouteCheckItemID, RouteID, LocusID, ItemID, ItemType, DefaultValue, MaxValue, MinValue, RouteUnitID) VALUES (1, 1, 2, 1, 0, 5, 9, 1, 0), (2, 1, 2, 2, 1, 2, 0, 0, 0)");
+            Sql("INSERT INTO SpotOptionItemGroup (SpotOptionItemGroupID, ItemID, SpotID, RouteID, LogicOptionID, Orders) VALUES (1, 2, 2, 1, 1, 1), (2, 2, 2, 1, 2, 2)");
+            Routes r = Open<Routes>();
+            Pick("advTree1", "1", "advTree1_NodeClick");
+            Pick("advTree3", "2");
+            Get<Button>(r, "buttonX28").PerformClick();
+            Pick("advTree3", "3");
+            Get<Button>(r, "buttonX33").PerformClick();
+
+            const string items = "SELECT ItemName, CAST(DefaultValue AS int), CAST(MaxValue AS int), CAST(MinValue AS int) FROM RouteCheckItem INNER JOIN CheckTable ON CheckTableID = RouteCheckItem.ItemID AND CheckTable.RouteID = RouteCheckItem.RouteID INNER JOIN ItemTable ON ItemTable.ItemID = CheckTable.ItemID WHERE LocusID = 3 ORDER BY RouteCheckItemID";
+            const string options = "SELECT LogicName, CAST(DefaultValue AS int) - LogicOptionID FROM SpotOptionItemGroup INNER JOIN RouteCheckItem ON RouteCheckItem.ItemID = SpotOptionItemGroup.ItemID AND RouteCheckItem.LocusID = SpotID INNER JOIN RouteLogicItems ON RouteLogicItemID = LogicOptionID AND RouteLogicItems.RouteID = SpotOptionItemGroup.RouteID INNER JOIN LogicTable ON LogicTable.LogicID = RouteLogicItems.LogicID WHERE SpotID = 3 ORDER BY SpotOptionItemGroup.Orders";
+            List<string> pasted = Rows(items);
+            Assert.Equal("Pressure|5|9|1", pasted[0]);
+            Assert.StartsWith("Door|", pasted[1]);
+            List<string> opts = Rows(options);
+            Assert.Equal(new[] { "Open", "Shut" }, opts.Select(o => o.Split('|')[0]).ToArray());
+            Assert.Equal("Shut|0", opts[1]);
+            Assert.Equal("2", Get<AdvTree>(r, "advTree3").FindNodeByName("3").Cells[3].Text);
+
+            ListView spotItems = Get<ListView>(r, "lstSpotCheckItems");
+            spotItems.Items[1].Selected = true;
+            Get<Button>(r, "btnRemoveCheckItem").PerformClick();
+
+            Assert.Equal(new[] { "Pressure|5|9|1" }, Rows(items));
+            Assert.Empty(Rows(options));
+            Assert.Equal(2, Rows("SELECT 1 FROM SpotOptionItemGroup WHERE SpotID = 2").Count);
+            Assert.Equal("1", Get<AdvTree>(r, "advTree3").FindNodeByName("3").Cells[3].Text);
+            Assert.Single(spotItems.Items);
+            Assert.Empty(boxes);
+        }
+
         void SeedExceptionRoute()
         {
             Seed();
