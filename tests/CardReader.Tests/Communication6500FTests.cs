@@ -8,6 +8,7 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Xunit;
+using static CardReader.Tests.Reflect;
 
 namespace CardReader.Tests
 {
@@ -41,9 +42,9 @@ namespace CardReader.Tests
                     if (text != null) { boxes.Add((string)text.GetValue(f)); f.DialogResult = answer; }
                     if (f is ChooseRoute && f.Visible && f.DialogResult == DialogResult.None)
                     {
-                        DevComponents.AdvTree.AdvTree tree = Get<DevComponents.AdvTree.AdvTree>(f, "advTree1");
+                        DevComponents.AdvTree.AdvTree tree = Reflect.Get<DevComponents.AdvTree.AdvTree>(f, "advTree1");
                         tree.SelectedNode = tree.Nodes[0].Nodes[0];
-                        Get<TextBox>(f, "textBox1").Text = "SN-0001";
+                        Reflect.Get<TextBox>(f, "textBox1").Text = "SN-0001";
                         Call(f, "button1_Click", null, EventArgs.Empty);
                     }
                 }
@@ -60,38 +61,11 @@ namespace CardReader.Tests
             File.Delete(state);
         }
 
-        static T Get<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
+        T Get<T>(string name) { return Reflect.Get<T>(w, name); }
 
-        static object Call(object o, string name, params object[] args)
-        {
-            return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
-        }
+        void Sql(string sql, params object[] values) { TestDb.Exec(cnn, sql, values); }
 
-        T Get<T>(string name) { return Get<T>(w, name); }
-
-        void Sql(string sql, params object[] values)
-        {
-            using (SqlConnection c = new SqlConnection(cnn))
-            using (SqlCommand cmd = new SqlCommand(sql, c))
-            {
-                for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
-                c.Open();
-                cmd.ExecuteNonQuery();
-            }
-        }
-
-        int Count(string sql)
-        {
-            using (SqlConnection c = new SqlConnection(cnn))
-            using (SqlCommand cmd = new SqlCommand(sql, c))
-            {
-                c.Open();
-                return Convert.ToInt32(cmd.ExecuteScalar());
-            }
-        }
+        int Count(string sql) { return TestDb.Count(cnn, sql); }
 
         void Pump(Func<bool> done)
         {

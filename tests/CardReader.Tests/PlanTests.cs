@@ -53,39 +53,15 @@ namespace CardReader.Tests
             UserInfo.DeviceType = 0;
         }
 
-        void Sql(string sql, params object[] values)
-        {
-            using (SqlConnection c = new SqlConnection(cnn))
-            using (SqlCommand cmd = new SqlCommand(sql, c))
-            {
-                for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
-                c.Open();
-                cmd.ExecuteNonQuery();
-            }
-        }
+        void Sql(string sql, params object[] values) { TestDb.Exec(cnn, sql, values); }
 
-        List<string> Rows(string sql)
-        {
-            List<string> rows = new List<string>();
-            using (SqlConnection c = new SqlConnection(cnn))
-            using (SqlCommand cmd = new SqlCommand(sql, c))
-            {
-                c.Open();
-                using (SqlDataReader dr = cmd.ExecuteReader())
-                    while (dr.Read())
-                        rows.Add(string.Join(" ", Enumerable.Range(0, dr.FieldCount).Select(i => dr[i] is DateTime ? ((DateTime)dr[i]).ToString("yyyy-MM-dd HH:mm") : dr[i].ToString())));
-            }
-            return rows;
-        }
+        List<string> Rows(string sql) { return TestDb.Rows(cnn, sql, " ", "yyyy-MM-dd HH:mm"); }
 
-        T Get<T>(string name)
-        {
-            return (T)w.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(w);
-        }
+        T Get<T>(string name) { return Reflect.Get<T>(w, name); }
 
         void Call(string name)
         {
-            w.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(w, new object[] { null, EventArgs.Empty });
+            Reflect.Call(w, name);
             Application.DoEvents();
         }
 

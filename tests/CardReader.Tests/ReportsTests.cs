@@ -50,16 +50,7 @@ namespace CardReader.Tests
             if (w != null) w.Dispose();
         }
 
-        void Sql(string sql, params object[] values)
-        {
-            using (SqlConnection c = new SqlConnection(cnn))
-            using (SqlCommand cmd = new SqlCommand(sql, c))
-            {
-                for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
-                c.Open();
-                cmd.ExecuteNonQuery();
-            }
-        }
+        void Sql(string sql, params object[] values) { TestDb.Exec(cnn, sql, values); }
 
         void Scan(int id, string spot, int route, string time)
         {
@@ -67,10 +58,7 @@ namespace CardReader.Tests
             Sql("INSERT INTO OriginData (OriginID, RouteID, ItemID, PatrolData) VALUES (@p0, @p1, 0, 0)", id, route);
         }
 
-        T Get<T>(string name)
-        {
-            return (T)w.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(w);
-        }
+        T Get<T>(string name) { return Reflect.Get<T>(w, name); }
 
         /// <summary>Shows the window, picks route 2 and March 2024, and presses Search.</summary>
         void Search(Form form)

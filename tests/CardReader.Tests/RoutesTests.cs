@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using DevComponents.AdvTree;
 using Xunit;
+using static CardReader.Tests.Reflect;
 
 namespace CardReader.Tests
 {
@@ -56,46 +57,9 @@ namespace CardReader.Tests
             if (w != null) w.Dispose();
         }
 
-        static T Get<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
+        void Sql(string sql) { TestDb.Exec(cnn, sql); }
 
-        static void Set(object o, string name, object value)
-        {
-            o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
-        }
-
-        static void Call(object o, string name, object sender = null, EventArgs e = null)
-        {
-            MethodInfo m = o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance);
-            m.Invoke(o, m.GetParameters().Length == 0 ? null : new object[] { sender, e ?? EventArgs.Empty });
-        }
-
-        void Sql(string sql)
-        {
-            using (SqlConnection c = new SqlConnection(cnn))
-            using (SqlCommand cmd = new SqlCommand(sql, c))
-            {
-                c.Open();
-                cmd.ExecuteNonQuery();
-            }
-        }
-
-        /// <summary>Every row as its columns joined by '|'; times of day as HH:mm.</summary>
-        List<string> Rows(string sql)
-        {
-            List<string> res = new List<string>();
-            using (SqlConnection c = new SqlConnection(cnn))
-            using (SqlCommand cmd = new SqlCommand(sql, c))
-            {
-                c.Open();
-                using (SqlDataReader r = cmd.ExecuteReader())
-                    while (r.Read())
-                        res.Add(string.Join("|", Enumerable.Range(0, r.FieldCount).Select(i => r[i] is DateTime ? ((DateTime)r[i]).ToString("HH:mm") : r[i].ToString())));
-            }
-            return res;
-        }
+        List<string> Rows(string sql) { return TestDb.Rows(cnn, sql, "|", "HH:mm"); }
 
         void Seed()
         {

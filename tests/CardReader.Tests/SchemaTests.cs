@@ -11,18 +11,6 @@ namespace CardReader.Tests
     /// <summary>The shipped schema script (Data\CardReader.sql) on a fresh database.</summary>
     public class SchemaTests
     {
-        static void Exec(string cnn, string sql, params object[] values)
-        {
-            using (SqlConnection cn = new SqlConnection(cnn))
-            using (SqlCommand cmd = new SqlCommand(sql, cn))
-            {
-                for (int i = 0; i < values.Length; i++)
-                    cmd.Parameters.AddWithValue("@p" + i, values[i]);
-                cn.Open();
-                cmd.ExecuteNonQuery();
-            }
-        }
-
         static bool CheckNewDB()
         {
             return (bool)typeof(Program).GetMethod("CheckNewDB", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
@@ -46,7 +34,7 @@ namespace CardReader.Tests
         {
             string cnn = TestDb.Fresh();
             // 99 is no real hour offset: it stays only if CheckNewDB leaves the existing TimeZone alone.
-            Exec(cnn, "INSERT INTO Meters (ID, MeterID, RouteID, SN, TimeZone) VALUES (@p0, @p1, @p2, @p3, @p4)", 1, 1234, 7, "", 99);
+            TestDb.Exec(cnn, "INSERT INTO Meters (ID, MeterID, RouteID, SN, TimeZone) VALUES (@p0, @p1, @p2, @p3, @p4)", 1, 1234, 7, "", 99);
             string before = Columns(cnn);
 
             Assert.True(CheckNewDB());
@@ -88,9 +76,9 @@ namespace CardReader.Tests
         public void GetRouteCheckItemGivesTheColumnsCommunication6800Reads()
         {
             string cnn = TestDb.Fresh();
-            Exec(cnn, "INSERT INTO ItemTable (ItemID, ItemName, ItemType) VALUES (@p0, @p1, @p2)", 5, "Pressure", 0);
-            Exec(cnn, "INSERT INTO CheckTable (CheckTableID, RouteID, ItemID) VALUES (@p0, @p1, @p2)", 0, 7, 5);
-            Exec(cnn, "INSERT INTO RouteCheckItem (RouteCheckItemID, RouteID, LocusID, ItemID, ItemType, DefaultValue, MaxValue, MinValue, RouteUnitID) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8)", 1, 7, 3, 0, 0, 2.5, 10.0, 0.0, 0);
+            TestDb.Exec(cnn, "INSERT INTO ItemTable (ItemID, ItemName, ItemType) VALUES (@p0, @p1, @p2)", 5, "Pressure", 0);
+            TestDb.Exec(cnn, "INSERT INTO CheckTable (CheckTableID, RouteID, ItemID) VALUES (@p0, @p1, @p2)", 0, 7, 5);
+            TestDb.Exec(cnn, "INSERT INTO RouteCheckItem (RouteCheckItemID, RouteID, LocusID, ItemID, ItemType, DefaultValue, MaxValue, MinValue, RouteUnitID) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8)", 1, 7, 3, 0, 0, 2.5, 10.0, 0.0, 0);
 
             using (SqlConnection cn = new SqlConnection(cnn))
             using (SqlCommand cmd = new SqlCommand("GetRouteCheckItem", cn))
@@ -115,11 +103,11 @@ namespace CardReader.Tests
         public void WebPatrolServerCountsTheCheckItemsOfASpotOnItsDevicesRoute()
         {
             string cnn = TestDb.Fresh();
-            Exec(cnn, "INSERT INTO Route (RouteID, Name, ParentID) VALUES (@p0, @p1, @p2)", 7, "North", 0);
-            Exec(cnn, "INSERT INTO Cards (ID, CardID, Name) VALUES (@p0, @p1, @p2)", 2, "0A0B0C0D", "Gate");
-            Exec(cnn, "INSERT INTO Meters (ID, MeterID, RouteID, SN) VALUES (@p0, @p1, @p2, @p3)", 1, 1234, 7, "");
+            TestDb.Exec(cnn, "INSERT INTO Route (RouteID, Name, ParentID) VALUES (@p0, @p1, @p2)", 7, "North", 0);
+            TestDb.Exec(cnn, "INSERT INTO Cards (ID, CardID, Name) VALUES (@p0, @p1, @p2)", 2, "0A0B0C0D", "Gate");
+            TestDb.Exec(cnn, "INSERT INTO Meters (ID, MeterID, RouteID, SN) VALUES (@p0, @p1, @p2, @p3)", 1, 1234, 7, "");
             for (int i = 1; i <= 2; i++)
-                Exec(cnn, "INSERT INTO RouteCheckItem (RouteCheckItemID, RouteID, LocusID, ItemID, ItemType) VALUES (@p0, @p1, @p2, @p3, @p4)", i, 7, 2, i - 1, 0);
+                TestDb.Exec(cnn, "INSERT INTO RouteCheckItem (RouteCheckItemID, RouteID, LocusID, ItemID, ItemType) VALUES (@p0, @p1, @p2, @p3, @p4)", i, 7, 2, i - 1, 0);
             CDatabase.CnnStr = cnn;
 
             object n = typeof(Listen).GetMethod("GetItemCount", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new Listen(), new object[] { 1234, "0A0B0C0D" });

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Data.SqlClient;
 using System.IO;
 using System.Text;
@@ -23,6 +25,42 @@ namespace CardReader.Tests
         public static string CnnStr(string db)
         {
             return "Data Source=" + Server + ";Initial Catalog=" + db + ";User ID=" + User + ";Password=" + Password;
+        }
+
+        public static void Exec(string cnn, string sql, params object[] values)
+        {
+            using (SqlConnection c = new SqlConnection(cnn))
+            using (SqlCommand cmd = new SqlCommand(sql, c))
+            {
+                for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
+                c.Open();
+                cmd.ExecuteNonQuery();
+            }
+        }
+
+        public static int Count(string cnn, string sql)
+        {
+            using (SqlConnection c = new SqlConnection(cnn))
+            using (SqlCommand cmd = new SqlCommand(sql, c))
+            {
+                c.Open();
+                return Convert.ToInt32(cmd.ExecuteScalar());
+            }
+        }
+
+        /// <summary>Every row as its columns joined by sep; dates in timeFormat when one is given.</summary>
+        public static List<string> Rows(string cnn, string sql, string sep = "|", string timeFormat = null)
+        {
+            List<string> res = new List<string>();
+            using (SqlConnection c = new SqlConnection(cnn))
+            using (SqlCommand cmd = new SqlCommand(sql, c))
+            {
+                c.Open();
+                using (SqlDataReader r = cmd.ExecuteReader())
+                    while (r.Read())
+                        res.Add(string.Join(sep, Enumerable.Range(0, r.FieldCount).Select(i => timeFormat != null && r[i] is DateTime ? ((DateTime)r[i]).ToString(timeFormat) : r[i].ToString())));
+            }
+            return res;
         }
 
         public static string Fresh()
