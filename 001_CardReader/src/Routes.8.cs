@@ -260,9 +260,9 @@ namespace CardReader
         }
 
         /// <summary>
-        /// Writes the items of the copied spot, read now, on each selected spot of the route, each
-        /// with its own CheckTable, option and unit ids on that route, as buttonX16_Click makes
-        /// them.
+        /// Writes the items of the copied spot and their options, both read once now, on each
+        /// selected spot of the route, each with its own CheckTable, option and unit ids on that
+        /// route, as buttonX16_Click makes them.
         /// </summary>
         private void buttonX33_Click(object sender, EventArgs e)
         {
@@ -275,14 +275,15 @@ namespace CardReader
             cmd.Connection = cnn;
             OleDbDataAdapter adp = new OleDbDataAdapter();
             adp.SelectCommand = cmd;
-            DataTable items = new DataTable();
+            DataTable items = new DataTable(), options = new DataTable();
             try
             {
                 cmd.CommandText = "SELECT RouteCheckItem.ItemID, CheckTable.ItemID AS BaseItemID, RouteCheckItem.ItemType, DefaultValue, MaxValue, MinValue, RouteUnit.UnitID FROM RouteCheckItem INNER JOIN CheckTable ON CheckTable.CheckTableID = RouteCheckItem.ItemID AND CheckTable.RouteID = RouteCheckItem.RouteID LEFT OUTER JOIN RouteUnit ON RouteUnit.RouteUnitID = RouteCheckItem.RouteUnitID AND RouteUnit.RouteID = RouteCheckItem.RouteID AND RouteCheckItem.RouteUnitID <> 0 WHERE RouteCheckItem.RouteID=? AND RouteCheckItem.LocusID=? ORDER BY RouteCheckItem.RouteCheckItemID";
                 cmd.Parameters.AddWithValue("@RouteID", CopyRouteIndex);
                 cmd.Parameters.AddWithValue("@LocusID", CopyIndex);
                 adp.Fill(items);
-                cmd.CommandText = "SELECT SpotOptionItemGroup.LogicOptionID, RouteLogicItems.LogicID FROM SpotOptionItemGroup INNER JOIN RouteLogicItems ON RouteLogicItems.RouteLogicItemID = SpotOptionItemGroup.LogicOptionID AND RouteLogicItems.RouteID = SpotOptionItemGroup.RouteID WHERE SpotOptionItemGroup.RouteID=? AND SpotOptionItemGroup.SpotID=? AND SpotOptionItemGroup.ItemID=? ORDER BY SpotOptionItemGroup.Orders";
+                cmd.CommandText = "SELECT SpotOptionItemGroup.ItemID, SpotOptionItemGroup.LogicOptionID, RouteLogicItems.LogicID FROM SpotOptionItemGroup INNER JOIN RouteLogicItems ON RouteLogicItems.RouteLogicItemID = SpotOptionItemGroup.LogicOptionID AND RouteLogicItems.RouteID = SpotOptionItemGroup.RouteID WHERE SpotOptionItemGroup.RouteID=? AND SpotOptionItemGroup.SpotID=? ORDER BY SpotOptionItemGroup.Orders";
+                adp.Fill(options);
                 for (int n = 0; n < advTree3.SelectedNodes.Count; n++)
                 {
                     DevComponents.AdvTree.Node spot = advTree3.SelectedNodes[n];
@@ -303,17 +304,12 @@ namespace CardReader
                         int unitID = row["UnitID"] == DBNull.Value ? 0 : GetNewUnitTableID("", Convert.ToInt32(row["UnitID"]), routeID);
                         if (itemType == 1)
                         {
-                            DataTable options = new DataTable();
-                            cmd.Parameters.Clear();
-                            cmd.Parameters.AddWithValue("@RouteID", CopyRouteIndex);
-                            cmd.Parameters.AddWithValue("@SpotID", CopyIndex);
-                            cmd.Parameters.AddWithValue("@ItemID", Convert.ToInt32(row["ItemID"]));
-                            adp.Fill(options);
-                            for (int i = 0; i < options.Rows.Count; i++)
+                            DataRow[] itemOptions = options.Select("ItemID=" + Convert.ToInt32(row["ItemID"]));
+                            for (int i = 0; i < itemOptions.Length; i++)
                             {
-                                int logicID = GetNewOptionTableID(Convert.ToInt32(options.Rows[i]["LogicID"]), routeID);
+                                int logicID = GetNewOptionTableID(Convert.ToInt32(itemOptions[i]["LogicID"]), routeID);
                                 WriteSpotOptionItemGroup(GetNewSpotOptionItemID(routeID), routeID, spotID, itemID, logicID, i + 1);
-                                if (Convert.ToDouble(options.Rows[i]["LogicOptionID"]) == copiedDef)
+                                if (Convert.ToDouble(itemOptions[i]["LogicOptionID"]) == copiedDef)
                                 {
                                     def = logicID;
                                 }
