@@ -178,12 +178,19 @@ sealed class Session(TdsPipe pipe)
 
     List<object[]> Rows(string sql)
     {
-        var rows = new List<object[]>();
+        List<object[]> rows = null;
         Pg(sql, c =>
         {
             using var r = c.ExecuteReader();
-            while (r.Read()) { var v = new object[r.FieldCount]; r.GetValues(v); rows.Add(v); }
+            rows = Read(r);
         });
+        return rows;
+    }
+
+    static List<object[]> Read(NpgsqlDataReader r)
+    {
+        var rows = new List<object[]>();
+        while (r.Read()) { var v = new object[r.FieldCount]; r.GetValues(v); rows.Add(v); }
         return rows;
     }
 
@@ -241,10 +248,8 @@ sealed class Session(TdsPipe pipe)
             do
             {
                 if (r.FieldCount == 0) continue;
-                var rows = new List<object[]>();
                 var cols = r.GetColumnSchema();
-                while (r.Read()) { var v = new object[r.FieldCount]; r.GetValues(v); rows.Add(v); }
-                sets.Add((cols, rows));
+                sets.Add((cols, Read(r)));
             } while (r.NextResult());
             affected = r.RecordsAffected;
         });
@@ -470,12 +475,7 @@ sealed class Session(TdsPipe pipe)
 
     void SelectAssign(List<Tok> t)
     {
-        int e = 1, d = 0;
-        for (; e < t.Count; e++)
-        {
-            if (t[e].K == K.LP) d++; else if (t[e].K == K.RP) d--;
-            else if (d == 0 && t[e].U is "FROM" or "WHERE" or "GROUP" or "HAVING" or "ORDER" or "UNION") break;
-        }
+        int e = Tsql.Find(t, 1, t.Count, x => x.U is "FROM" or "WHERE" or "GROUP" or "HAVING" or "ORDER" or "UNION");
         var items = Tsql.Split(t, 1, e);
         var q = new List<Tok> { t[0] };
         foreach (var it in items) { if (q.Count > 1) q.Add(new Tok(K.Comma, ",", ",", 0)); q.AddRange(it.Skip(2)); }
@@ -493,12 +493,7 @@ sealed class Session(TdsPipe pipe)
         string kind = t[1].U;
         int i = 2;
         string n = Tr.Name(t, ref i);
-        int at = i, d = 0;
-        for (; at < t.Count; at++)
-        {
-            if (t[at].K == K.LP) d++; else if (t[at].K == K.RP) d--;
-            else if (d == 0 && t[at].U == "AS") break;
-        }
+        int at = Tsql.Find(t, i, t.Count, x => x.U == "AS");
         if (at + 1 >= t.Count) throw new TsqlError(102, "Incorrect syntax near 'AS'.");
         if (kind == "VIEW")
         {

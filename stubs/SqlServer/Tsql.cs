@@ -130,6 +130,18 @@ static class Tsql
         throw new TsqlError(102, "Incorrect syntax: missing ')'.");
     }
 
+    // The first token from t[i] up to b, outside parentheses, that stop picks; b when none.
+    public static int Find(List<Tok> t, int i, int b, Func<Tok, bool> stop)
+    {
+        for (int d = 0; i < b; i++)
+        {
+            if (t[i].K == K.LP) d++;
+            else if (t[i].K == K.RP) d--;
+            else if (d == 0 && stop(t[i])) break;
+        }
+        return i;
+    }
+
     // ---- statements ----
 
     public static List<St> Parse(string sql)
@@ -423,13 +435,7 @@ sealed class Tr(List<Tok> t, Func<string, object> vars, Func<string, string> glo
             return;
         }
         while (i < t.Count && t[i].U != "SET") i++;
-        int e = i + 1, dd = 0;
-        for (; e < t.Count; e++)
-        {
-            if (t[e].K == K.LP) dd++;
-            else if (t[e].K == K.RP) dd--;
-            else if (dd == 0 && t[e].U is "FROM" or "WHERE") break;
-        }
+        int e = Tsql.Find(t, i + 1, t.Count, x => x.U is "FROM" or "WHERE");
         for (int s = i + 1, q = s, d = 0; q <= e; q++)
         {
             if (q < e && t[q].K == K.LP) d++;
@@ -610,13 +616,7 @@ sealed class Tr(List<Tok> t, Func<string, object> vars, Func<string, string> glo
             case "space": E("repeat(' ', " + All() + ")"); break;
             case "cast":
                 {
-                    int q = a, d = 0;
-                    for (; q < j; q++)
-                    {
-                        if (t[q].K == K.LP) d++; else if (t[q].K == K.RP) d--;
-                        else if (d == 0 && t[q].U == "AS") break;
-                    }
-                    int p = q + 1;
+                    int q = Tsql.Find(t, a, j, x => x.U == "AS"), p = q + 1;
                     E("CAST(" + Expr(a, q) + " AS " + Tsql.Type(t, ref p).pg + ")");
                     break;
                 }
