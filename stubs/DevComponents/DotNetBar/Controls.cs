@@ -9,6 +9,15 @@ namespace DevComponents.DotNetBar
 {
     public class Office2007Form : Form
     {
+        // Under Mono the finalizer of a dialog nobody disposed runs Dispose(false), which clears its owner and lays out
+        // the owner's controls with fonts already freed, ending the process: only Dispose()/using disposes here.
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                base.Dispose(disposing);
+            }
+        }
     }
 
     /// <summary>The suite's text markup (&lt;b&gt;, &lt;font color=..&gt;, &lt;a&gt;): shown as plain text in the font colour it names.</summary>
