@@ -9,14 +9,24 @@ namespace DevComponents.DotNetBar
 {
     public class Office2007Form : Form
     {
-        // Under Mono the finalizer of a dialog nobody disposed runs Dispose(false), which clears its owner and lays out
-        // the owner's controls with fonts already freed, ending the process: only Dispose()/using disposes here.
+        // Under Mono the finalizer of a form nobody disposed (a dialog, a message box) runs Dispose(false), which clears
+        // its owner and lays out the owner's controls with fonts already freed, ending the process: only Dispose()/using
+        // disposes here, and a closing dialog lets go of the message boxes it owned while its fonts are still there.
         protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
                 base.Dispose(disposing);
             }
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            foreach (Form owned in OwnedForms)
+            {
+                owned.Owner = null;
+            }
+            base.OnFormClosed(e);
         }
     }
 
