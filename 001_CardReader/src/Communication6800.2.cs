@@ -398,6 +398,13 @@ namespace CardReader
                         progressBar1.Value += 1;
                         vdevice.Write(send);
                     }
+                    else
+                    {
+                        send = xdd.SetTitle(_DeviceID, label7.Text);
+                        tLoop.IsEnabled = true;
+                        progressBar1.Value += 1;
+                        vdevice.Write(send);
+                    }
                     break;
                 case XDevice.XCMD.cmdSetRouteName:
                     tLoop.IsEnabled = false;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Data.SqlClient;
 using System.Windows.Forms;
 using SYSTEM_INFO = CardReader.Communication6500F.SYSTEM_INFO;
@@ -36,6 +37,133 @@ namespace CardReader
             }
         }
 
+        /// <summary>
+        /// Reads the records again: the device ID request starts the same chain as Initialize.
+        /// </summary>
+        private void btnReadData_Click(object sender, EventArgs e)
+        {
+            if (!UserInfo.UserRight.Download && UserInfo.UserID != 1)
+            {
+                MessageBox.Show(cStr.GetStr("Global", "NoRight", "Sorry, You have insufficient jurisdiction!"), Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
+            byte[] data = xdd.GetDeviceID();
+            tLoop.IsEnabled = true;
+            vdevice.Write(data);
+        }
+
+        /// <summary>
+        /// Sends the first spot (route tab) or the first checked inspector (inspector tab); the replies send the rest.
+        /// </summary>
+        private void btnUpload_Click(object sender, EventArgs e)
+        {
+            if (!UserInfo.UserRight.Upload && UserInfo.UserID != 1)
+            {
+                MessageBox.Show(cStr.GetStr("Global", "NoRight", "Sorry, You have insufficient jurisdiction!"), Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
+            byte[] data;
+            OpIndex = 0;
+            progressBar1.Value = 0;
+            if (tabControl1.SelectedTabIndex == 1)
+            {
+                LoadRouteSettingDetails(_RouteID.ToString());
+                if (upSpots.Count == 0)
+                    return;
+                progressBar1.Maximum = upSpots.Count + 1;
+                data = xdd.SetSpot(_DeviceID, (ushort)OpIndex, upSpots[OpIndex]);
+            }
+            else if (tabControl1.SelectedTabIndex == 2)
+            {
+                string team = cboTeam.SelectedNode == null ? "0" : cboTeam.SelectedNode.Name;
+                string ids = "";
+                foreach (DataGridViewRow row in dgUsers.Rows)
+                    if (Convert.ToBoolean(row.Cells[0].Value))
+                        ids += "," + row.Cells["UserID"].Value;
+                if (ids.Length == 0)
+                {
+                    MessageBox.Show(cStr.GetStr(mName, "NoUserChecked", "Please check the inspectors to upload"), Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    return;
+                }
+                upUsers = LoadPatrolManDetails(team, ids.Substring(1));
+                if (upUsers.Count == 0)
+                    return;
+                progressBar1.Maximum = upUsers.Count + 1;
+                data = xdd.SetUser(_DeviceID, (ushort)OpIndex, upUsers[OpIndex]);
+            }
+            else
+                return;
+            progressBar1.Visible = true;
+            tLoop.IsEnabled = true;
+            vdevice.Write(data);
+        }
+
+        private void btnClearDevice_Click(object sender, EventArgs e)
+        {
+            if (!UserInfo.UserRight.ClearMeter && UserInfo.UserID != 1)
+            {
+                MessageBox.Show(cStr.GetStr("Global", "NoRight", "Sorry, You have insufficient jurisdiction!"), Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
+            if (MessageBox.Show(cStr.GetStr(mName, "AskForClear", "Are you sure to remove all the records in the current device?"), Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.No)
+                return;
+            byte[] data = xdd.ClearData(_DeviceID);
+            tLoop.IsEnabled = true;
+            vdevice.Write(data);
+        }
+
+        /// <summary>
+        /// Lists the spot and guard cards of the read records that have no name, for the save-cards dialog.
+        /// </summary>
+        private void btnSaveCards_Click(object sender, EventArgs e)
+        {
+            DataTable dt = new DataTable();
+            DataRow dr;
+            List<string> cds = new List<string>();
+            dt.Columns.Add("SpotID");
+
+            for (int i = 0; i < Results.Rows.Count; i++)
+            {
+                // RowError tags the kind: "0" a spot card, "1" a guard card.
+                if (Results.Rows[i][2].ToString().Equals("") && !cds.Contains(Results.Rows[i][1].ToString()))
+                {
+                    dr = dt.Rows.Add(new object[] { Results.Rows[i][1].ToString() });
+                    dr.RowError = "0";
+                    cds.Add(Results.Rows[i][1].ToString());
+                }
+            }
+
+            for (int i = 0; i < Results.Rows.Count; i++)
+            {
+                if (Results.Rows[i][5].ToString().Equals("") && !cds.Contains(Results.Rows[i][4].ToString()))
+                {
+                    dr = dt.Rows.Add(new object[] { Results.Rows[i][4].ToString() });
+                    dr.RowError = "1";
+                    cds.Add(Results.Rows[i][4].ToString());
+                }
+            }
+            if (cds.Count > 0)
+            {
+                CommunicationSaveCards csc = new CommunicationSaveCards();
+                csc.dt = dt;
+                csc.ShowDialog();
+            }
+        }
+
+        private void btnGetFingerFromDevice_Click(object sender, EventArgs e)
+        {
+            if (!UserInfo.UserRight.UpdateFinger && UserInfo.UserID != 1)
+            {
+                MessageBox.Show(cStr.GetStr("Global", "NoRight", "Sorry, You have insufficient jurisdiction!"), Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
+            FingerList.Clear();
+            lstFingersFromDevice.Items.Clear();
+            byte[] data = xdd.GetFingerprintList(_DeviceID);
+            tLoop.IsEnabled = true;
+            vdevice.Write(data);
+        }
+
         private void btnRefreshPort_Click(object sender, EventArgs e)
         {
             RefreshDevice();
@@ -48,6 +176,31 @@ namespace CardReader
             {
                 LoadPatrolMan(nd.Name);
             }
+        }
+
+        private void cboTeam1_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (cboTeam1.SelectedNode != null)
+                LoadTeamFingers(cboTeam1.SelectedNode.Name);
+        }
+
+        /// <summary>
+        /// A fingerprint dragged from the database list is bound by dataGridView1_CellMouseEnter once dropped.
+        /// </summary>
+        private void lstFingerFromDB_ItemDrag(object sender, ItemDragEventArgs e)
+        {
+            dragItem = (ListViewItem)e.Item;
+            lstFingerFromDB.DoDragDrop(e.Item, DragDropEffects.Move);
+        }
+
+        private void dataGridView1_DragOver(object sender, DragEventArgs e)
+        {
+            e.Effect = DragDropEffects.Move;
+        }
+
+        private void dataGridView1_DragDrop(object sender, DragEventArgs e)
+        {
+            bCellDroped = true;
         }
 
         private void cboFingerDevice_SelectedIndexChanged(object sender, EventArgs e)
@@ -146,6 +299,75 @@ namespace CardReader
                         lvt.Tag = dr["UserID"].ToString();
                         lstFingerFromDB.Items.Add(lvt);
                     }
+                }
+            }
+        }
+
+        /// <summary>
+        /// One row per inspector of the team ("0": every team): name, up to three fingerprints bound on this
+        /// reader, the reader when one is bound, the user ID.
+        /// </summary>
+        private void LoadTeamFingers(string TeamID)
+        {
+            dataGridView1.Rows.Clear();
+            using (SqlCommand cmd = new SqlCommand() { Connection = cnn })
+            {
+                cmd.CommandText = "SELECT Users.UserID, Users.UserName, FingerData.FingerListID FROM Users LEFT OUTER JOIN FingerData ON FingerData.UserID = Users.UserID AND FingerData.MeterID = @MeterID WHERE (Users.UserID > 1) AND (Users.Removed = 0)";
+                cmd.Parameters.AddWithValue("@MeterID", (long)_DeviceID);
+                if (TeamID.Length > 0 && TeamID != "0")
+                {
+                    cmd.CommandText += " AND Users.UserID IN (SELECT MemberID FROM PatrolTeamMember WHERE PatrolTeamID = @TeamID)";
+                    cmd.Parameters.AddWithValue("@TeamID", TeamID);
+                }
+                cmd.CommandText += " ORDER BY Users.UserID, FingerData.FingerListID";
+                using (SqlDataReader dr = cmd.ExecuteReader())
+                {
+                    DataGridViewRow row = null;
+                    while (dr.Read())
+                    {
+                        if (row == null || !row.Cells[5].Value.Equals(dr["UserID"].ToString()))
+                            row = dataGridView1.Rows[dataGridView1.Rows.Add(dr["UserName"].ToString(), "", "", "", "", dr["UserID"].ToString())];
+                        for (int i = 1; i <= 3 && dr["FingerListID"].ToString().Length > 0; i++)
+                        {
+                            if (row.Cells[i].Value.ToString().Length == 0)
+                            {
+                                row.Cells[i].Value = dr["FingerListID"].ToString();
+                                row.Cells[4].Value = _DeviceID.ToString();
+                                break;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The spots of the route grid, each with up to 15 of its check items (SpotExceptions) in their order.
+        /// </summary>
+        private void LoadRouteSettingDetails(string RouteID)
+        {
+            upSpots.Clear();
+            DataTable dg = dataGridViewX2.DataSource as DataTable;
+            if (dg == null)
+                return;
+            using (DataTable ti = new DataTable())
+            using (SqlCommand cmd = new SqlCommand() { Connection = cnn })
+            {
+                cmd.CommandText = "SELECT SpotID, RouteExceptionID, Orders FROM SpotExceptions WHERE RouteID=@RouteID ORDER BY SpotID, Orders";
+                cmd.Parameters.AddWithValue("@RouteID", RouteID);
+                using (SqlDataAdapter da = new SqlDataAdapter() { SelectCommand = cmd })
+                {
+                    da.Fill(ti);
+                }
+                DataView dv = ti.DefaultView;
+                dv.Sort = "Orders";
+                for (int i = 0; i < dg.Rows.Count; i++)
+                {
+                    CSpot10105 cs = new CSpot10105() { SpotID = ulong.Parse(dg.Rows[i]["LocusID"].ToString()), SpotCard = dg.Rows[i]["CardID"].ToString(), SpotName = dg.Rows[i]["Name"].ToString(), NeedComfirm = !dg.Rows[i]["isFingerCheck"].ToString().Equals("0") };
+                    dv.RowFilter = "SpotID=" + cs.SpotID;
+                    for (int j = 0; j < dv.Count && j < 15; j++)
+                        cs.Items.Add(new CException() { ExceptionID = int.Parse(dv[j]["RouteExceptionID"].ToString()) });
+                    upSpots.Add(cs);
                 }
             }
         }

@@ -151,6 +151,68 @@ namespace CardReader.Tests
         }
 
         [Fact]
+        public void Comm6800_UploadStoresTheCheckedInspectorsAndTheRouteSpotsInTheReader()
+        {
+            SeedRoute();
+            Sql("INSERT INTO Users (UserID, UserName, CardID, Removed) VALUES (3, 'Ann', '0000ABCD', 0)");
+            Sql("INSERT INTO RouteSetting (SetID, RouteID, LocusID, Orders, isFingerCheck) VALUES (1, 1, 2, 1, 1)");
+            Sql("INSERT INTO SpotExceptions (RouteID, SpotID, RouteExceptionID, Orders) VALUES (1, 2, 8, 1), (1, 2, 7, 2)");
+            Open(new Communication6800());
+            PastSerialCheck();
+            Get<Label>("label7").Text = "Route A";
+            DevComponents.DotNetBar.TabControl tabs = Get<DevComponents.DotNetBar.TabControl>("tabControl1");
+            tabs.SelectedTabIndex = 2;
+            Call(w, "LoadPatrolMan", "0");
+            Get<DataGridView>("dgUsers").Rows[1].Cells[0].Value = true;
+            Call(w, "btnUpload_Click", null, EventArgs.Empty);
+            Pump(() => boxes.Contains("The special users updated ok."));
+            Call(w, "LoadBindRouteData", 1UL);
+            tabs.SelectedTabIndex = 1;
+            Call(w, "btnUpload_Click", null, EventArgs.Empty);
+            Pump(() => boxes.Contains("Route settings updaed"));
+
+            XElement r = Reader();
+            Assert.Equal(new[] { "Ann|0000ABCD" }, r.Elements("User").Select(u => u.Attribute("Name").Value + "|" + u.Attribute("Card").Value));
+            Assert.Equal(new[] { "0|00A1B2C3|Gate|1|8 7" }, r.Elements("Spot").Select(s =>
+                string.Join("|", (string)s.Attribute("Slot"), (string)s.Attribute("Card"), (string)s.Attribute("Name"), (string)s.Attribute("Confirm"), (string)s.Attribute("Items"))));
+            Assert.Equal("Route A", (string)r.Attribute("Title"));
+        }
+
+        [Fact]
+        public void Comm6800_DroppedFingerprintIsBoundToTheInspectorAndUnbound()
+        {
+            SeedRoute();
+            Sql("INSERT INTO FingerData (MeterID, FingerListID, FingerData, UserID) VALUES (258, 3, 0x00, 0), (258, 5, 0x00, 2), (259, 4, 0x00, 2)");
+            UserInfo.UserRight = new Rights { UpdateFinger = true, SetTeam = true };
+            Open(new Communication6800());
+            PastSerialCheck();
+            Get<DevComponents.DotNetBar.TabControl>("tabControl1").SelectedTabIndex = 4;
+            Get<ComboBox>("cboFingerDevice").SelectedIndex = 0;
+            DevComponents.DotNetBar.Controls.ComboTree team = Get<DevComponents.DotNetBar.Controls.ComboTree>("cboTeam1");
+            team.SelectedNode = team.Nodes[0];
+            DataGridView grid = Get<DataGridView>("dataGridView1");
+            Assert.Equal(new[] { "Bob|5|||258|2" }, grid.Rows.Cast<DataGridViewRow>().Select(r => string.Join("|", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value))));
+
+            ListView list = Get<ListView>("lstFingerFromDB");
+            list.Items[0].Selected = true;
+            // What lstFingerFromDB_ItemDrag keeps before its drag loop, which runs only while a mouse button is held.
+            Set(w, "dragItem", list.Items[0]);
+            DragEventArgs over = new DragEventArgs(null, 0, 0, 0, DragDropEffects.Move, DragDropEffects.None);
+            Call(w, "dataGridView1_DragOver", grid, over);
+            Assert.Equal(DragDropEffects.Move, over.Effect);
+            Call(w, "dataGridView1_DragDrop", grid, new DragEventArgs(null, 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move));
+            Call(w, "dataGridView1_CellMouseEnter", grid, new DataGridViewCellEventArgs(0, 0));
+            Assert.Equal("5|3|", grid.Rows[0].Cells[1].Value + "|" + grid.Rows[0].Cells[2].Value + "|" + grid.Rows[0].Cells[3].Value);
+            Assert.Equal("Bob", list.Items[0].SubItems[2].Text);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM FingerData WHERE MeterID = 258 AND FingerListID = 3 AND UserID = 2"));
+
+            grid.CurrentCell = grid.Rows[0].Cells[2];
+            Call(w, "btnUnbindFinger_Click", null, EventArgs.Empty);
+            Assert.Equal("", list.Items[0].SubItems[2].Text);
+            Assert.Equal(new[] { "3|0", "5|2" }, TestDb.Rows(cnn, "SELECT FingerListID, UserID FROM FingerData WHERE MeterID = 258 ORDER BY FingerListID"));
+        }
+
+        [Fact]
         public void Form1_ExceptionUploadStoresTheRouteExceptionsAsCheckItems()
         {
             SeedRoute();
