@@ -70,7 +70,7 @@ namespace CardReader
                 LoadRouteSettingDetails(_RouteID.ToString());
                 if (upSpots.Count == 0)
                     return;
-                progressBar1.Maximum = upSpots.Count + 1;
+                progressBar1.Maximum = upSpots.Count;
                 data = xdd.SetSpot(_DeviceID, (ushort)OpIndex, upSpots[OpIndex]);
             }
             else if (tabControl1.SelectedTabIndex == 2)
@@ -88,7 +88,7 @@ namespace CardReader
                 upUsers = LoadPatrolManDetails(team, ids.Substring(1));
                 if (upUsers.Count == 0)
                     return;
-                progressBar1.Maximum = upUsers.Count + 1;
+                progressBar1.Maximum = upUsers.Count;
                 data = xdd.SetUser(_DeviceID, (ushort)OpIndex, upUsers[OpIndex]);
             }
             else
