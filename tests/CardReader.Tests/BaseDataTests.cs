@@ -158,9 +158,9 @@ namespace CardReader.Tests
         public void WithDispatchToChildRoutesNoEditorGoesPast250Ids()
         {
             File.WriteAllText(settings, "<Settings><DispatchDataToChildRoute>1</DispatchDataToChildRoute></Settings>");
-            Sql("INSERT INTO ItemTable (ItemID, ItemName, ItemType) SELECT tid, CAST(tid AS nvarchar(10)), 0 FROM IDT WHERE tid < 250");
-            Sql("INSERT INTO LogicTable (LogicID, LogicName) SELECT tid, CAST(tid AS nvarchar(10)) FROM IDT WHERE tid < 250");
-            Sql("INSERT INTO UnitTable (UnitID, UnitName) SELECT tid, CAST(tid AS nvarchar(10)) FROM IDT WHERE tid < 250");
+            Sql("INSERT INTO ItemTable (ItemID, ItemName, ItemType) SELECT tid - 1, CAST(tid AS nvarchar(10)), 0 FROM IDT WHERE tid <= 250");
+            Sql("INSERT INTO LogicTable (LogicID, LogicName) SELECT tid - 1, CAST(tid AS nvarchar(10)) FROM IDT WHERE tid <= 250");
+            Sql("INSERT INTO UnitTable (UnitID, UnitName) SELECT tid - 1, CAST(tid AS nvarchar(10)) FROM IDT WHERE tid <= 250");
             Open<ItemManage>();
             foreach (var page in new[] { Tuple.Create(0, "textBox1", "buttonX5_Click"), Tuple.Create(1, "textBoxX1", "buttonX1_Click"), Tuple.Create(2, "textBoxX1", "buttonX2_Click") })
             {
