@@ -257,8 +257,10 @@ namespace CardReader
             this.buttonX1.Click += new System.EventHandler(this.buttonX1_Click);
             this.buttonX2.Name = "buttonX2";
             this.buttonX2.Text = "Edit Route";
+            this.buttonX2.Click += new System.EventHandler(this.buttonX2_Click);
             this.buttonX3.Name = "buttonX3";
             this.buttonX3.Text = "Remove Route";
+            this.buttonX3.Click += new System.EventHandler(this.buttonX3_Click);
             this.buttonItem1.BeginGroup = true;
             this.buttonItem1.Name = "buttonItem1";
             this.buttonItem1.Text = "-";
@@ -389,6 +391,7 @@ namespace CardReader
             this.buttonX8.Size = new System.Drawing.Size(90, 25);
             this.buttonX8.TabIndex = 1;
             this.buttonX8.Text = "Remove Spot";
+            this.buttonX8.Click += new System.EventHandler(this.buttonX8_Click);
             this.buttonX9.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
             this.buttonX9.ColorTable = DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
             this.buttonX9.Enabled = false;
@@ -397,6 +400,7 @@ namespace CardReader
             this.buttonX9.Size = new System.Drawing.Size(60, 25);
             this.buttonX9.TabIndex = 2;
             this.buttonX9.Text = "Up";
+            this.buttonX9.Click += new System.EventHandler(this.buttonX9_Click);
             this.buttonX12.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
             this.buttonX12.ColorTable = DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
             this.buttonX12.Enabled = false;
@@ -405,6 +409,7 @@ namespace CardReader
             this.buttonX12.Size = new System.Drawing.Size(60, 25);
             this.buttonX12.TabIndex = 3;
             this.buttonX12.Text = "Down";
+            this.buttonX12.Click += new System.EventHandler(this.buttonX12_Click);
             this.buttonX34.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
             this.buttonX34.ColorTable = DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
             this.buttonX34.Location = new System.Drawing.Point(310, 5);
@@ -412,6 +417,7 @@ namespace CardReader
             this.buttonX34.Size = new System.Drawing.Size(70, 25);
             this.buttonX34.TabIndex = 4;
             this.buttonX34.Text = "Rename";
+            this.buttonX34.Click += new System.EventHandler(this.buttonX34_Click);
             this.buttonX28.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
             this.buttonX28.ColorTable = DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
             this.buttonX28.Location = new System.Drawing.Point(384, 5);
@@ -439,6 +445,8 @@ namespace CardReader
             this.advTree3.Styles.Add(this.elementStyle3);
             this.advTree3.TabIndex = 1;
             this.advTree3.AfterNodeSelect += new DevComponents.AdvTree.AdvTreeNodeEventHandler(this.advTree3_AfterNodeSelect);
+            this.advTree3.AfterCheck += new DevComponents.AdvTree.AdvTreeCellEventHandler(this.advTree3_AfterCheck);
+            this.advTree3.AfterCellEditComplete += new DevComponents.AdvTree.CellEditEventHandler(this.advTree3_AfterCellEditComplete);
             this.nodeConnector3.LineColor = System.Drawing.SystemColors.ControlText;
             this.elementStyle3.Name = "elementStyle3";
             this.elementStyle3.TextColor = System.Drawing.SystemColors.ControlText;
@@ -471,6 +479,7 @@ namespace CardReader
             this.lstSpotCheckItems.TabIndex = 0;
             this.lstSpotCheckItems.UseCompatibleStateImageBehavior = false;
             this.lstSpotCheckItems.View = System.Windows.Forms.View.Details;
+            this.lstSpotCheckItems.SelectedIndexChanged += new System.EventHandler(this.lstSpotCheckItems_SelectedIndexChanged);
             this.columnHeader1.Text = "Item Name";
             this.columnHeader1.Width = 200;
             this.columnHeader2.Text = "Value Type";
@@ -570,6 +579,7 @@ namespace CardReader
             this.btnAddOptionItem.Name = "btnAddOptionItem";
             this.btnAddOptionItem.TabIndex = 1;
             this.btnAddOptionItem.Text = "Add";
+            this.btnAddOptionItem.Click += new System.EventHandler(this.btnAddOptionItem_Click);
             this.btnRemoveOptionItem.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
             this.btnRemoveOptionItem.ColorTable = DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
             this.btnRemoveOptionItem.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -577,6 +587,7 @@ namespace CardReader
             this.btnRemoveOptionItem.Name = "btnRemoveOptionItem";
             this.btnRemoveOptionItem.TabIndex = 2;
             this.btnRemoveOptionItem.Text = "Remove";
+            this.btnRemoveOptionItem.Click += new System.EventHandler(this.btnRemoveOptionItem_Click);
             this.btnSetDefaultOptionItem.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
             this.btnSetDefaultOptionItem.ColorTable = DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
             this.btnSetDefaultOptionItem.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -584,12 +595,14 @@ namespace CardReader
             this.btnSetDefaultOptionItem.Name = "btnSetDefaultOptionItem";
             this.btnSetDefaultOptionItem.TabIndex = 3;
             this.btnSetDefaultOptionItem.Text = "Default";
+            this.btnSetDefaultOptionItem.Click += new System.EventHandler(this.btnSetDefaultOptionItem_Click);
             this.btnSaveOptionItems.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
             this.btnSaveOptionItems.ColorTable = DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
             this.btnSaveOptionItems.Dock = System.Windows.Forms.DockStyle.Fill;
             this.btnSaveOptionItems.Name = "btnSaveOptionItems";
             this.btnSaveOptionItems.TabIndex = 4;
             this.btnSaveOptionItems.Text = "Save";
+            this.btnSaveOptionItems.Click += new System.EventHandler(this.btnSaveOptionItems_Click);
             // 
             // panel1: drop-down of textBoxDropDown1
             // 
@@ -1382,6 +1395,7 @@ namespace CardReader
             this.buttonX27.Name = "buttonX27";
             this.buttonX27.TabIndex = 3;
             this.buttonX27.Text = "Apply Plan";
+            this.buttonX27.Click += new System.EventHandler(this.buttonX27_Click);
             this.expandableSplitter2.Dock = System.Windows.Forms.DockStyle.Top;
             this.expandableSplitter2.Name = "expandableSplitter2";
             this.expandableSplitter2.Size = new System.Drawing.Size(775, 3);
@@ -1556,6 +1570,7 @@ namespace CardReader
             this.buttonX41.Size = new System.Drawing.Size(70, 25);
             this.buttonX41.TabIndex = 5;
             this.buttonX41.Text = "Search";
+            this.buttonX41.Click += new System.EventHandler(this.buttonX41_Click);
             this.panel6.Controls.Add(this.dataGridViewX3);
             this.panel6.Dock = System.Windows.Forms.DockStyle.Fill;
             this.panel6.Name = "panel6";

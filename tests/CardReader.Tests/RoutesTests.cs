@@ -320,6 +320,177 @@ namespace CardReader.Tests
             Assert.Empty(boxes);
         }
 
+        [Fact]
+        public void ARouteIsRenamedAndThenRemovedWithItsSubRoute()
+        {
+            Seed();
+            Sql("INSERT INTO RouteSetting (SetID, RouteID, LocusID, Orders) VALUES (1, 1, 2, 1), (2, 2, 3, 1), (3, 3, 4, 1)");
+            Sql("INSERT INTO PlanDetails (PlanDetailsID, PlanID, RouteID, LocusID, PatrolManID) VALUES (1, 1, 2, 3, 0), (2, 2, 3, 4, 0)");
+            Open<Routes>();
+            Pick("advTree1", "1", "advTree1_NodeClick");
+            dialog = f =>
+            {
+                Get<TextBox>(f, "textBoxX1").Text = "North Side";
+                Call(f, "buttonX2_Click", null);
+            };
+            Call(w, "buttonX2_Click");
+            Assert.Equal(new[] { "North Side|0" }, Rows("SELECT Name, ParentID FROM Route WHERE RouteID = 1"));
+            Assert.Equal("North Side", Get<AdvTree>(w, "advTree1").SelectedNode.Text);
+
+            answer = DialogResult.Yes;
+            Call(w, "buttonX3_Click");
+
+            foreach (string table in new[] { "Route", "RouteSetting", "PlanDetails" })
+                Assert.Equal(new[] { "3" }, Rows("SELECT RouteID FROM " + table));
+            Assert.Null(Get<AdvTree>(w, "advTree1").FindNodeByName("2"));
+            Assert.Equal(0, Get<AdvTree>(w, "advTree3").Nodes.Count);
+            Assert.Single(boxes);
+        }
+
+        [Fact]
+        public void TickedSpotsMoveAndAreRemovedAndASpotIsRenamedAndNeedsConfirm()
+        {
+            Seed();
+            Sql("INSERT INTO RouteSetting (SetID, RouteID, LocusID, Orders) VALUES (1, 1, 2, 1), (2, 1, 3, 2), (3, 1, 4, 3)");
+            Sql("INSERT INTO RouteCheckItem (RouteCheckItemID, RouteID, LocusID, ItemID, ItemType, DefaultValue, MaxValue, MinValue, RouteUnitID) VALUES (1, 1, 3, 1, 0, 5, 9, 1, 0)");
+            Routes r = Open<Routes>();
+            Pick("advTree1", "1", "advTree1_NodeClick");
+            AdvTree spots = Get<AdvTree>(r, "advTree3");
+            spots.FindNodeByName("4").Checked = true;
+            Call(r, "buttonX9_Click");
+            spots.FindNodeByName("4").Checked = false;
+            spots.FindNodeByName("2").Checked = true;
+            Call(r, "buttonX12_Click");
+            const string order = "SELECT LocusID, Orders FROM RouteSetting WHERE RouteID = 1 ORDER BY Orders";
+            Assert.Equal(new[] { "4|1", "2|2", "3|3" }, Rows(order));
+            spots.FindNodeByName("2").Checked = false;
+            spots.FindNodeByName("3").Checked = true;
+            Call(r, "buttonX8_Click");
+            Assert.Equal(new[] { "4|1", "2|2" }, Rows(order));
+            Assert.Empty(Rows("SELECT RouteCheckItemID FROM RouteCheckItem"));
+
+            Pick("advTree3", "2");
+            Call(r, "buttonX34_Click");
+            TextBox editor = spots.Controls.OfType<TextBox>().Single();
+            editor.Text = "Front Gate";
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { new KeyEventArgs(Keys.Enter) });
+            Cell confirm = spots.FindNodeByName("2").Cells[4];
+            confirm.Checked = true;
+            Call(r, "advTree3_AfterCheck", spots, new AdvTreeCellEventArgs(confirm));
+
+            Assert.Equal(new[] { "Yard|0", "Front Gate|1" }, Rows("SELECT Name, isFingerCheck FROM RouteSetting INNER JOIN Cards ON ID = LocusID WHERE RouteID = 1 ORDER BY RouteSetting.Orders"));
+            Assert.Equal(new[] { "1 Yard", "2 Front Gate" }, Enumerable.Range(0, spots.Nodes.Count).Select(i => spots.Nodes[i].Text + " " + spots.Nodes[i].Cells[2].Text));
+            Assert.Empty(boxes);
+        }
+
+        [Fact]
+        public void ASpotItemsValuesAndOptionsAreShownChangedAndSaved()
+        {
+            Seed();
+            Sql("INSERT INTO RouteSetting (SetID, RouteID, LocusID, Orders) VALUES (1, 1, 2, 1)");
+            Sql("INSERT INTO ItemTable (ItemID, ItemName, ItemType) VALUES (1, 'Pressure', 0), (2, 'Door', 1)");
+            Sql("INSERT INTO LogicTable (LogicID, LogicName) VALUES (1, 'Open'), (2, 'Shut'), (3, 'Ajar')");
+            Sql("INSERT INTO UnitTable (UnitID, UnitName) VALUES (3, 'kPa'), (4, 'mm')");
+            Sql("INSERT INTO CheckTable (CheckTableID, RouteID, ItemID) VALUES (1, 1, 1), (2, 1, 2)");
+            Sql("INSERT INTO RouteLogicItems (RouteLogicItemID, RouteID, LogicID) VALUES (1, 1, 1), (2, 1, 2)");
+            Sql("INSERT INTO RouteUnit (RouteUnitID, UnitID, RouteID) VALUES (1, 3, 1)");
+            Sql("INSERT INTO RouteCheckItem (RouteCheckItemID, RouteID, LocusID, ItemID, ItemType, DefaultValue, MaxValue, MinValue, RouteUnitID) VALUES (1, 1, 2, 1, 0, 5, 9, 1, 1), (2, 1, 2, 2, 1, 2, 0, 0, 0)");
+            Sql("INSERT INTO SpotOptionItemGroup (SpotOptionItemGroupID, ItemID, SpotID, RouteID, LogicOptionID, Orders) VALUES (1, 2, 2, 1, 1, 1), (2, 2, 2, 1, 2, 2)");
+            Routes r = Open<Routes>();
+            Pick("advTree1", "1", "advTree1_NodeClick");
+            Pick("advTree3", "2");
+            ListView items = Get<ListView>(r, "lstSpotCheckItems"), detail = Get<ListView>(r, "listViewEx2");
+            items.Items[0].Selected = true;
+            Assert.Equal(new[] { "9", "1", "5", "kPa" }, detail.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
+            detail.Items[0].Selected = true;
+            Get<TextBox>(r, "textBoxX4").Text = "12";
+            detail.Items[0].Selected = false;
+            detail.Items[3].Selected = true;
+            Get<ComboBox>(r, "comboBoxEx6").SelectedIndex = 1;
+            Call(r, "btnSaveOptionItems_Click");
+            Assert.Equal(new[] { "12|1|5|mm" }, Rows("SELECT CAST(MaxValue AS int), CAST(MinValue AS int), CAST(DefaultValue AS int), UnitName FROM RouteCheckItem INNER JOIN RouteUnit ON RouteUnit.RouteUnitID = RouteCheckItem.RouteUnitID AND RouteUnit.RouteID = RouteCheckItem.RouteID INNER JOIN UnitTable ON UnitTable.UnitID = RouteUnit.UnitID WHERE RouteCheckItemID = 1"));
+
+            items.Items[0].Selected = false;
+            items.Items[1].Selected = true;
+            Assert.Equal(new[] { "Open", "Shut " }, detail.Items.Cast<ListViewItem>().Select(i => i.Text + (i.Font.Bold ? " " : "")));
+            Get<ComboBox>(r, "comboBoxEx7").SelectedIndex = 2;
+            Call(r, "btnAddOptionItem_Click");
+            detail.Items[0].Selected = true;
+            Call(r, "btnRemoveOptionItem_Click");
+            detail.Items[1].Selected = true;
+            Call(r, "btnSetDefaultOptionItem_Click");
+            Call(r, "btnSaveOptionItems_Click");
+
+            Assert.Equal(new[] { "Shut|1", "Ajar|0" }, Rows("SELECT LogicName, CAST(DefaultValue AS int) - LogicOptionID FROM SpotOptionItemGroup INNER JOIN RouteCheckItem ON RouteCheckItem.ItemID = SpotOptionItemGroup.ItemID AND RouteCheckItem.LocusID = SpotID INNER JOIN RouteLogicItems ON RouteLogicItemID = LogicOptionID AND RouteLogicItems.RouteID = SpotOptionItemGroup.RouteID INNER JOIN LogicTable ON LogicTable.LogicID = RouteLogicItems.LogicID WHERE RouteCheckItemID = 2 ORDER BY SpotOptionItemGroup.Orders"));
+            Assert.Empty(boxes);
+        }
+
+        [Fact]
+        public void AnItemsUnitTakesSlotOneAndAPasteKeepsIt()
+        {
+            Seed();
+            Sql("INSERT INTO RouteSetting (SetID, RouteID, LocusID, Orders) VALUES (1, 1, 2, 1), (2, 1, 3, 2)");
+            Routes r = Open<Routes>();
+            Pick("advTree1", "1", "advTree1_NodeClick");
+            Pick("advTree3", "2");
+            Get<ComboBox>(r, "comboBoxEx1").Text = "Pressure";
+            Get<ComboBox>(r, "comboBoxEx2").Text = "kPa";
+            Call(r, "buttonX16_Click");
+            Call(r, "buttonX28_Click");
+            Pick("advTree3", "3");
+            Call(r, "buttonX33_Click");
+
+            Assert.Equal(new[] { "2|1|kPa", "3|2|kPa" }, Rows("SELECT LocusID, RouteCheckItem.RouteUnitID, UnitName FROM RouteCheckItem LEFT JOIN RouteUnit ON RouteUnit.RouteUnitID = RouteCheckItem.RouteUnitID AND RouteUnit.RouteID = RouteCheckItem.RouteID LEFT JOIN UnitTable ON UnitTable.UnitID = RouteUnit.UnitID ORDER BY LocusID"));
+        }
+
+        /// <summary>
+        /// 08:00-09:00 on the work days of March 2024 (21 of them) at Gate and Hall.
+        /// </summary>
+        [Fact]
+        public void AnAppliedPlanIsSeenInThePlanViewAndInDataQuery()
+        {
+            Seed();
+            Sql("INSERT INTO RouteSetting (SetID, RouteID, LocusID, Orders) VALUES (1, 1, 2, 1), (2, 1, 3, 2)");
+            Routes r = Open<Routes>();
+            Pick("advTree1", "1", "advTree1_NodeClick");
+            Get<DevComponents.Editors.DateTimeAdv.DateTimeInput>(r, "dateTimeInput4").Value = new DateTime(2024, 3, 1);
+            Get<DevComponents.Editors.DateTimeAdv.DateTimeInput>(r, "dateTimeInput5").Value = new DateTime(2024, 3, 31, 23, 59, 59);
+            Get<DevComponents.Editors.DateTimeAdv.DateTimeInput>(r, "dateTimeInput1").Value = new DateTime(2024, 1, 1, 8, 0, 0);
+            Get<DevComponents.Editors.DateTimeAdv.DateTimeInput>(r, "dateTimeInput2").Value = new DateTime(2024, 1, 1, 9, 0, 0);
+            Get<CheckBox>(r, "checkBoxX4").Checked = true;
+            Call(r, "buttonX32_Click");
+            Call(r, "buttonX26_Click_1");
+            Call(r, "buttonX27_Click");
+
+            Assert.Equal(new[] { "1|08:00|09:00|1" }, Rows("SELECT PlanID, BeginTime, EndTime, DayMode FROM [Plan] WHERE RouteID = 1"));
+            Assert.Equal(new[] { "2|08:00|09:00", "3|08:00|09:00" }, Rows("SELECT SpotID, FromTime, ToTime FROM PlanSpot WHERE PlanID = 1 ORDER BY PlanSpotID"));
+            Node plan = Get<AdvTree>(r, "advTree2").Nodes[0];
+            Assert.Equal(new[] { "Gate", "Hall" }, new[] { plan.Nodes[0].Text, plan.Nodes[1].Text });
+            Get<DevComponents.Editors.DateTimeAdv.DateTimeInput>(r, "dateTimeInput6").Value = new DateTime(2024, 3, 1);
+            Call(r, "buttonX41_Click");
+            DataGridView grid = Get<DataGridView>(r, "dataGridViewX3");
+            Assert.Equal(42, grid.Rows.Count);
+            Assert.Equal("Gate " + new DateTime(2024, 3, 1, 8, 0, 0), grid.Rows[0].Cells[2].Value + " " + grid.Rows[0].Cells[3].Value);
+            Assert.Empty(boxes);
+
+            string rpt = System.IO.Path.Combine(Application.StartupPath, "PatrolReportCommonPlan.rpt");
+            if (!System.IO.File.Exists(rpt)) System.IO.File.Copy(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PatrolReportCommonPlan.rpt"), rpt);
+            using (DataQuery q = new DataQuery())
+            {
+                q.Show();
+                Application.DoEvents();
+                DevComponents.DotNetBar.Controls.ComboTree routes = Get<DevComponents.DotNetBar.Controls.ComboTree>(q, "comboTree1");
+                routes.SelectedNode = routes.AdvTree.FindNodeByName("1");
+                Get<DateTimePicker>(q, "dateTimeInput1").Value = new DateTime(2024, 3, 1);
+                Get<DateTimePicker>(q, "dateTimeInput2").Value = new DateTime(2024, 3, 31, 23, 59, 59);
+                Get<Button>(q, "buttonX1").PerformClick();
+                System.Data.DataTable report = Get<System.Data.DataTable>(q, "Report");
+                Assert.Equal(42, report.Rows.Count);
+                Assert.All(report.Rows.Cast<System.Data.DataRow>(), row => Assert.Equal("2", row["State"].ToString()));
+            }
+            Assert.Empty(boxes);
+        }
+
         void SeedExceptionRoute()
         {
             Seed();

@@ -226,6 +226,7 @@ namespace DevComponents.AdvTree
     }
 
     public enum eCellEditorType { Default }
+    public enum eTreeAction { Code }
     public enum eCellPartAlignment { NearCenter }
     public enum eExpandButtonType { Rectangle }
     public enum eNodeConnectorType { Line, Curve }
