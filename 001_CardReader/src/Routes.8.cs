@@ -72,11 +72,12 @@ namespace CardReader
 
         /// <summary>
         /// Fills lstSpotCheckItems with the items of the selected spot; the item's Tag is
-        /// RouteCheckItemID.
+        /// RouteCheckItemID. No item is picked then, so listViewEx2 is emptied.
         /// </summary>
         private void LoadSpotCheckItems()
         {
             lstSpotCheckItems.Items.Clear();
+            lstSpotCheckItems_SelectedIndexChanged(lstSpotCheckItems, EventArgs.Empty);
             if (advTree1.SelectedNode == null || advTree3.SelectedNode == null)
             {
                 return;

@@ -206,6 +206,25 @@ namespace DevComponents.DotNetBar.Controls
         protected override void OnDrawColumnHeader(DrawListViewColumnHeaderEventArgs e) { e.DrawDefault = true; base.OnDrawColumnHeader(e); }
         protected override void OnDrawItem(DrawListViewItemEventArgs e) { e.DrawDefault = true; base.OnDrawItem(e); }
         protected override void OnDrawSubItem(DrawListViewSubItemEventArgs e) { e.DrawDefault = true; base.OnDrawSubItem(e); }
+
+        bool restacking;
+
+        // Mono stacks a control put on the list (an in-place editor) under the items when it is shown; added again
+        // then, it shows over them, as on the suite's list.
+        protected override void OnControlAdded(ControlEventArgs e)
+        {
+            base.OnControlAdded(e);
+            Control c = e.Control;
+            if (restacking) return;
+            c.VisibleChanged += delegate
+            {
+                if (!c.Visible || restacking || c.Parent != this) return;
+                restacking = true;
+                Controls.Remove(c);
+                Controls.Add(c);
+                restacking = false;
+            };
+        }
     }
 
     public class ProgressBarX : ProgressBar
