@@ -17,6 +17,7 @@ namespace CardReader
         private SqlConnection cnn = new SqlConnection();
         public uint DeviceID;
         public ulong pRouteID;
+        public string pRouteName = "";
         public string mSerialNo = "";
 
         public ChooseRoute()
@@ -109,6 +110,7 @@ namespace CardReader
                 return;
             }
             pRouteID = ulong.Parse(node.Name);
+            pRouteName = node.Text;
             mSerialNo = textBox1.Text.Trim();
             DialogResult = DialogResult.OK;
             Close();

@@ -126,6 +126,8 @@ namespace CardReader
                                     tLoop.IsEnabled = false;
                                     isReading = false;
                                     BindDeviceToRoute(_DeviceID, cr.pRouteID, cr.mSerialNo);
+                                    _RouteID = cr.pRouteID;
+                                    label7.Text = cr.pRouteName;
                                 }
                                 else
                                 {

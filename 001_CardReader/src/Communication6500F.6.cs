@@ -452,6 +452,7 @@ namespace CardReader
 				UInt64.TryParse(OriginID, out lOriginID);
 				if (lOriginID == 0) lOriginID++;
 				PhotoFolder = GetPhotoFolder() + @"\";
+				PhotoFolder = PhotoFolder.Replace('\\', Path.DirectorySeparatorChar);
 
 				var index = GetFirstUnrepeatedRecord10105();
 				// A negative index means no new records, so the Origin insert and linked photos

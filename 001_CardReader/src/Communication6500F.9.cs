@@ -70,6 +70,11 @@ namespace CardReader
             WritePort(buffer, xdd.lastCmd);
         }
 
+        private void btnExportData_Click(object sender, EventArgs e)
+        {
+            cStr.ExportGrid(dataGridViewX1);
+        }
+
         /// <summary>
         /// Sends the first item of what the selected tab shows; DoResponse sends the rest: spots, check
         /// items and title (route tab), check items and title (exception tab), users and the current user
@@ -834,8 +839,8 @@ namespace CardReader
         private CRecord10501 GenRecord10501(byte[] data)
         {
             CRecord10501 ps = new CRecord10501();
-
-            return ps;
+            List<CRecord10501> rs = xdd.GenRecord(data);
+            return rs.Count > 0 ? rs[0] : ps;
         }
 
         private List<int> GenFingerList(byte[] data)

@@ -363,6 +363,7 @@ namespace CardReader
             this.btnExportData.Size = new System.Drawing.Size(104, 28);
             this.btnExportData.TabIndex = 4;
             this.btnExportData.Text = "&Export Data";
+            this.btnExportData.Click += new System.EventHandler(this.btnExportData_Click);
             this.buttonItem1.Name = "buttonItem1";
             this.buttonItem2.Name = "buttonItem2";
             this.buttonItem3.Name = "buttonItem3";

@@ -500,7 +500,7 @@ namespace CardReader
         /// <summary>
         /// Rebuilds the Results schema for one reader type. Every type shares the same first nine
         /// columns in the same order (Index through Hyperlink), so code reading those columns by
-        /// position works for all types. FG5 adds PicFiles. Z6800CAMERA adds PicFiles and then
+        /// position works for all types. FG5 adds PicFiles. Z6200D and Z6800CAMERA add PicFiles and then
         /// ExceptFileIndex. Every other type adds only ExceptFileIndex.
         /// </summary>
         private void InitDataTable(G.DEVICE_TYPE device)
@@ -536,6 +536,7 @@ namespace CardReader
                     Results.Columns.Add("PicFiles", typeof(List<string>));
                     break;
 
+                case G.DEVICE_TYPE.Z6200D:
                 case G.DEVICE_TYPE.Z6800CAMERA:
                     Results.Columns.Add("Index", typeof(int));
                     Results.Columns.Add("SpotCard", typeof(string));

@@ -225,6 +225,8 @@ namespace CardReader
                         {
                             tLoop.IsEnabled = false;
                             BindDeviceToRoute(_DeviceID, dlg.pRouteID, dlg.mSerialNo);
+                            _RouteID = dlg.pRouteID;
+                            label7.Text = dlg.pRouteName;
                         }
                         else
                         {

@@ -522,6 +522,11 @@ namespace CardReader
             vdevice.Write(buffer);
         }
 
+        private void btnExportData_Click(object sender, EventArgs e)
+        {
+            cStr.ExportGrid(dataGridViewX1);
+        }
+
         #region 封闭回路====================================
         private void dataGridViewX2_CellMouseClick(object sender, DataGridViewCellMouseEventArgs e)
         {

@@ -268,8 +268,8 @@ namespace CardReader
         private CRecord10501 GenRecord10501(byte[] data)
         {
             CRecord10501 ps = new CRecord10501();
-
-            return ps;
+            List<CRecord10501> rs = xdd.GenRecord(data);
+            return rs.Count > 0 ? rs[0] : ps;
         }
 
         /// <summary>

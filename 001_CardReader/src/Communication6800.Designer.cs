@@ -282,6 +282,7 @@ namespace CardReader
             this.btnExportData.Name = "btnExportData";
             this.btnExportData.Size = new System.Drawing.Size(104, 28);
             this.btnExportData.Text = "&Export Data";
+            this.btnExportData.Click += new System.EventHandler(this.btnExportData_Click);
             this.btnExportData.Visible = false;
             this.buttonItem1.Name = "buttonItem1";
             this.buttonItem2.Name = "buttonItem2";

@@ -83,6 +83,8 @@ namespace CardReader
                                 // to the route setup below.
                                 tLoop.IsEnabled = false;
                                 BindDeviceToRoute(_DeviceID, cr.pRouteID, cr.mSerialNo);
+                                _RouteID = cr.pRouteID;
+                                label7.Text = cr.pRouteName;
                             }
                             else
                             {

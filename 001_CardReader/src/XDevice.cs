@@ -1468,9 +1468,21 @@ namespace CardReader
             return this.GenCmd(XCMD.cmdSetFingerprintData, DeviceID, id, data);
         }
 
+        /// <summary>
+        /// The records of a GetRecord reply: count BE at data[8], then 24 bytes a record: 2 unused, user card LE,
+        /// spot card LE, seconds since 2000-01-01 LE, 5 exception IDs.
+        /// </summary>
         public List<CRecord10501> GenRecord(byte[] data)
         {
             List<CRecord10501> result = new List<CRecord10501>();
+            int count = data.Length < 10 ? 0 : data[8] << 8 | data[9];
+            for (int at = 10; result.Count < count && data.Length >= at + 24; at += 24)
+                result.Add(new CRecord10501
+                {
+                    UserCard = BitConverter.ToUInt32(data, at + 2).ToString("X8"),
+                    CardID = BitConverter.ToUInt32(data, at + 6).ToString("X8"),
+                    CheckTime = new DateTime(2000, 1, 1).AddSeconds(BitConverter.ToUInt32(data, at + 10))
+                });
             return result;
         }
 

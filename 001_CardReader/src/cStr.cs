@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using System.Data;
@@ -284,6 +285,43 @@ namespace CardReader
                     res++;
             }
             return res;
+        }
+
+        /// <summary>
+        /// Saves the rows of a grid to a text file the user names: one line a row, its visible cells as shown,
+        /// separated by tabs.
+        /// </summary>
+        public static void ExportGrid(DataGridView grid)
+        {
+            SaveFileDialog dlg = new SaveFileDialog();
+            dlg.Filter = "Text files (*.txt)|*.txt";
+            dlg.RestoreDirectory = true;
+            try
+            {
+                if (dlg.ShowDialog() == DialogResult.OK)
+                {
+                    StringBuilder sb = new StringBuilder();
+                    foreach (DataGridViewRow row in grid.Rows)
+                    {
+                        List<string> cells = new List<string>();
+                        foreach (DataGridViewCell cell in row.Cells)
+                            if (cell.OwningColumn.Visible)
+                                cells.Add(Convert.ToString(cell.FormattedValue).Replace(Environment.NewLine, " "));
+                        sb.AppendLine(string.Join("\t", cells));
+                    }
+                    File.WriteAllText(dlg.FileName, sb.ToString());
+                    if (MessageBox.Show(GetStr("CommonPlanDetails", "Exported", "File exported, do you want to open it now?"), "",
+                        MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                    {
+                        System.Diagnostics.Process.Start(dlg.FileName);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
+            dlg.Dispose();
         }
     }
 

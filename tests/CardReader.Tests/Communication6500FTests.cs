@@ -20,6 +20,7 @@ namespace CardReader.Tests
     {
         const uint ID = 258;
         readonly string state = Path.Combine(Path.GetTempPath(), "vdevice-" + Guid.NewGuid().ToString("N") + ".xml");
+        readonly string exported = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N") + ".txt");
         readonly List<string> boxes = new List<string>();
         readonly List<Exception> errors = new List<Exception>();
         readonly System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 50 };
@@ -33,13 +34,19 @@ namespace CardReader.Tests
             UserInfo.UserRight = new Rights();
             Environment.SetEnvironmentVariable("VDEVICE_STATE", state);
             Application.ThreadException += OnError;
-            // Message boxes are answered and their texts kept; a ChooseRoute dialog gets route 1 and a serial.
+            // Message boxes are answered and their texts kept; a ChooseRoute dialog gets route 1 and a serial; a file
+            // dialog gets the name in exported.
             closer.Tick += (s, e) =>
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
                 {
                     FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                     if (text != null) { boxes.Add((string)text.GetValue(f)); f.DialogResult = answer; }
+                    if (f.GetType().DeclaringType == typeof(CommonDialog) && f.Visible)
+                    {
+                        f.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = exported;
+                        ((Button)f.AcceptButton).PerformClick();
+                    }
                     if (f is ChooseRoute && f.Visible && f.DialogResult == DialogResult.None)
                     {
                         DevComponents.AdvTree.AdvTree tree = Reflect.Get<DevComponents.AdvTree.AdvTree>(f, "advTree1");
@@ -59,6 +66,7 @@ namespace CardReader.Tests
             closer.Dispose();
             if (w != null) w.Dispose();
             File.Delete(state);
+            File.Delete(exported);
         }
 
         T Get<T>(string name) { return Reflect.Get<T>(w, name); }
@@ -151,7 +159,9 @@ namespace CardReader.Tests
         [Fact]
         public void CameraReaderGivesOneRowPerRecordRequest()
         {
-            Open(G.DEVICE_TYPE.Z6800CAMERA, Record("12345678", "00A1B2C3", "2024-03-05 08:09:10") + Record("12345678", "00A1B2C4", "2024-03-05 08:19:10"));
+            SeedRoute();
+            Open(G.DEVICE_TYPE.Z6800CAMERA, Record("12345678", "00A1B2C3", "2024-03-05 08:09:10") + Record("12345678", "00A1B2C4", "2024-03-05 08:19:10")
+                + "<Photo Dir='00A1B2C4' Name='00A1B2C400000001'>" + Bmp() + "</Photo>");
             PastSerialCheck(G.DEVICE_TYPE.Z6800CAMERA);
             // The save that follows goes through SaveZ62Data, which reads only 10105 records: not run here.
             Get<System.Windows.Forms.Timer>("tSaveing").Interval = 600000;
@@ -160,6 +170,8 @@ namespace CardReader.Tests
 
             Assert.Equal(2, Get<int>("OpIndex"));
             Assert.Equal(new object[] { 1, 2 }, Get<System.Data.DataTable>("Results").Rows.Cast<System.Data.DataRow>().Select(x => x["Index"]).ToArray());
+            Assert.Equal(new object[] { "00A1B2C4", "Store", new DateTime(2024, 3, 5, 8, 19, 10), "12345678", "Bob", "", true, "1" },
+                Get<System.Data.DataTable>("Results").Rows[1].ItemArray.Skip(1).Take(8).ToArray());
         }
 
         [Fact]
@@ -255,14 +267,61 @@ namespace CardReader.Tests
         }
 
         [Fact]
-        public void UnknownReaderIsBoundWithItsSerialInMetersSN()
+        public void UnknownReaderIsBoundWithItsSerialInMetersSNAndReadUnderTheChosenRoute()
         {
             SeedRoute();
-            Open(G.DEVICE_TYPE.Z6500);
+            Open(G.DEVICE_TYPE.Z6500, Record("12345678", "00A1B2C3", "2024-03-05 08:09:10", "7"));
             Call(w, "btnInitialize_Click", null, EventArgs.Empty);
-            Pump(() => Get<Label>("label8").Text == "0");
+            Pump(() => Get<DataGridView>("dataGridViewX1").Rows.Count == 1 && !Get<bool>("isSaving"));
 
             Assert.Equal(1, Count("SELECT COUNT(*) FROM Meters WHERE MeterID = 258 AND RouteID = 1 AND SN = 'SN-0001'"));
+            Assert.Equal("Route A", Get<Label>("label7").Text);
+            Assert.Equal("Broken", Get<DataGridView>("dataGridViewX1").Rows[0].Cells[6].Value);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM Origin WHERE MeterID = 258 AND RouteID = 1"));
+        }
+
+        static string Bmp()
+        {
+            using (System.Drawing.Bitmap b = new System.Drawing.Bitmap(2, 3))
+            using (MemoryStream ms = new MemoryStream())
+            {
+                b.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
+                return Convert.ToBase64String(ms.ToArray());
+            }
+        }
+
+        [Fact]
+        public void PhotoReaderRowsCarryTheirPhotosAndSavingStoresThem()
+        {
+            SeedRoute();
+            Open(G.DEVICE_TYPE.Z6200D, Record("12345678", "00A1B2C3", "2024-03-05 08:09:10")
+                + "<Photo Dir='00A1B2C3' Name='00A1B2C300000000'>" + Bmp() + "</Photo>");
+            PastSerialCheck(G.DEVICE_TYPE.Z6200D);
+            ReadRecords();
+            Pump(() => Get<DataGridView>("dataGridViewX1").Rows.Count == 1 && !Get<bool>("isSaving"));
+
+            Assert.Equal(new[] { "00A1B2C300000000" }, (List<string>)Get<System.Data.DataTable>("Results").Rows[0]["PicFiles"]);
+            string file = Path.Combine(Application.StartupPath, "Photos", "Route A0000010200A1B2C300000000.bmp");
+            Assert.Equal(new[] { "00A1B2C3|12345678|" + file }, TestDb.Rows(cnn, "SELECT SpotCard, UserCard, FileName FROM Photos WHERE SourceName = '00A1B2C300000000' AND RouteID = 1"));
+            using (System.Drawing.Bitmap b = new System.Drawing.Bitmap(file))
+                Assert.Equal(3, b.Width);
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void ExportDataWritesTheGridRowsToTheChosenFile()
+        {
+            SeedRoute();
+            Open(G.DEVICE_TYPE.Z6500, Record("12345678", "00A1B2C3", "2024-03-05 08:09:10", "7 8") + Record("0000ABCD", "00A1B2C4", "2024-03-05 08:19:10"));
+            PastSerialCheck(G.DEVICE_TYPE.Z6500);
+            ReadRecords();
+            Pump(() => Get<Button>("btnExportData").Enabled && !Get<bool>("isSaving"));
+            answer = DialogResult.No;
+            Call(Get<Button>("btnExportData"), "OnClick", EventArgs.Empty);
+
+            Assert.Contains("File exported, do you want to open it now?", boxes);
+            Assert.Equal(new[] { "1\t00A1B2C3\tGate\t2024-03-05 08:09:10\t12345678\tBob\tBroken Dirty\tTrue",
+                "2\t00A1B2C4\tStore\t2024-03-05 08:19:10\t0000ABCD\tAnn\t\tTrue" }, File.ReadAllLines(exported));
         }
     }
 }

@@ -21,10 +21,12 @@ namespace CardReader.Tests
     {
         const uint ID = 258;
         readonly string state = Path.Combine(Path.GetTempPath(), "vdevice-" + Guid.NewGuid().ToString("N") + ".xml");
+        readonly string exported = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N") + ".txt");
         readonly List<string> boxes = new List<string>();
         readonly System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 50 };
         readonly string cnn = TestDb.Fresh();
         readonly Dictionary<string, string> cardNames = new Dictionary<string, string>();
+        DialogResult answer = DialogResult.Yes;
         Form w;
 
         public ReaderWindowsTests()
@@ -32,14 +34,19 @@ namespace CardReader.Tests
             UserInfo.UserID = 1;
             UserInfo.UserRight = new Rights();
             Environment.SetEnvironmentVariable("VDEVICE_STATE", state);
-            // Message boxes are answered Yes and kept; ChooseRoute gets route 1 and a serial; the save-cards
-            // dialog gets the names in cardNames.
+            // Message boxes are answered (Yes unless told) and kept; ChooseRoute gets route 1 and a serial; the save-cards
+            // dialog gets the names in cardNames; a file dialog gets the name in exported.
             closer.Tick += (s, e) =>
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
                 {
                     FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                    if (text != null) { boxes.Add((string)text.GetValue(f)); f.DialogResult = DialogResult.Yes; }
+                    if (text != null) { boxes.Add((string)text.GetValue(f)); f.DialogResult = answer; }
+                    if (f.GetType().DeclaringType == typeof(CommonDialog) && f.Visible)
+                    {
+                        f.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = exported;
+                        ((Button)f.AcceptButton).PerformClick();
+                    }
                     if (!f.Visible || f.DialogResult != DialogResult.None)
                         continue;
                     if (f is ChooseRoute)
@@ -64,6 +71,7 @@ namespace CardReader.Tests
             closer.Dispose();
             if (w != null) w.Dispose();
             File.Delete(state);
+            File.Delete(exported);
         }
 
         T Get<T>(string name) { return Reflect.Get<T>(w, name); }
@@ -176,12 +184,40 @@ namespace CardReader.Tests
             Pump(() => Get<Button>("btnSaveCards").Enabled);
             Assert.Equal(new[] { "Gate|Bob", "|" }, Get<DataGridView>("dataGridViewX1").Rows.Cast<DataGridViewRow>().Select(r => r.Cells[2].Value + "|" + r.Cells[5].Value));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM Meters WHERE MeterID = 258 AND RouteID = 1 AND SN = 'SN-0001'"));
+            Assert.Equal("Route A", Get<Label>("label7").Text);
+            Assert.Equal(1UL, Get<ulong>("_RouteID"));
 
             Call(w, "btnSaveCards_Click", null, EventArgs.Empty);
 
             Assert.Equal(1, Count("SELECT COUNT(*) FROM Cards WHERE CardID = '00C0FFEE' AND Name = 'Back Door' AND Removed = 0"));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM Users WHERE CardID = '0000BEEF' AND UserName = 'Carl' AND Removed = 0"));
             Assert.Equal(0, Count("SELECT COUNT(*) FROM Cards WHERE CardID = '0000BEEF'") + Count("SELECT COUNT(*) FROM Users WHERE CardID = '00C0FFEE'"));
+        }
+
+        [Fact]
+        public void Comm6800_UnknownReaderIsBoundAndItsRecordsStoredUnderTheChosenRoute()
+        {
+            SeedRoute();
+            Open(new Communication6800(), "<Record User='12345678' Spot='00A1B2C3' Time='2024-03-05 08:09:10' Exceptions='7'/>");
+            Call(w, "btnInitialize_Click", null, EventArgs.Empty);
+            Pump(() => Get<Button>("btnExportData").Enabled && !Get<bool>("isSaving"));
+
+            Assert.Equal("Route A", Get<Label>("label7").Text);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM Origin INNER JOIN OriginData ON Origin.OriginID = OriginData.OriginID WHERE MeterID = 258 AND Origin.RouteID = 1 AND PatrolData = 7"));
+        }
+
+        [Fact]
+        public void Comm6800_ExportDataWritesTheGridRowsToTheChosenFile()
+        {
+            SeedRoute();
+            Open(new Communication6800(), "<Record User='12345678' Spot='00A1B2C3' Time='2024-03-05 08:09:10' Exceptions='7 8'/>");
+            Call(w, "btnInitialize_Click", null, EventArgs.Empty);
+            Pump(() => Get<Button>("btnExportData").Enabled && !Get<bool>("isSaving"));
+            answer = DialogResult.No;
+            Call(Get<Button>("btnExportData"), "OnClick", EventArgs.Empty);
+
+            Assert.Contains("File exported, do you want to open it now?", boxes);
+            Assert.Equal(new[] { "1\t00A1B2C3\tGate\t" + new DateTime(2024, 3, 5, 8, 9, 10) + "\t12345678\tBob\t" }, File.ReadAllLines(exported));
         }
 
         [Fact]
