@@ -495,8 +495,9 @@ namespace CardReader
 
             label18.Text = cStr.GetStr(mName, "Saving", "Data saving...\nYou can do the other works, but please do not close this window");
 
-            // F and FG models save through SaveFGsData, and the Z models through SaveZ62Data. Any
-            // other type saves nothing, but the progress panel is still reset.
+            // F and FG models and the camera (all read into Records10501) save through SaveFGsData,
+            // and the other Z models through SaveZ62Data. Any other type saves nothing, but the
+            // progress panel is still reset.
             switch (UserInfo.DeviceType)
             {
                 case G.DEVICE_TYPE.F1:
@@ -515,6 +516,7 @@ namespace CardReader
                     }
 
                 case G.DEVICE_TYPE.FG5:
+                case G.DEVICE_TYPE.Z6800CAMERA:
                     {
                         SaveFGsData(0);
                         break;
@@ -527,7 +529,6 @@ namespace CardReader
                 case G.DEVICE_TYPE.Z6200C:
                 case G.DEVICE_TYPE.Z6200:
                 case G.DEVICE_TYPE.Z6600:
-                case G.DEVICE_TYPE.Z6800CAMERA:
                 case G.DEVICE_TYPE.Z6500PLUS:
                     {
                         SaveZ62Data();

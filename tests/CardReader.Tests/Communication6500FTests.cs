@@ -157,21 +157,20 @@ namespace CardReader.Tests
         }
 
         [Fact]
-        public void CameraReaderGivesOneRowPerRecordRequest()
+        public void CameraReaderGivesOneRowPerRecordRequestAndTheRecordsAreSaved()
         {
             SeedRoute();
             Open(G.DEVICE_TYPE.Z6800CAMERA, Record("12345678", "00A1B2C3", "2024-03-05 08:09:10") + Record("12345678", "00A1B2C4", "2024-03-05 08:19:10")
                 + "<Photo Dir='00A1B2C4' Name='00A1B2C400000001'>" + Bmp() + "</Photo>");
             PastSerialCheck(G.DEVICE_TYPE.Z6800CAMERA);
-            // The save that follows goes through SaveZ62Data, which reads only 10105 records: not run here.
-            Get<System.Windows.Forms.Timer>("tSaveing").Interval = 600000;
             ReadRecords();
-            Pump(() => Get<System.Data.DataTable>("Results").Rows.Count == 2 && Get<System.Windows.Forms.Timer>("tSaveing").Enabled);
+            Pump(() => boxes.Contains("Data saved!"));
 
             Assert.Equal(2, Get<int>("OpIndex"));
             Assert.Equal(new object[] { 1, 2 }, Get<System.Data.DataTable>("Results").Rows.Cast<System.Data.DataRow>().Select(x => x["Index"]).ToArray());
             Assert.Equal(new object[] { "00A1B2C4", "Store", new DateTime(2024, 3, 5, 8, 19, 10), "12345678", "Bob", "", true, "1" },
                 Get<System.Data.DataTable>("Results").Rows[1].ItemArray.Skip(1).Take(8).ToArray());
+            Assert.Equal(new[] { "00A1B2C3|12345678|08:09", "00A1B2C4|12345678|08:19" }, TestDb.Rows(cnn, "SELECT CardID, PatrolMan, [Time] FROM Origin WHERE MeterID = 258 AND RouteID = 1 ORDER BY [Time]", "|", "HH:mm"));
         }
 
         [Fact]
