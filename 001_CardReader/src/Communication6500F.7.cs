@@ -212,10 +212,16 @@ namespace CardReader
         /// <param name="RouteID">巡检線路</param>
         private void LoadRouteSettingDetails(string RouteID)
         {
-            // Rebuilds upSpots from the spots currently bound to dgSpots, attaching each spot's
-            // exception IDs. When the grid has no DataTable bound, upSpots is simply left empty.
+            LoadRouteSettingDetails(cnn, dgSpots.DataSource as DataTable, upSpots, RouteID);
+        }
+
+        /// <summary>
+        /// Rebuilds upSpots from the spots of a route grid's DataTable dg, attaching each spot's
+        /// exception IDs. When the grid has no DataTable bound, upSpots is simply left empty.
+        /// </summary>
+        internal static void LoadRouteSettingDetails(SqlConnection cnn, DataTable dg, List<CSpot10105> upSpots, string RouteID)
+        {
             upSpots.Clear();
-            DataTable dg = dgSpots.DataSource as DataTable;
             using (DataTable ti = new DataTable())
             {
                 if (dg != null)

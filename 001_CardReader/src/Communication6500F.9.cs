@@ -152,42 +152,9 @@ namespace CardReader
             WritePort(data, xdd.lastCmd);
         }
 
-        /// <summary>
-        /// Lists the spot and guard cards of the read records that have no name, for the save-cards dialog.
-        /// </summary>
         private void btnSaveCards_Click(object sender, EventArgs e)
         {
-            DataTable dt = new DataTable();
-            DataRow dr;
-            List<string> cds = new List<string>();
-            dt.Columns.Add("SpotID");
-
-            for (int i = 0; i < Results.Rows.Count; i++)
-            {
-                // RowError tags the kind: "0" a spot card, "1" a guard card.
-                if (Results.Rows[i][2].ToString().Equals("") && !cds.Contains(Results.Rows[i][1].ToString()))
-                {
-                    dr = dt.Rows.Add(new object[] { Results.Rows[i][1].ToString() });
-                    dr.RowError = "0";
-                    cds.Add(Results.Rows[i][1].ToString());
-                }
-            }
-
-            for (int i = 0; i < Results.Rows.Count; i++)
-            {
-                if (Results.Rows[i][5].ToString().Equals("") && !cds.Contains(Results.Rows[i][4].ToString()))
-                {
-                    dr = dt.Rows.Add(new object[] { Results.Rows[i][4].ToString() });
-                    dr.RowError = "1";
-                    cds.Add(Results.Rows[i][4].ToString());
-                }
-            }
-            if (cds.Count > 0)
-            {
-                CommunicationSaveCards csc = new CommunicationSaveCards();
-                csc.dt = dt;
-                csc.ShowDialog();
-            }
+            CommunicationSaveCards.ShowUnknownCards(Results);
         }
 
         private void cboTeam_SelectedIndexChanged(object sender, EventArgs e)

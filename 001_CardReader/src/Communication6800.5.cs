@@ -67,7 +67,7 @@ namespace CardReader
             progressBar1.Value = 0;
             if (tabControl1.SelectedTabIndex == 1)
             {
-                LoadRouteSettingDetails(_RouteID.ToString());
+                Communication6500F.LoadRouteSettingDetails(cnn, dataGridViewX2.DataSource as DataTable, upSpots, _RouteID.ToString());
                 if (upSpots.Count == 0)
                     return;
                 progressBar1.Maximum = upSpots.Count;
@@ -112,42 +112,9 @@ namespace CardReader
             vdevice.Write(data);
         }
 
-        /// <summary>
-        /// Lists the spot and guard cards of the read records that have no name, for the save-cards dialog.
-        /// </summary>
         private void btnSaveCards_Click(object sender, EventArgs e)
         {
-            DataTable dt = new DataTable();
-            DataRow dr;
-            List<string> cds = new List<string>();
-            dt.Columns.Add("SpotID");
-
-            for (int i = 0; i < Results.Rows.Count; i++)
-            {
-                // RowError tags the kind: "0" a spot card, "1" a guard card.
-                if (Results.Rows[i][2].ToString().Equals("") && !cds.Contains(Results.Rows[i][1].ToString()))
-                {
-                    dr = dt.Rows.Add(new object[] { Results.Rows[i][1].ToString() });
-                    dr.RowError = "0";
-                    cds.Add(Results.Rows[i][1].ToString());
-                }
-            }
-
-            for (int i = 0; i < Results.Rows.Count; i++)
-            {
-                if (Results.Rows[i][5].ToString().Equals("") && !cds.Contains(Results.Rows[i][4].ToString()))
-                {
-                    dr = dt.Rows.Add(new object[] { Results.Rows[i][4].ToString() });
-                    dr.RowError = "1";
-                    cds.Add(Results.Rows[i][4].ToString());
-                }
-            }
-            if (cds.Count > 0)
-            {
-                CommunicationSaveCards csc = new CommunicationSaveCards();
-                csc.dt = dt;
-                csc.ShowDialog();
-            }
+            CommunicationSaveCards.ShowUnknownCards(Results);
         }
 
         private void btnGetFingerFromDevice_Click(object sender, EventArgs e)
@@ -337,37 +304,6 @@ namespace CardReader
                             }
                         }
                     }
-                }
-            }
-        }
-
-        /// <summary>
-        /// The spots of the route grid, each with up to 15 of its check items (SpotExceptions) in their order.
-        /// </summary>
-        private void LoadRouteSettingDetails(string RouteID)
-        {
-            upSpots.Clear();
-            DataTable dg = dataGridViewX2.DataSource as DataTable;
-            if (dg == null)
-                return;
-            using (DataTable ti = new DataTable())
-            using (SqlCommand cmd = new SqlCommand() { Connection = cnn })
-            {
-                cmd.CommandText = "SELECT SpotID, RouteExceptionID, Orders FROM SpotExceptions WHERE RouteID=@RouteID ORDER BY SpotID, Orders";
-                cmd.Parameters.AddWithValue("@RouteID", RouteID);
-                using (SqlDataAdapter da = new SqlDataAdapter() { SelectCommand = cmd })
-                {
-                    da.Fill(ti);
-                }
-                DataView dv = ti.DefaultView;
-                dv.Sort = "Orders";
-                for (int i = 0; i < dg.Rows.Count; i++)
-                {
-                    CSpot10105 cs = new CSpot10105() { SpotID = ulong.Parse(dg.Rows[i]["LocusID"].ToString()), SpotCard = dg.Rows[i]["CardID"].ToString(), SpotName = dg.Rows[i]["Name"].ToString(), NeedComfirm = !dg.Rows[i]["isFingerCheck"].ToString().Equals("0") };
-                    dv.RowFilter = "SpotID=" + cs.SpotID;
-                    for (int j = 0; j < dv.Count && j < 15; j++)
-                        cs.Items.Add(new CException() { ExceptionID = int.Parse(dv[j]["RouteExceptionID"].ToString()) });
-                    upSpots.Add(cs);
                 }
             }
         }

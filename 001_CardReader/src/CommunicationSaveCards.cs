@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Windows.Forms;
@@ -20,6 +21,45 @@ namespace CardReader
         public CommunicationSaveCards()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Lists the spot cards (column 1, name in 2) and guard cards (column 4, name in 5) of the records read
+        /// that have no name, and opens the dialog for them.
+        /// </summary>
+        public static void ShowUnknownCards(DataTable Results)
+        {
+            DataTable dt = new DataTable();
+            DataRow dr;
+            List<string> cds = new List<string>();
+            dt.Columns.Add("SpotID");
+
+            for (int i = 0; i < Results.Rows.Count; i++)
+            {
+                // RowError tags the kind: "0" a spot card, "1" a guard card.
+                if (Results.Rows[i][2].ToString().Equals("") && !cds.Contains(Results.Rows[i][1].ToString()))
+                {
+                    dr = dt.Rows.Add(new object[] { Results.Rows[i][1].ToString() });
+                    dr.RowError = "0";
+                    cds.Add(Results.Rows[i][1].ToString());
+                }
+            }
+
+            for (int i = 0; i < Results.Rows.Count; i++)
+            {
+                if (Results.Rows[i][5].ToString().Equals("") && !cds.Contains(Results.Rows[i][4].ToString()))
+                {
+                    dr = dt.Rows.Add(new object[] { Results.Rows[i][4].ToString() });
+                    dr.RowError = "1";
+                    cds.Add(Results.Rows[i][4].ToString());
+                }
+            }
+            if (cds.Count > 0)
+            {
+                CommunicationSaveCards csc = new CommunicationSaveCards();
+                csc.dt = dt;
+                csc.ShowDialog();
+            }
         }
 
         private void LoadInterface()
