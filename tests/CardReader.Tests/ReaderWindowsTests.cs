@@ -42,11 +42,7 @@ namespace CardReader.Tests
                 {
                     FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                     if (text != null) { boxes.Add((string)text.GetValue(f)); f.DialogResult = answer; }
-                    if (f.GetType().DeclaringType == typeof(CommonDialog) && f.Visible)
-                    {
-                        f.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = exported;
-                        ((Button)f.AcceptButton).PerformClick();
-                    }
+                    SaveAs(f, exported);
                     if (!f.Visible || f.DialogResult != DialogResult.None)
                         continue;
                     if (f is ChooseRoute)

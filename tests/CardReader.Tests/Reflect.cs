@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 
 namespace CardReader.Tests
 {
@@ -29,6 +31,17 @@ namespace CardReader.Tests
             if (ps.Length == 2 && typeof(EventArgs).IsAssignableFrom(ps[1].ParameterType) && args.Length < 2)
                 args = new object[] { args.Length > 0 ? args[0] : null, EventArgs.Empty };
             return m.Invoke(o, args);
+        }
+
+        /// <summary>
+        /// Answers a shown file dialog (under Mono a Form nested in CommonDialog) with a file name; other forms are left alone.
+        /// </summary>
+        public static void SaveAs(Form f, string file)
+        {
+            if (f.GetType().DeclaringType != typeof(CommonDialog) || !f.Visible)
+                return;
+            f.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+            ((Button)f.AcceptButton).PerformClick();
         }
     }
 }
