@@ -79,6 +79,7 @@ namespace CardReader
                         if (num2 > 1)
                         {
                             System.Windows.Forms.MessageBox.Show(string.Format(cStr.GetStr("ItemEditor", "ItemNameRepeat", "The item name {0} is exists, please input a new item name"), this.textBox1.Text.Trim()), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                            return;
                         }
                         else
                         {

@@ -109,6 +109,31 @@ namespace CardReader.Tests
         }
 
         [Fact]
+        public void RefusedItemNameShowsOnlyItsMessageAndKeepsTheEditorOpen()
+        {
+            Sql("INSERT INTO ItemTable (ItemID, ItemName, ItemType) VALUES (1, 'Pressure', 0)");
+            Open<ItemManage>();
+            bool open = false;
+            dialog = f =>
+            {
+                foreach (string name in new[] { "", "Pressure", "Oil" })
+                {
+                    open = f.Visible;
+                    Get<TextBox>(f, "textBox1").Text = name;
+                    Call(f, "buttonX5_Click");
+                }
+            };
+            Call(w, "buttonItem1_Click");
+
+            Assert.True(open);
+            Assert.Equal(3, boxes.Count);
+            Assert.Contains("input the item name", boxes[0]);
+            Assert.Contains("is exists", boxes[1]);
+            Assert.Contains("has been added", boxes[2]);
+            Assert.Equal(new[] { "1|Pressure", "2|Oil" }, Rows("SELECT ItemID, ItemName FROM ItemTable ORDER BY ItemID"));
+        }
+
+        [Fact]
         public void OptionsAreAddedOneAfterAnotherAndRenamed()
         {
             Sql("INSERT INTO LogicTable (LogicID, LogicName) VALUES (1, 'Good')");
