@@ -294,6 +294,10 @@ namespace CardReader
 			{
 				MessageBox.Show(ex.Message,Text,MessageBoxButtons.OK,MessageBoxIcon.Error);
 			}
+			foreach(PatrolPlan aPlan in Plans)
+			{
+				LoadSpotPlan(aPlan.PlanID,RouteID,aPlan.GrpName);
+			}
 			// The button needs at least one shift and at least one node in advTree3.
 			buttonX26.Enabled=(listViewEx5.Items.Count>0)&(advTree3.Nodes.Count>0);
 			objCmd.Dispose();

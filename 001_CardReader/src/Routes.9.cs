@@ -613,10 +613,6 @@ namespace CardReader
             cmd.Dispose();
             buttonX27.Enabled = false;
             LoadPlan(routeID);
-            foreach (PatrolPlan plan in Plans)
-            {
-                LoadSpotPlan(plan.PlanID, routeID, plan.GrpName);
-            }
         }
 
         /// <summary>

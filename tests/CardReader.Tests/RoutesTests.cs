@@ -491,6 +491,29 @@ namespace CardReader.Tests
             Assert.Empty(boxes);
         }
 
+        [Fact]
+        public void AStoredPlanShowsItsSpotsAndInspectorWhenTheRouteIsChosenAgain()
+        {
+            Seed();
+            Sql("INSERT INTO RouteSetting (SetID, RouteID, LocusID, Orders) VALUES (1, 1, 2, 1), (2, 1, 3, 2)");
+            Sql("INSERT INTO Users (UserID, UserName, CardID, Removed) VALUES (2, 'Bob', '00000500', 0)");
+            Sql("INSERT INTO [Plan] (PlanID, RouteID, PlanName, BeginTime, EndTime, FromDate, ToDate) VALUES (1, 1, 'Morning', '2024-03-01 08:00', '2024-03-01 09:00', '2024-03-01', '2024-03-31')");
+            Sql("INSERT INTO PlanSpot (PlanSpotID, RouteID, SpotID, PlanID, FromTime, ToTime, IspectorID) VALUES (1, 1, 2, 1, '2024-03-01 08:00', '2024-03-01 08:30', 2), (2, 1, 3, 1, '2024-03-01 08:30', '2024-03-01 09:00', 2)");
+            Routes r = Open<Routes>();
+            Pick("advTree1", "1", "advTree1_NodeClick");
+            Get<DevComponents.Editors.DateTimeAdv.DateTimeInput>(r, "dateTimeInput4").Value = new DateTime(2024, 3, 1);
+            Get<DevComponents.Editors.DateTimeAdv.DateTimeInput>(r, "dateTimeInput5").Value = new DateTime(2024, 3, 31, 23, 59, 59);
+            Pick("advTree1", "3", "advTree1_NodeClick");
+            Pick("advTree1", "1", "advTree1_NodeClick");
+
+            AdvTree plans = Get<AdvTree>(r, "advTree2");
+            Assert.Equal(1, plans.Nodes.Count);
+            Node plan = plans.Nodes[0];
+            Assert.Equal("Morning", plan.Text);
+            Assert.Equal(new[] { "Gate|Bob", "Hall|Bob" }, new[] { plan.Nodes[0].Text + "|" + plan.Nodes[0].Cells[5].Text, plan.Nodes[1].Text + "|" + plan.Nodes[1].Cells[5].Text });
+            Assert.Empty(boxes);
+        }
+
         void SeedExceptionRoute()
         {
             Seed();
