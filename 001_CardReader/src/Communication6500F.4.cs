@@ -252,6 +252,8 @@ namespace CardReader
                         {
                             case (uint)G.DEVICE_TYPE.Z6500PLUS:
                             case (uint)G.DEVICE_TYPE.Z6500:
+                            case (uint)G.DEVICE_TYPE.Z6500F:
+                            case (uint)G.DEVICE_TYPE.Z6500MASS:
                             case (uint)G.DEVICE_TYPE.Z6200D:
                                 recordtmp10105 = GenRecord10105(package);
                                 string exps;

@@ -1469,20 +1469,31 @@ namespace CardReader
         }
 
         /// <summary>
-        /// The records of a GetRecord reply: count BE at data[8], then 24 bytes a record: 2 unused, user card LE,
-        /// spot card LE, seconds since 2000-01-01 LE, 5 exception IDs.
+        /// The records of a GetRecord reply: count BE at data[8], then a record: 24 bytes (number of item values LE,
+        /// user card LE, spot card LE, seconds since 2000-01-01 LE, 5 exception IDs), then 8 bytes an item value:
+        /// item ID LE, whole part LE (top bit set: negative), ten-thousandths LE, as SetSpot(CSpot10501) sends them.
         /// </summary>
         public List<CRecord10501> GenRecord(byte[] data)
         {
             List<CRecord10501> result = new List<CRecord10501>();
             int count = data.Length < 10 ? 0 : data[8] << 8 | data[9];
-            for (int at = 10; result.Count < count && data.Length >= at + 24; at += 24)
-                result.Add(new CRecord10501
+            for (int at = 10, n; result.Count < count && data.Length >= at + 24; at += 24 + 8 * n)
+            {
+                CRecord10501 r = new CRecord10501
                 {
                     UserCard = BitConverter.ToUInt32(data, at + 2).ToString("X8"),
                     CardID = BitConverter.ToUInt32(data, at + 6).ToString("X8"),
                     CheckTime = new DateTime(2000, 1, 1).AddSeconds(BitConverter.ToUInt32(data, at + 10))
-                });
+                };
+                n = BitConverter.ToUInt16(data, at);
+                for (int v = at + 24; v < at + 24 + 8 * n && data.Length >= v + 8; v += 8)
+                {
+                    uint whole = BitConverter.ToUInt32(data, v + 2);
+                    r.ItemValue.Add(new CCheckItem { ItemID = BitConverter.ToUInt16(data, v),
+                        CheckValue = ((whole & 0x7FFFFFFF) + BitConverter.ToUInt16(data, v + 6) / 10000.0) * (whole >> 31 == 0 ? 1 : -1) });
+                }
+                result.Add(r);
+            }
             return result;
         }
 

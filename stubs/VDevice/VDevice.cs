@@ -5,6 +5,7 @@
 // <VDevice>
 //   <Reader ID="258" Type="65797" Version="1.5" Clock="2024-03-05 08:09:10" PageSize="1">
 //     <Record User="12345678" Spot="00A1B2C3" Time="2024-03-05 08:09:10" Exceptions="7 9"/>  oldest first
+//     (a camera reader's record: Values="5:1 6:12.5", item ID and value of each check item of the spot)
 //     <Crash Time="2024-03-01 10:00:00"/>
 //     <Finger Slot="3">hex of the 2048-byte template</Finger>
 //     <Photo Dir="00A1B2C3" Name="00A1B2C300000000">base64 BMP</Photo>  (Dir "linknull": tied to no record)
@@ -149,10 +150,20 @@ namespace CardReader
             output.Add(0x7F);
         }
 
-        // 24 bytes: 2 unused, user card LE, spot card LE, seconds since 2000 LE, 5 exception IDs LE.
+        // 24 bytes: number of item values LE, user card LE, spot card LE, seconds since 2000 LE, 5 exception IDs LE;
+        // then 8 bytes a value of Values ("itemID:value ..."): item ID LE, whole part LE (top bit: negative), ten-thousandths LE.
         static byte[] Record(XElement r)
         {
-            byte[] b = new byte[24];
+            string[] values = ((string)r.Attribute("Values") ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            byte[] b = new byte[24 + 8 * values.Length];
+            BitConverter.GetBytes((ushort)values.Length).CopyTo(b, 0);
+            for (int i = 0; i < values.Length; i++)
+            {
+                decimal v = decimal.Parse(values[i].Split(':')[1], CultureInfo.InvariantCulture), a = Math.Abs(v);
+                BitConverter.GetBytes(ushort.Parse(values[i].Split(':')[0])).CopyTo(b, 24 + 8 * i);
+                BitConverter.GetBytes((uint)Math.Truncate(a) | (v < 0 ? 0x80000000u : 0)).CopyTo(b, 26 + 8 * i);
+                BitConverter.GetBytes((ushort)((a - Math.Truncate(a)) * 10000)).CopyTo(b, 30 + 8 * i);
+            }
             BitConverter.GetBytes(Convert.ToUInt32((string)r.Attribute("User"), 16)).CopyTo(b, 2);
             BitConverter.GetBytes(Convert.ToUInt32((string)r.Attribute("Spot"), 16)).CopyTo(b, 6);
             BitConverter.GetBytes((uint)(Time(r) - Base).TotalSeconds).CopyTo(b, 10);

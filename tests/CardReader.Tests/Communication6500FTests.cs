@@ -170,6 +170,34 @@ namespace CardReader.Tests
         }
 
         [Fact]
+        public void CameraRecordsCarryTheValuesOfTheirSpotsCheckItemsIntoOriginData()
+        {
+            SeedRoute();
+            Sql("INSERT INTO RouteCheckItem (RouteCheckItemID, RouteID, LocusID, ItemID, Orders) VALUES (1, 1, 2, 5, 1), (2, 1, 2, 6, 2)");
+            Open(G.DEVICE_TYPE.Z6800CAMERA, Record("12345678", "00A1B2C3", "2024-03-05 08:09:10").Replace("/>", " Values='5:1 6:-12.5'/>")
+                + Record("12345678", "00A1B2C4", "2024-03-05 08:19:10"));
+            PastSerialCheck(G.DEVICE_TYPE.Z6800CAMERA);
+            ReadRecords();
+            Pump(() => boxes.Contains("Data saved!"));
+
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM Origin WHERE MeterID = 258 AND RouteID = 1"));
+            Assert.Equal(new[] { "5|1.0000", "6|-12.5000" }, TestDb.Rows(cnn, "SELECT ItemID, PatrolData FROM OriginData INNER JOIN Origin ON Origin.OriginID = OriginData.OriginID WHERE Origin.CardID = '00A1B2C3' ORDER BY ItemID"));
+        }
+
+        [Fact]
+        public void Z6500FRecordsAreReadAndSaved()
+        {
+            SeedRoute();
+            Open(G.DEVICE_TYPE.Z6500F, Record("12345678", "00A1B2C3", "2024-03-05 08:09:10", "7"));
+            PastSerialCheck(G.DEVICE_TYPE.Z6500F);
+            ReadRecords();
+            Pump(() => Get<DataGridView>("dataGridViewX1").Rows.Count == 1 && !Get<bool>("isSaving"));
+
+            Assert.Equal("Broken", Get<DataGridView>("dataGridViewX1").Rows[0].Cells[6].Value);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM Origin WHERE MeterID = 258 AND RouteID = 1 AND CardID = '00A1B2C3'"));
+        }
+
+        [Fact]
         public void RouteUploadStoresSpotsCheckItemsAndTitleInTheReader()
         {
             SeedRoute();
