@@ -249,6 +249,7 @@ namespace CardReader
                     tabControl1.Tabs[3].Visible = true;
                     tabControl1.Tabs[4].Visible = true;
 
+                    Form1.GetRouteExceptions(cnn, Exceptions, _RouteID);
                     LoadBindRouteData(_RouteID);
                     if (mLastDeviceID != _DeviceID)
                     {
@@ -295,7 +296,8 @@ namespace CardReader
                     switch(_DeviceType)
                     {
                         case 65797:
-                            recordtmp10105 = GenRecord10105(package);
+                        case 66817:
+                            recordtmp10105 = _DeviceType == 66817 ? GenRecord10501(package) : GenRecord10105(package);
                             for (int u = 0; u < recordtmp10105.Count; u++)
                             {
                                 StrExp = "";
@@ -309,6 +311,12 @@ namespace CardReader
                                 }
                                 Results.Rows.Add(new object[] { (Results.Rows.Count + 1), recordtmp10105[u].CardID, FindCardName(recordtmp10105[u].CardID), recordtmp10105[u].CheckTime, recordtmp10105[u].UserCard, FindCardName(recordtmp10105[u].UserCard),StrExp  });
                                 Records10105.Add(recordtmp10105[u]);
+                            }
+                            if (Results.Rows.Count < _RecordCount)
+                            {
+                                send = xdd.GetRecord(_DeviceID, ++OpIndex);
+                                vdevice.Write(send);
+                                break;
                             }
 
                             progressBar1.Value = 0;
@@ -347,10 +355,6 @@ namespace CardReader
                             tLoop.IsEnabled = false;
                             xdd.lastCmd = XDevice.XCMD.cmdNone;
                             btnUpload.Enabled = true;                            
-                            break;
-                        case 66817:
-                            tLoop.IsEnabled = false;
-                            GenRecord10501(package);
                             break;
                     }
                     

@@ -423,11 +423,12 @@ namespace CardReader
             return rs;
         }
 
-        private CRecord10501 GenRecord10501(byte[] data)
+        /// <summary>
+        /// A camera reader's records, taken into the rows and the save as spot card, time and inspector card.
+        /// </summary>
+        private List<CRecord10105> GenRecord10501(byte[] data)
         {
-            CRecord10501 ps = new CRecord10501();
-            List<CRecord10501> rs = xdd.GenRecord(data);
-            return rs.Count > 0 ? rs[0] : ps;
+            return xdd.GenRecord(data).ConvertAll(r => new CRecord10105 { CardID = r.CardID, CheckTime = r.CheckTime, UserCard = r.UserCard });
         }
 
         /// <summary>

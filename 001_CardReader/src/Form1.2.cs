@@ -108,7 +108,7 @@ namespace CardReader
                         tabControl1.Tabs[5].Visible = true;
                         // Fills the Exceptions lookup used by GenRecord10105 to name exception
                         // codes in records.
-                        GetRouteExceptions(_RouteID);
+                        GetRouteExceptions(cnn, Exceptions, _RouteID);
                         // Per-device lists are reloaded only when a different device is connected;
                         // mLastRow = -1 makes the spot grid reload its exceptions on the next
                         // selection.
@@ -788,7 +788,7 @@ namespace CardReader
             return 0;
         }
 
-        private void GetRouteExceptions(ulong RouteID)
+        internal static void GetRouteExceptions(SqlConnection cnn, string[] Exceptions, ulong RouteID)
         {
             int index = 0;
             using (SqlCommand cmd = new SqlCommand())

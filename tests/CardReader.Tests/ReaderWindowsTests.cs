@@ -85,9 +85,9 @@ namespace CardReader.Tests
 
         XElement Reader() { return XDocument.Load(state).Root.Element("Reader"); }
 
-        void Open(Form window, string content = "")
+        void Open(Form window, string content = "", string type = "65797")
         {
-            File.WriteAllText(state, "<VDevice><Reader ID='" + ID + "' Type='65797' Version='1.5'>" + content + "</Reader></VDevice>");
+            File.WriteAllText(state, "<VDevice><Reader ID='" + ID + "' Type='" + type + "' Version='1.5'>" + content + "</Reader></VDevice>");
             w = window;
             w.Show();
             closer.Start();
@@ -275,7 +275,41 @@ namespace CardReader.Tests
             Call(Get<Button>("btnExportData"), "OnClick", EventArgs.Empty);
 
             Assert.Contains("File exported, do you want to open it now?", boxes);
-            Assert.Equal(new[] { "1\t00A1B2C3\tGate\t" + new DateTime(2024, 3, 5, 8, 9, 10) + "\t12345678\tBob\t" }, File.ReadAllLines(exported));
+            Assert.Equal(new[] { "1\t00A1B2C3\tGate\t" + new DateTime(2024, 3, 5, 8, 9, 10) + "\t12345678\tBob\tBroken Dirty" }, File.ReadAllLines(exported));
+        }
+
+        const string ThreeRecords = "<Record User='12345678' Spot='00A1B2C3' Time='2024-03-05 08:09:10' Exceptions='7'/>"
+            + "<Record User='12345678' Spot='00A1B2C3' Time='2024-03-05 08:19:10'/><Record User='12345678' Spot='00A1B2C3' Time='2024-03-05 08:29:10' Exceptions='8 7'/>";
+
+        // Reads as Initialize does, from a reader answering one record a page (the stand-in's default), and waits for the save.
+        DataGridView Read6800(string type = "65797")
+        {
+            SeedRoute();
+            Open(new Communication6800(), ThreeRecords, type);
+            Call(w, "btnInitialize_Click", null, EventArgs.Empty);
+            Pump(() => Get<Button>("btnExportData").Enabled && !Get<bool>("isSaving"));
+            return Get<DataGridView>("dataGridViewX1");
+        }
+
+        [Fact]
+        public void Comm6800_ReaderAnsweringAPageAtATimeIsReadAndSavedWhole()
+        {
+            Assert.Equal(3, Read6800().Rows.Count);
+            Assert.Equal(new[] { "08:09:10", "08:19:10", "08:29:10" }, TestDb.Rows(cnn, "SELECT Time FROM Origin WHERE MeterID = 258 ORDER BY Time", "|", "HH:mm:ss"));
+        }
+
+        [Fact]
+        public void Comm6800_RowsNameTheRouteExceptionsOfTheirRecords()
+        {
+            Assert.Equal(new[] { "Broken", "", "Dirty" + Environment.NewLine + "Broken" }, Read6800().Rows.Cast<DataGridViewRow>().Select(r => r.Cells[6].Value));
+        }
+
+        [Fact]
+        public void Comm6800_CameraReaderRecordsAreShownAndSaved()
+        {
+            Assert.Equal(new[] { "Gate|Bob", "Gate|Bob", "Gate|Bob" }, Read6800("66817").Rows.Cast<DataGridViewRow>().Select(r => r.Cells[2].Value + "|" + r.Cells[5].Value));
+            Assert.Equal(new[] { "00A1B2C3|12345678|08:09:10", "00A1B2C3|12345678|08:19:10", "00A1B2C3|12345678|08:29:10" },
+                TestDb.Rows(cnn, "SELECT CardID, PatrolMan, Time FROM Origin WHERE MeterID = 258 AND RouteID = 1 ORDER BY Time", "|", "HH:mm:ss"));
         }
 
         [Fact]
