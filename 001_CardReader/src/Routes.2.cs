@@ -185,13 +185,13 @@ namespace CardReader
 
             DateTime input = DateTime.Now;
             DateTime dtstart = new DateTime(input.Year, DateTime.Now.Month, 1);
-            // The From/To inputs span one whole fixed month, from its first second to its last,
+            // The From/To inputs span this whole month, from its first second to its last,
             // and the date selector below is set to the same year and month.
-            dateTimeInput4.Value = new DateTime(2000, 1, 1, 0, 0, 0);
+            dateTimeInput4.Value = dtstart;
             DateTime dtend = dtstart.AddMonths(1).AddDays(-1);
-            dateTimeInput5.Value = new DateTime(2000, 1, 31, 23, 59, 59);
-            stanyDateSelector1.Year = 2000;
-            stanyDateSelector1.Month = 1;
+            dateTimeInput5.Value = new DateTime(dtend.Year, dtend.Month, dtend.Day, 23, 59, 59);
+            stanyDateSelector1.Year = input.Year;
+            stanyDateSelector1.Month = input.Month;
             dateTimeInput6.Value = DateTime.Now;
 
             //view plan

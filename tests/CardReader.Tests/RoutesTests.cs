@@ -492,18 +492,16 @@ namespace CardReader.Tests
         }
 
         [Fact]
-        public void AStoredPlanShowsItsSpotsAndInspectorWhenTheRouteIsChosenAgain()
+        public void AStoredPlanOfThisMonthShowsItsSpotsAndInspectorWhenTheWindowOpensAndItsRouteIsChosen()
         {
             Seed();
             Sql("INSERT INTO RouteSetting (SetID, RouteID, LocusID, Orders) VALUES (1, 1, 2, 1), (2, 1, 3, 2)");
             Sql("INSERT INTO Users (UserID, UserName, CardID, Removed) VALUES (2, 'Bob', '00000500', 0)");
-            Sql("INSERT INTO [Plan] (PlanID, RouteID, PlanName, BeginTime, EndTime, FromDate, ToDate) VALUES (1, 1, 'Morning', '2024-03-01 08:00', '2024-03-01 09:00', '2024-03-01', '2024-03-31')");
-            Sql("INSERT INTO PlanSpot (PlanSpotID, RouteID, SpotID, PlanID, FromTime, ToTime, IspectorID) VALUES (1, 1, 2, 1, '2024-03-01 08:00', '2024-03-01 08:30', 2), (2, 1, 3, 1, '2024-03-01 08:30', '2024-03-01 09:00', 2)");
+            DateTime first = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
+            string from = first.ToString("yyyy-MM-dd"), to = first.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd");
+            Sql("INSERT INTO [Plan] (PlanID, RouteID, PlanName, BeginTime, EndTime, FromDate, ToDate) VALUES (1, 1, 'Morning', '" + from + " 08:00', '" + from + " 09:00', '" + from + "', '" + to + "')");
+            Sql("INSERT INTO PlanSpot (PlanSpotID, RouteID, SpotID, PlanID, FromTime, ToTime, IspectorID) VALUES (1, 1, 2, 1, '" + from + " 08:00', '" + from + " 08:30', 2), (2, 1, 3, 1, '" + from + " 08:30', '" + from + " 09:00', 2)");
             Routes r = Open<Routes>();
-            Pick("advTree1", "1", "advTree1_NodeClick");
-            Get<DevComponents.Editors.DateTimeAdv.DateTimeInput>(r, "dateTimeInput4").Value = new DateTime(2024, 3, 1);
-            Get<DevComponents.Editors.DateTimeAdv.DateTimeInput>(r, "dateTimeInput5").Value = new DateTime(2024, 3, 31, 23, 59, 59);
-            Pick("advTree1", "3", "advTree1_NodeClick");
             Pick("advTree1", "1", "advTree1_NodeClick");
 
             AdvTree plans = Get<AdvTree>(r, "advTree2");
