@@ -314,7 +314,8 @@ namespace CardReader
                             }
                             if (Results.Rows.Count < _RecordCount)
                             {
-                                send = xdd.GetRecord(_DeviceID, ++OpIndex);
+                                OpIndex += recordtmp10105.Count;
+                                send = xdd.GetRecord(_DeviceID, OpIndex);
                                 vdevice.Write(send);
                                 break;
                             }

@@ -85,9 +85,9 @@ namespace CardReader.Tests
 
         XElement Reader() { return XDocument.Load(state).Root.Element("Reader"); }
 
-        void Open(Form window, string content = "", string type = "65797")
+        void Open(Form window, string content = "", string type = "65797", int pageSize = 1)
         {
-            File.WriteAllText(state, "<VDevice><Reader ID='" + ID + "' Type='" + type + "' Version='1.5'>" + content + "</Reader></VDevice>");
+            File.WriteAllText(state, "<VDevice><Reader ID='" + ID + "' Type='" + type + "' Version='1.5' PageSize='" + pageSize + "'>" + content + "</Reader></VDevice>");
             w = window;
             w.Show();
             closer.Start();
@@ -281,18 +281,18 @@ namespace CardReader.Tests
         const string ThreeRecords = "<Record User='12345678' Spot='00A1B2C3' Time='2024-03-05 08:09:10' Exceptions='7'/>"
             + "<Record User='12345678' Spot='00A1B2C3' Time='2024-03-05 08:19:10'/><Record User='12345678' Spot='00A1B2C3' Time='2024-03-05 08:29:10' Exceptions='8 7'/>";
 
-        // Reads as Initialize does, from a reader answering one record a page (the stand-in's default), and waits for the save.
+        // Reads as Initialize does, from a reader answering two records a page, and waits for the save.
         DataGridView Read6800(string type = "65797")
         {
             SeedRoute();
-            Open(new Communication6800(), ThreeRecords, type);
+            Open(new Communication6800(), ThreeRecords, type, 2);
             Call(w, "btnInitialize_Click", null, EventArgs.Empty);
             Pump(() => Get<Button>("btnExportData").Enabled && !Get<bool>("isSaving"));
             return Get<DataGridView>("dataGridViewX1");
         }
 
         [Fact]
-        public void Comm6800_ReaderAnsweringAPageAtATimeIsReadAndSavedWhole()
+        public void Comm6800_ReaderAnsweringSeveralRecordsAPageIsReadAndSavedWhole()
         {
             Assert.Equal(3, Read6800().Rows.Count);
             Assert.Equal(new[] { "08:09:10", "08:19:10", "08:29:10" }, TestDb.Rows(cnn, "SELECT Time FROM Origin WHERE MeterID = 258 ORDER BY Time", "|", "HH:mm:ss"));
