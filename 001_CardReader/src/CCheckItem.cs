@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Globalization;
 using Comm6091;
 
 namespace CardReader
@@ -138,9 +139,9 @@ namespace CardReader
                 }
             }
 
-            // Text is parsed with the current culture, so the result depends on the decimal
-            // separator in use.
-            double actvalue = Double.Parse(utype + "." + f100);
+            // Text is parsed with the invariant culture, so the dot is always the decimal
+            // separator.
+            double actvalue = Double.Parse(utype + "." + f100.ToString("D4"), CultureInfo.InvariantCulture);
             return actvalue;
         }
 
