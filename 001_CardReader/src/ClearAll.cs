@@ -36,6 +36,7 @@ namespace CardReader
 		private DevComponents.DotNetBar.Controls.CheckBoxX cbFinger;
         private DevComponents.DotNetBar.Controls.CheckBoxX cbPhoto;
         private List<ClearDataType> ClearList = new List<ClearDataType>();
+        private bool clearFailed;
 
 		public ClearAll()
 		{
@@ -214,9 +215,10 @@ namespace CardReader
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-
+                        clearFailed = true;
+                        MessageBox.Show(ex.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
                 }
             }
@@ -268,6 +270,7 @@ namespace CardReader
 
             // The list is rebuilt on each click so earlier selections do not carry over.
             ClearList.Clear();
+            clearFailed = false;
 
             // 确定要执行的清除清求
             if (cbSpots.Checked)
@@ -333,9 +336,9 @@ namespace CardReader
             }
 
 
-            // The form closes with OK only when at least one kind was run. Otherwise it stays
-            // open.
-            if (ClearList.Count > 0)
+            // The form closes with OK only when at least one kind was run and none failed.
+            // Otherwise it stays open.
+            if (ClearList.Count > 0 && !clearFailed)
             {
                 this.DialogResult = DialogResult.OK;
                 this.Close();
