@@ -130,9 +130,9 @@ namespace CardReader
                         else
                         {
                             // For every-few-days plans Days[0] is the cycle length. It must not be
-                            // 0, or this modulo throws. Example: 7 days in, cycle 3, 2 inspectors:
-                            // 7 % 3 % 2 = 1.
-                            signIndex = (int)days % rt.Days[0] % rt.Inspectors.Count;
+                            // 0, or this division throws. Example: 7 days in, cycle 3, 2 inspectors:
+                            // 7 / 3 % 2 = 0.
+                            signIndex = (int)days / rt.Days[0] % rt.Inspectors.Count;
                         }
                     }
                     else
@@ -458,6 +458,7 @@ namespace CardReader
                                         {
                                             if (cd.RouteID == rt.RouteID && cd.CardID == cs.SpotCard && cd.CheckTime >= fromT.AddMinutes(-rt.MaxDelay) && cd.CheckTime <= ColdTime.AddMinutes(rt.MaxDelay))
                                             {
+                                                fingerSign.OriginID = cd.OriginID;
                                                 if (cd.CheckTime >= fromT.AddMinutes(-rt.MinDelay) && cd.CheckTime <= ColdTime.AddMinutes(rt.MinDelay))
                                                 {
                                                     tmpods.Add(cd);
@@ -788,6 +789,7 @@ namespace CardReader
                                         {
                                             if (cd.CardID == cs.SpotCard && cd.CheckTime >= fromT.AddMinutes(-rt.MaxDelay) && cd.CheckTime <= ColdTime.AddMinutes(rt.MaxDelay))
                                             {
+                                                fingerSign.OriginID = cd.OriginID;
                                                 if (cd.CheckTime >= fromT.AddMinutes(-rt.MinDelay) && cd.CheckTime <= ColdTime.AddMinutes(rt.MinDelay))
                                                 {
                                                     tmpods.Add(cd);
