@@ -953,10 +953,10 @@ namespace CardReader
 
 
             SqlCommand cmd = new SqlCommand();
-            // The grid row index is used directly on the DataTable rows. This holds only while the
-            // grid shows the rows in table order.
-            DataTable dt = (DataTable)dataGridViewX1.DataSource;
-            string PlanID = dt.Rows[dataGridViewX1.CurrentRow.Index]["PlanID"].ToString();
+            // The plan is the data row bound to the current grid row, so it matches whatever
+            // order the grid shows; it is also the row taken out of the grid below.
+            DataRowView plan = (DataRowView)dataGridViewX1.CurrentRow.DataBoundItem;
+            string PlanID = plan["PlanID"].ToString();
 
             if (MessageBox.Show(cStr.GetStr(mName, "AskRemovePlan", "Are you sure to remove the selected schedual?"), "", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
@@ -979,7 +979,7 @@ namespace CardReader
                     cmd.CommandText = "Delete From PlanStationSpaceCollections Where PlanID=@p0";
                     cmd.ExecuteNonQuery();
 
-                    dataGridViewX1.Rows.RemoveAt(dataGridViewX1.CurrentRow.Index);
+                    plan.Delete();
                 }
                 catch (Exception exp)
                 {
