@@ -131,9 +131,8 @@ namespace CardReader
 
             SqlCommand cmd = new SqlCommand();
             
-            System.Data.DataTable tb = (System.Data.DataTable)this.dataGridViewX1.DataSource;
-            // The plan ID is read from the bound DataTable at the grid's current row index.
-            SelPlanID = tb.Rows[this.dataGridViewX1.CurrentRow.Index]["PlanID"].ToString();
+            // The plan ID is read from the data row bound to the grid's current row.
+            SelPlanID = ((DataRowView)this.dataGridViewX1.CurrentRow.DataBoundItem)["PlanID"].ToString();
 
             PrepareEdit();
 
