@@ -33,7 +33,7 @@ namespace CardReader
                 cnn.ConnectionString = con.GetSqlConnection();
                 cnn.Open();
             }
-            catch (System.Exception ) { }
+            catch (System.Exception ex) { System.Windows.Forms.MessageBox.Show(ex.Message, mName, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error); }
 		}
 
 
