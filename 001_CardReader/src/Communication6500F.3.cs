@@ -61,7 +61,7 @@ namespace CardReader
         private void ShowMsg(Panel panel, Label lable, string text)
         {
             panel.Visible = true;
-            label1.Text = text;
+            lable.Text = text;
         }
 
         private void ToDeviceType(UInt32 DeviceTypeID)
