@@ -25,8 +25,9 @@ namespace CardReader
             try
             {
                 // A reply has arrived, so the link is free and the retry counter starts again from
-                // zero for the next request.
+                // zero for the next request. A resent frame carries the earlier count forward.
                 isBusy = false;
+                int lastRetry = RetryCount;
                 RetryCount = 0;
                 // Each case must leave lastCmd consistent. WritePort is given xdd.lastCmd, so the
                 // case that handles the next reply is the one for the command just built.
@@ -326,9 +327,10 @@ namespace CardReader
                                 try { progressBar1.Value += recordtmp10105.Count; }
                                 catch { }
 
-                                // Paging stops when the table holds _RecordCount rows. OpIndex
-                                // moves by the size of the batch just parsed, not by one.
-                                if (Results.Rows.Count < _RecordCount)
+                                // Paging stops when the table holds _RecordCount rows or a page
+                                // yields no records. OpIndex moves by the size of the batch just
+                                // parsed, not by one.
+                                if (Results.Rows.Count < _RecordCount && recordtmp10105.Count > 0)
                                 {
                                     OpIndex += recordtmp10105.Count;
                                     package = xdd.GetRecord(_DeviceID, OpIndex);
@@ -572,7 +574,7 @@ namespace CardReader
                                             if (SetOptionItem(OpIndex) < 0)
                                             {
                                                 OpIndex = -1;
-                                                if (SetOptionItem(OpIndex) < 0)
+                                                if (SetUnit(OpIndex) < 0)
                                                 {
 
                                                     panelProg.Visible = false;
@@ -595,10 +597,10 @@ namespace CardReader
                                     isReading = false;
                                     // Resending is capped by RetryCount. When the cap is reached,
                                     // nothing more is sent and the chain stops where it is.
-                                    if (RetryCount < 5)
+                                    if (lastRetry < 5)
                                     {
                                         WritePort(xdd.lastCmdData, xdd.lastCmd);
-                                        RetryCount++;
+                                        RetryCount = lastRetry + 1;
                                     }
                                 }
                                 #endregion
@@ -678,10 +680,10 @@ namespace CardReader
                                 }
                                 else
                                 {
-                                    if (RetryCount < 5)
+                                    if (lastRetry < 5)
                                     {
                                         WritePort(xdd.lastCmdData, xdd.lastCmd);
-                                        RetryCount++;
+                                        RetryCount = lastRetry + 1;
                                     }
                                 }
                                 #endregion
@@ -1000,13 +1002,15 @@ namespace CardReader
             }
             if (m != 0)
             {
+                long saved = m;
+                m = 0;
 
                 // The search uses the first matching entry in CrashLog order. If the list is
                 // oldest first, for example, a stored time matching entry 4 gives a start index of
                 // 5.
                 for (int n = 0; n < CrashLog.Count; n++)
                 {
-                    if (CrashLog[n].CrashTimeInt == m)
+                    if (CrashLog[n].CrashTimeInt == saved)
                     {
                         m = n + 1;
                         break;
