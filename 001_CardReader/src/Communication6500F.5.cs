@@ -236,7 +236,6 @@ namespace CardReader
                             cmd.CommandText = string.Format("INSERT INTO Origin (OriginID, UserID, CardID, PatrolMan, Time, MeterID, RouteID, isAgent) VALUES ({0}, {1}, @CardID, @PatrolMan, @Time, {2}, {3}, {4})",
                                 OriginID, UserInfo.UserID, _DeviceID, _RouteID, Records10105[i].IsAuthorized ? 0 : 1);
                             cmd.ExecuteNonQuery();
-                            OriginID++;
                         }
                         else
                         {
@@ -262,6 +261,10 @@ namespace CardReader
                         }
 
                         Records10105[i].OriginID = OriginID.ToString();
+                        if (!UserInfo.IsAutoMode)
+                        {
+                            OriginID++;
+                        }
 
                         Application.DoEvents();
                     }
