@@ -462,7 +462,7 @@ namespace CardReader
 					#region 常规模式接受数据
 
 					// Without auto mode, OriginIDs are numbered on the client from GetNewIDx and
-					// increase by one per record, even when an insert fails. With auto mode, the
+					// increase by one per record. With auto mode, the
 					// database identity assigns them.
 					if (UserInfo.IsAutoMode == false)
 					{
@@ -507,10 +507,13 @@ namespace CardReader
 								}
 								catch (Exception ex)
 								{
+									cnx.Close();
+									cnx.Dispose();
+									MessageBox.Show(ex.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+									return;
 								}
 
-								// The counter moves on even after a failed insert, which leaves
-								// gaps in OriginID rather than reusing a number.
+								// The counter moves on to the next record's OriginID.
 								lOriginID++;
 								Application.DoEvents();
 							}
