@@ -601,15 +601,17 @@ namespace CardReader
             t.Tick -= new EventHandler(tGetFinger_Tick);
             t.IsEnabled = false;
             // Like clearing records, this requires the UpdateFinger right, except for user 1. The
-            // panel disabled above is not re-enabled on these early returns.
+            // panel disabled above is re-enabled on these early returns.
             if (!UserInfo.UserRight.UpdateFinger && UserInfo.UserID != 1)
             {
                 MessageBox.Show(cStr.GetStr("Global", "NoRight", "Sorry, You have insufficient jurisdiction!"), Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                panelFingerOperate.Enabled = true;
                 return;
             }
             if (isBusy)
             {
                 MessageBox.Show(cStr.GetStr("Global", "Busy", "Data processing....Please wait"));
+                panelFingerOperate.Enabled = true;
                 return;
             }
             tOut.Enabled = false;
