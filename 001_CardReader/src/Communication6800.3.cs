@@ -125,7 +125,7 @@ namespace CardReader
                 }
                 // With no fingers left in the row, nothing is saved, so stale bindings for this
                 // user stay in the database.
-                if (s.Length > 0)
+                if (s.Length > 0 && dataGridView1.Rows[e.RowIndex].Cells[4].Value.ToString().Trim() == dragItem.SubItems[1].Text.Trim())
                 {
                     s = s.Trim().Replace(' ', ',');
                     // Assumes the dragged item is the list's first selected item; the display name
@@ -218,13 +218,19 @@ namespace CardReader
             // first one and tLoop is expected to send the rest, stepping OpIndex up to
             // upFingers.Count.
             upFingers = LoadFingerData(cboFingerDevice.SelectedItem.ToString());
+            if (upFingers.Count == 0)
+            {
+                MessageBox.Show(cStr.GetStr(mName, "NoUpdateFingers", "Please check at least one fingerprint from database fingerprint list"), "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                CFlash.FlashControl(lstFingerFromDB, Color.Red);
+                return;
+            }
 
             progressBar2.Value = 0;
             progressBar2.Maximum = upFingers.Count;
             progressBar2.Visible = true;
             OpIndex = 0;
 
-            // upFingers[0] is read without a count check; an empty result here throws. FingerID is
+            // upFingers[0] is the first finger sent; the list is known to be non-empty here. FingerID is
             // narrowed to ushort for the device frame.
             byte[] buffer = xdd.SetFingerprintdData(_DeviceID, (ushort)upFingers[OpIndex].FingerID, upFingers[OpIndex].Data);
             tLoop.IsEnabled = true;
@@ -601,10 +607,10 @@ namespace CardReader
 
                     cmd.CommandText = "SELECT SpotOptionItemGroup.ItemID, SpotOptionItemGroup.SpotOptionItemGroupID, LogicTable.LogicName, SpotOptionItemGroup.LogicOptionID FROM RouteCheckItem LEFT OUTER JOIN SpotOptionItemGroup ON dbo.RouteCheckItem.RouteID = SpotOptionItemGroup.RouteID AND RouteCheckItem.ItemID = SpotOptionItemGroup.ItemID LEFT OUTER JOIN RouteLogicItems INNER JOIN LogicTable ON dbo.RouteLogicItems.LogicID = LogicTable.LogicID ON SpotOptionItemGroup.RouteID = RouteLogicItems.RouteID AND SpotOptionItemGroup.LogicOptionID = RouteLogicItems.RouteLogicItemID Where SpotOptionItemGroup.SpotID = " + pId + " And SpotOptionItemGroup.RouteID = " + _RouteID + " And RouteCheckItem.RouteCheckItemID = @RouteCheckItemID";
                     cmd.Parameters.AddWithValue("@RouteCheckItemID", listViewEx1.SelectedItems[0].Name);
-                    SqlDataReader read = cmd.ExecuteReader();
                     // DefaultValue is stored as a number such as "2.0"; it is cut to "2" so it can
                     // match LogicOptionID and bold the default option.
                     string selIndex = ((int)double.Parse(listViewEx1.SelectedItems[0].SubItems[1].Tag.ToString())).ToString();
+                    SqlDataReader read = cmd.ExecuteReader();
                     while (read.Read())
                     {
                         ListViewItem item = new ListViewItem();
