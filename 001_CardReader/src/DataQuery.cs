@@ -185,6 +185,11 @@ namespace CardReader
 
 		private void linkLabel1_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
+			if (comboTree1.SelectedIndex < 0)
+			{
+				MessageBox.Show(cStr.GetStr(mName, "NoRoute", "Please choose a patrol route to view the patrol information."), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+				return;
+			}
 			buttonX1.Enabled = false;
 			buttonX2.Enabled = false;
 			buttonX3.Enabled = false;
@@ -287,7 +292,7 @@ namespace CardReader
 			if (checkBoxX5.Checked == true)
 			{
 				if (strFilterSql.Length == 0)
-					strFilterSql = " ItemType=1 And PatrolData<>DefaultValue";
+					strFilterSql = " (ItemType=1 And PatrolData<>DefaultValue) OR (ItemType=0 And (PatrolData<MinValue OR PatrolData>MaxValue))";
 				else
 					strFilterSql = strFilterSql + " OR (ItemType=1 And PatrolData<>DefaultValue) OR (ItemType=0 And (PatrolData<MinValue OR PatrolData>MaxValue))";
 			}
@@ -350,8 +355,8 @@ namespace CardReader
 			}
 
 			// A separate SqlConnection is opened because SqlBulkCopy needs a SqlConnection. The
-			// form's OleDb connection cannot serve it. This connection is not closed in the code
-			// shown.
+			// form's OleDb connection cannot serve it. This connection is closed before the method
+			// returns.
 			cnn2.Open();
 
 			SqlCommand mCmd = new SqlCommand();
@@ -479,6 +484,12 @@ namespace CardReader
 			mAda.Fill(Report);
 
 			#endregion
+
+			mBulk.Close();
+			mAda.Dispose();
+			mCmd.Dispose();
+			cnn2.Close();
+			cnn2.Dispose();
 
 			return Report.Rows.Count;
 		}
