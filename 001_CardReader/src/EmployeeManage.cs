@@ -1020,7 +1020,8 @@ namespace CardReader
             // Users still pointing at the deleted team are reset to TeamID 0.
             cmm.CommandText = "Update Users Set TeamID=0 Where TeamID=" + advTree1.SelectedNode.Name;
             cmm.ExecuteNonQuery();
-            // Membership links are deleted for the selected team only.
+            // Membership links of the selected team are deleted here; sub-team links go in
+            // DeleteTeamRecursion.
             cmm.CommandText = "DELETE FROM PatrolTeamMember WHERE PatrolTeamID=" + advTree1.SelectedNode.Name;
             cmm.ExecuteNonQuery();
             advTree1.SelectedNode.Remove();
@@ -1047,6 +1048,8 @@ namespace CardReader
                     cmm.Connection = cnn;
                     cmm.ExecuteNonQuery();
                     cmm.CommandText = "Update Users Set TeamID=0 Where TeamID=" + myNode.Nodes[i - 1].Name;
+                    cmm.ExecuteNonQuery();
+                    cmm.CommandText = "DELETE FROM PatrolTeamMember WHERE PatrolTeamID=" + myNode.Nodes[i - 1].Name;
                     cmm.ExecuteNonQuery();
                     myNode.Nodes[i - 1].Remove();
                 }
@@ -1171,7 +1174,7 @@ namespace CardReader
                         return;
                     }
                     SetNoneGroup(advTree1.SelectedNode.Name);
-                    LoadUsers(0);
+                    LoadUserNotInCurrentTeam(advTree1.SelectedNode.Name);
                     break;
                 default:
                     break;
