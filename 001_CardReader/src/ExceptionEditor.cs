@@ -171,16 +171,18 @@ namespace CardReader
         {
             LoadInterface();
 
-            // If opening the connection fails the error is swallowed and the dialog stays open, so
-            // the later commands fail on Save and show their message.
+            // If opening the connection fails the error is shown and the dialog closes.
             CConnection myConn = new CConnection(Application.StartupPath);
             try
             {
                 cnn.ConnectionString = myConn.GetSqlConnection();
                 cnn.Open();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                DialogResult = DialogResult.Cancel;
+                BeginInvoke(new MethodInvoker(Close));
                 return;
             }
         }
