@@ -177,9 +177,8 @@ namespace CardReader
                                 progressBar1.Value += recordtmp10105.Count;
 
                                 // Paging continues until the rows collected reach the count the
-                                // device reported. A page that yields no records asks for the next
-                                // index rather than ending.
-                                if (Results.Rows.Count < _RecordCount)
+                                // device reported. A page that yields no records ends the read.
+                                if (Results.Rows.Count < _RecordCount && recordtmp10105.Count > 0)
                                 {
                                     req = xdd.GetRecord(_DeviceID, ++OpIndex);
                                     tLoop.IsEnabled = true;
@@ -232,6 +231,12 @@ namespace CardReader
 
                             tLoop.IsEnabled = true;
                             vdevice.Write(req);
+                        }
+                        else
+                        {
+                            tLoop.IsEnabled = false;
+                            isReading = false;
+                            xdd.lastCmd = XDevice.XCMD.cmdNone;
                         }
                     }
                     break;
@@ -349,6 +354,12 @@ namespace CardReader
             {
                 // Reads are appended to DataBuff until a complete frame shows up, since one reply
                 // may take several ticks.
+                if (buffIndex + sz > DataBuff.Length)
+                {
+                    byte[] grown = new byte[buffIndex + sz];
+                    Array.Copy(DataBuff, grown, buffIndex);
+                    DataBuff = grown;
+                }
                 Array.Copy(mb, 0, DataBuff, buffIndex, sz);
                 buffIndex += sz;
 
