@@ -290,13 +290,12 @@ namespace CardReader
 						DataTable dt = pParent.DataSource as DataTable;
 						if( dt != null )
 						{
-							// This writes to the DataTable row at the grid's selected index. It
-							// needs a selected row, and that index must match the same row in the
-							// table.
-							int row = pParent.SelectedRows[0].Index;
-							dt.Rows[row]["CardID"] = textBoxX2.Text.Trim().ToUpper();
-							dt.Rows[row]["Name"] = textBoxX1.Text.Trim();
-							dt.Rows[row]["Comments"] = textBoxX3.Text.Trim();
+							// This writes to the DataTable row bound to the grid's selected row. It
+							// needs a selected row.
+							DataRow row = ((DataRowView)pParent.SelectedRows[0].DataBoundItem).Row;
+							row["CardID"] = textBoxX2.Text.Trim().ToUpper();
+							row["Name"] = textBoxX1.Text.Trim();
+							row["Comments"] = textBoxX3.Text.Trim();
 						}
 					}
 
