@@ -99,11 +99,11 @@ namespace CardReader
         }
 
         /// <summary>
-        /// Only user 1 gets past the first check, so the AddUser test below applies only to user 1.
+        /// User 1, or an operator with the AddUser right on the user list, gets past the first check.
         /// </summary>
         private void buttonItem1_Click(object sender, EventArgs e)
         {
-            if (UserInfo.UserID != 1)
+            if ((UserInfo.UserID != 1) && !((this.pIndex == 1) && UserInfo.UserRight.AddUser))
             {
                 MessageBox.Show(cStr.GetStr("Global", "NoRight", "Sorry, You have insufficient jurisdiction!"), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
