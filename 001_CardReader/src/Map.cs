@@ -51,6 +51,8 @@ namespace CardReader
             for (int i = 0; i < SpotList.Count; i++)
             {
             }
+            g.Dispose();
+            PB.Dispose();
         }
 
         /// <summary>
