@@ -78,11 +78,11 @@ namespace CardReader
 
             //默认将检查起始时间定为每个月的1日到月底
             DateTime d;
-            // The default range runs from the 1st of the current month to its last day. Both
-            // values are at 00:00, so the end time itself is at midnight of the last day.
+            // The default range runs from the 1st of the current month to its last day. The start
+            // is at 00:00 and the end is at 23:59:59 of the last day.
             d = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
             dateTimeInput1.Value = d;
-            d = d.AddMonths(1).AddDays(-1);
+            d = d.AddMonths(1).AddSeconds(-1);
             dateTimeInput2.Value = d;
 
             listViewEx1.Columns[0].Text = cStr.GetStr(mName, "CheckSpot", "Check Spot");
