@@ -20,8 +20,7 @@ namespace CardReader
         private System.Xml.XmlDocument report = new XmlDocument();
         public ReportCreator(string TemplateFileName)
         {
-            // A missing template throws. If the file exists but fails to load, the document stays
-            // empty, so AddField finds no Report element and writes no file.
+            // A missing template throws. A template that exists but fails to load also throws.
             if (File.Exists(TemplateFileName))
             {
                 TmpName = TemplateFileName;
@@ -29,8 +28,10 @@ namespace CardReader
                 {
                     report.Load(TemplateFileName);
                 }
-                catch (Exception)
-                { }
+                catch (Exception ex)
+                {
+                    throw new Exception("Report template file could not be loaded", ex);
+                }
             }
             else
             {
