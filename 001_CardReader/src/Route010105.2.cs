@@ -94,7 +94,7 @@ namespace CardReader
 
         /// <summary>
         /// Inserts one RouteSetting row for each ticked spot and appends it to the spot tree.
-        /// Orders continues from the current number of nodes in the tree. The first failing insert
+        /// Orders continues after the current number of nodes in the tree. The first failing insert
         /// stops the loop and shows the message, while the rows inserted before it stay in the
         /// database.
         /// </summary>
@@ -102,7 +102,7 @@ namespace CardReader
         {
             using (SqlCommand cmd = new SqlCommand { Connection = cnn })
             {
-                int order = tvwSpots.Nodes.Count;
+                int order = tvwSpots.Nodes.Count + 1;
                 try
                 {
                     dgAvailableSpots.EndEdit();
@@ -261,7 +261,7 @@ namespace CardReader
 
         /// <summary>
         /// Only a cell with empty text is treated as the fingerprint checkbox. Its checked state is
-        /// stored as 1 or 0 for the selected route and spot.
+        /// stored as 1 or 0 for the selected route and the clicked spot.
         /// </summary>
         private void tvwSpots_AfterCheck(object sender, AdvTreeCellEventArgs e)
         {
@@ -272,7 +272,7 @@ namespace CardReader
                     cmd.CommandText = "UPDATE RouteSetting SET IsFingerCheck=@IsFingerCheck WHERE RouteID=@RouteID AND LocusID=@LocusID";
                     cmd.Parameters.AddWithValue("@IsFingerCheck", e.Cell.Checked ? 1 : 0);
                     cmd.Parameters.AddWithValue("@RouteID", tvwRoute.SelectedNode.Name);
-                    cmd.Parameters.AddWithValue("@LocusID", tvwSpots.SelectedNode.Name);
+                    cmd.Parameters.AddWithValue("@LocusID", e.Cell.Parent.Name);
                     cmd.ExecuteNonQuery();
                 }
             }
