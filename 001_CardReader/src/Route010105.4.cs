@@ -164,6 +164,10 @@ namespace CardReader
         /// </summary>
         private void btnClearExceptionsG_Click(object sender, EventArgs e)
         {
+            if (tvwRoute.SelectedNode == null)
+            {
+                return;
+            }
             if (!UserInfo.ComfirmRouteRight(tvwRoute.SelectedNode.Name, CardReader.UserInfo.UserRight.SetRoute))
             {
                 MessageBox.Show(cStr.GetStr("Global", "NoRight", "Sorry, You have insufficient jurisdiction!"), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
