@@ -267,7 +267,7 @@ namespace CardReader
 				objCmd.CommandText="SELECT PlanID, RouteID, BeginTime, EndTime, NextDay, PlanName,NextDay1 FROM [Plan] WHERE RouteID = "+RouteID
 					+" And FromDate between '"+UserInfo.GetTimeAsDBFormat(FromDate)+"' And '"+UserInfo.GetTimeAsDBFormat(ToDate)+"'"
 					+" And ToDate Between '"+UserInfo.GetTimeAsDBFormat(FromDate)+"' And '"+UserInfo.GetTimeAsDBFormat(ToDate)+"' Order By BeginTime";
-				OleDbDataReader aReader=objCmd.ExecuteReader();
+				using(OleDbDataReader aReader=objCmd.ExecuteReader())
 				while(aReader.Read())
 				{
 					ListViewItem aListViewItem=new ListViewItem();
@@ -516,12 +516,17 @@ namespace CardReader
 			}
 			if(checkBoxX2.Checked)
 			{
+				if((integerInput1.Value==0)&&(integerInput2.Value==0))
+				{
+					MessageBox.Show(cStr.GetStr(mName,"TimeSpanError","The period of patrol time must larger than 0"),Text,MessageBoxButtons.OK,MessageBoxIcon.Information);
+					return;
+				}
 				DateTime Timer=BTime;
 			
 				// Only the slot start is tested, so the last slot may end after ETime. For 08:00
 				// to 12:00 with length 60 and gap 45 the slots are 08:00-09:00, 09:45-10:45 and
 				// 11:30-12:30, and then Timer reaches 13:15 and the loop stops. If both minute
-				// inputs are zero, Timer never moves and the loop never ends.
+				// inputs are zero, Timer would never move, so that case is rejected above.
 				while(ETime.Subtract(Timer).Ticks>0)
 				{
 					PatrolPlan aPlan=new PatrolPlan();
