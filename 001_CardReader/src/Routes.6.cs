@@ -488,6 +488,7 @@ namespace CardReader
                         // the cb text. The editors are placed over the cell bounds with small
                         // offsets and parented to advTree2, so those tree coordinates apply.
                         Rectangle rect = e.Node.Cells[2].Bounds;
+                        dt1.MinDate = DateTime.MinValue;
                         dt1.Value = Convert.ToDateTime(e.Node.Cells[2].Text);
                         dt1.MinDate = dt1.Value;
                         dt1.Top = rect.Top - 4;
@@ -561,6 +562,7 @@ namespace CardReader
                         bCanEdit = false;
 
                         Rectangle rect = e.Node.Cells[2].Bounds;
+                        this.dt1.MinDate = DateTime.MinValue;
                         this.dt1.Value = Convert.ToDateTime(e.Node.Cells[2].Text);
                         this.dt1.Top = rect.Top - 4;
                         this.dt1.Left = rect.Left - 2;
