@@ -35,7 +35,7 @@ namespace CardReader
 			get
 			{
 				Rectangle r=m_Node.Bounds;
-				r.Location=m_Node.Location ;
+				r.Location=m_Node.Parent.PointToScreen(m_Node.Location);
 				return r;
 			}
 		}
