@@ -465,6 +465,8 @@ namespace CardReader
             }
             string UserName = textBox1.Text.Trim();
             int i = CheckUser(UserName, iUserID);
+            if (i == -1)
+                return false;
             if (i != 0)
             {
                 MessageBox.Show(cStr.ParamStr(cStr.GetStr(mName, "UserExist", "The user name '#1' has been occupied."), new string[] { UserName }), "", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -573,6 +575,8 @@ namespace CardReader
             }
             string UserName = textBox1.Text.Trim();
             int i = CheckUser(UserName,0);
+            if (i == -1)
+                return false;
             if (i != 0)
             {
                 MessageBox.Show(cStr.ParamStr(cStr.GetStr(mName,"UserExist","The user name '#1' has been occupied."),new string[]{UserName}), "", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -674,8 +678,17 @@ namespace CardReader
             cmd.Parameters.AddWithValue("@Name", UserName);
             cmd.Connection = cnn;
             ada.SelectCommand = cmd;
-            ada.Fill(ds);
-            int i = ds.Tables[0].Rows.Count;
+            int i = 0;
+            try
+            {
+                ada.Fill(ds);
+                i = ds.Tables[0].Rows.Count;
+            }
+            catch (System.Exception ex)
+            {
+                MessageBox.Show(ex.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                i = -1;
+            }
             ds.Dispose();
             ada.Dispose();
             cmd.Dispose();
