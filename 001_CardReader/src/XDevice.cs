@@ -1210,9 +1210,9 @@ namespace CardReader
 
             byte[] data = new byte[length];
             int actualuret = 0;
-            device.FileRead(info1, data, length, out actualuret, 5000);
+            bool ok = device.FileRead(info1, data, length, out actualuret, 5000);
 
-            if (length < 0)
+            if (!ok || actualuret < length)
             {
                 length = (int)device.GetErrorNum();
                 length |= 0x800000;
@@ -1240,8 +1240,8 @@ namespace CardReader
             }
 
             byte[] data = new byte[length];
-            device.FileRead(info1, data, length, out actualuret, 5000);
-            if (length < 0)
+            bool ok = device.FileRead(info1, data, length, out actualuret, 5000);
+            if (!ok || actualuret < length)
             {
                 length = (int)device.GetErrorNum();
                 return null;
