@@ -170,9 +170,9 @@ namespace CardReader
             if (File.Exists(sFile))
             {
                 doc.Load(sFile);
-                // Throws when the node is missing, since Value is read from the result directly;
-                // sDef is not used.
-                res = doc.SelectSingleNode(Table + "//" + Field + "/text()").Value;
+                // A missing node falls back to sDef.
+                XmlNode node = doc.SelectSingleNode(Table + "//" + Field + "/text()");
+                res = node != null ? node.Value : sDef;
                 return res;
             }
             else
