@@ -26,9 +26,11 @@ namespace CardReader
                 PasteEventArgs ea = new PasteEventArgs();
                 ea.Message = m.GetLParam(typeof(string));
                 virOnPaste(ea);
-                // Paste messages never reach base.WndProc. The result is 1 when a handler set
-                // CancelPaste and 0 otherwise.
+                // Paste messages reach base.WndProc only when no handler set CancelPaste.
+                // The result is 1 when a handler set CancelPaste.
                 m.Result = (IntPtr)Convert.ToInt32(ea.CancelPaste);
+                if (!ea.CancelPaste)
+                    base.WndProc(ref m);
             }
             else
                 base.WndProc(ref m);
