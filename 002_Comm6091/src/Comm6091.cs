@@ -932,7 +932,7 @@ namespace Comm6091
         }
         /// <summary>
         /// Copies str into a zero-padded buffer of exactly Lenght bytes. A char above 0x80 is
-        /// encoded with the system ANSI code page and takes two bytes. It is dropped if two bytes
+        /// encoded with the system ANSI code page and takes the bytes it gives. It is dropped if they
         /// no longer fit, and the later single-byte chars may still fill the space left. Other
         /// chars are cast to one byte. A null str throws.
         /// </summary>
@@ -948,10 +948,9 @@ namespace Comm6091
                 if (str[k] > 0x80)
                 {
                     b = System.Text.Encoding.Default.GetBytes(new char[] { str[k] });
-                    if (j + 2 <= Lenght)
+                    if (j + b.Length <= Lenght)
                     {
-                        tmp[j++] = b[0];
-                        tmp[j++] = b[1];
+                        for (int m = 0; m < b.Length; m++) tmp[j++] = b[m];
                     }
                 }
                 else if (j < Lenght)
