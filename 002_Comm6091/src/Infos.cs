@@ -136,14 +136,15 @@ namespace Comm6091
             bOrder[(ValueType << 1)+1] = (byte)(c &0xff);
         }
         /// <summary>
-        /// Rebuilds a limit as whole part plus fraction divided by 10000. bLimit is unsigned, so a
-        /// is never below zero and b is never negated. A stored negative comes back as a large
-        /// positive number. Example: 0xFFFFFFFD plus 5000 reads back as 4294967293.5.
+        /// Rebuilds a limit as whole part plus fraction divided by 10000. The whole part is read
+        /// as a signed 32-bit value, and 0x80000000 stands for a negative zero whole part, so the
+        /// fraction is subtracted for negatives. Example: 0xFFFFFFFD plus 5000 reads back as -3.5.
         /// </summary>
         private double GetValue(int ValueType) {
-            double a = (double)bLimit[ValueType];
+            double a = (double)unchecked((int)bLimit[ValueType]);
             double b = (double)(((ushort)bOrder[ValueType << 1] << 8) + (ushort)bOrder[(ValueType << 1) + 1]);
-            if (a < 0.0D) b = -b;
+            if (bLimit[ValueType] == 0x80000000) a = -0.0D;
+            if (a < 0.0D || bLimit[ValueType] == 0x80000000) b = -b;
             a += b/_Digital;
             return a;
         }
