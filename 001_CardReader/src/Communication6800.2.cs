@@ -312,7 +312,8 @@ namespace CardReader
                                 Results.Rows.Add(new object[] { (Results.Rows.Count + 1), recordtmp10105[u].CardID, FindCardName(recordtmp10105[u].CardID), recordtmp10105[u].CheckTime, recordtmp10105[u].UserCard, FindCardName(recordtmp10105[u].UserCard),StrExp  });
                                 Records10105.Add(recordtmp10105[u]);
                             }
-                            if (Results.Rows.Count < _RecordCount)
+                            // A page that yields no records ends the read.
+                            if (Results.Rows.Count < _RecordCount && recordtmp10105.Count > 0)
                             {
                                 OpIndex += recordtmp10105.Count;
                                 send = xdd.GetRecord(_DeviceID, OpIndex);
