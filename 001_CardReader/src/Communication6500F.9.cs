@@ -229,6 +229,12 @@ namespace CardReader
 
             // The first template goes out here; the cmdSetFingerprintData replies send the rest.
             upFingers = LoadFingerData(cboFingerDevice.SelectedItem.ToString());
+            if (upFingers.Count == 0)
+            {
+                MessageBox.Show(cStr.GetStr(mName, "NoUpdateFingers", "Please check at least one fingerprint from database fingerprint list"), "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                CFlash.FlashControl(lstFingerFromDB, Color.Red);
+                return;
+            }
 
             progressBar2.Value = 0;
             progressBar2.Maximum = upFingers.Count;
