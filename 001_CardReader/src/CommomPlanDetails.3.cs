@@ -93,10 +93,10 @@ namespace CardReader
                         }
                         else
                         {
-                            // Example: Days[0] of 7, 10 days in and 3 inspectors give 10 % 7 = 3,
-                            // then 3 % 3 = 0. Days[0] must not be 0, or this throws
-                            // DivideByZeroException.
-                            Inspector = (int)DaysPlan % oSch.Days[0] % oSch.Inspectors.Count;
+                            // One inspector serves each cycle of Days[0] days. Example: Days[0] of
+                            // 7, 10 days in and 3 inspectors give 10 / 7 = 1, then 1 % 3 = 1.
+                            // Days[0] must not be 0, or this throws DivideByZeroException.
+                            Inspector = (int)DaysPlan / oSch.Days[0] % oSch.Inspectors.Count;
                         }
                     }
                     else
