@@ -143,6 +143,30 @@ namespace CardReader.Tests
             Assert.True(Get<Button>("buttonX1").Enabled);
         }
 
+        /// <summary>
+        /// Every 3 days from 2024-02-26 with Ann and Bob in turn: 2024-03-04 lies in the third cycle,
+        /// which is Ann's again, so its spots are due by her and her scan of S1 is not an agent's;
+        /// the row keeps the scan's Origin row.
+        /// </summary>
+        [Theory]
+        [InlineData(G.DEVICE_TYPE.F1)]
+        [InlineData(G.DEVICE_TYPE.Z6500F)]
+        public void CommomPlanDetailsGivesAnEveryFewDaysCycleToItsInspector(G.DEVICE_TYPE device)
+        {
+            Sql("INSERT INTO PlanCollections (PlanID, RouteID, ExecuteDate, PlanType, MinDelay, MaxDelay) VALUES (1, 2, '2024-02-26', 3, 5, 30)");
+            Sql("INSERT INTO PlanDayCollections (PlanID, [Day]) VALUES (1, 3)");
+            Sql("INSERT INTO PlanInspectorCollections (PlanID, InspectID, Orders) VALUES (1, 2, 1), (1, 3, 2)");
+            Sql("INSERT INTO Origin (OriginID, UserID, CardID, PatrolMan, [Time], MeterID, RouteID, isAgent) VALUES (7, 1, 'S1', 'U1', '2024-03-04 10:00:00', 258, 2, 0)");
+            UserInfo.DeviceType = device;
+            Query();
+
+            DataView result = (DataView)Get<Microsoft.Reporting.WinForms.ReportViewer>("rp").LocalReport.DataSources[0].Value;
+            Assert.Equal(new[] { "S1 1 0 2", "S2 0 0 2", "S3 0 0 2", "S4 0 0 2" },
+                result.Cast<DataRowView>().Select(r => r["CardID"] + " " + r["StateIndex"] + " " + r["isAgent"] + " " + r["PlanInspID"]).OrderBy(s => s));
+            if (device == G.DEVICE_TYPE.Z6500F)
+                Assert.Equal("7", result.Cast<DataRowView>().Single(r => r["CardID"].ToString() == "S1")["OriginID"].ToString());
+        }
+
         [Fact]
         public void CommomPlanDetailsWithoutScheduleSaysSoAndSearchStaysEnabled()
         {
