@@ -19,6 +19,7 @@ namespace CardReader.Tests
         readonly string cnn = TestDb.Fresh();
         readonly List<string> boxes = new List<string>();
         readonly Timer closer = new Timer { Interval = 50 };
+        DialogResult answer = DialogResult.OK;
         Form w;
 
         public PlanTests()
@@ -40,7 +41,7 @@ namespace CardReader.Tests
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
                 {
                     FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                    if (text != null) { boxes.Add((string)text.GetValue(f)); f.DialogResult = DialogResult.OK; }
+                    if (text != null) { boxes.Add((string)text.GetValue(f)); f.DialogResult = answer; }
                 }
             };
             closer.Start();
@@ -114,6 +115,31 @@ namespace CardReader.Tests
             Assert.Equal(new[] { "1", "3" }, Rows("SELECT [Day] FROM PlanDayCollections WHERE PlanID=1 ORDER BY [Day]"));
             Assert.Equal(new[] { "2000-01-01 08:00 2000-01-01 09:00", "2000-01-01 14:00 2000-01-01 15:00" }, Rows("SELECT FromTime, ToTime FROM PlanTimeCollections WHERE PlanID=1 ORDER BY FromTime"));
             Assert.Equal(new[] { "3 1", "2 2" }, Rows("SELECT InspectID, Orders FROM PlanInspectorCollections WHERE PlanID=1 ORDER BY Orders"));
+        }
+
+        /// <summary>
+        /// With the plans sorted newest first, the top row is plan 2: removing it takes plan 2 and
+        /// its rows and leaves plan 1.
+        /// </summary>
+        [Fact]
+        public void CommonPlanRemovesThePlanOfTheChosenRowWhateverTheGridsOrder()
+        {
+            Sql("INSERT INTO PlanCollections (PlanID, RouteID, ExecuteDate, PlanType, MinDelay, MaxDelay) VALUES (1, 2, '2024-03-04', 0, 5, 30), (2, 2, '2024-04-01', 0, 5, 30)");
+            Sql("INSERT INTO PlanInspectorCollections (PlanID, InspectID, Orders) VALUES (1, 2, 1), (2, 3, 1)");
+            w = new CommonPlan();
+            w.Show();
+            Application.DoEvents();
+            AdvTree routes = Get<AdvTree>("advTree1");
+            routes.SelectedNode = routes.FindNodeByName("2");
+            DataGridView grid = Get<DataGridView>("dataGridViewX1");
+            grid.Sort(grid.Columns["ExecuteDate"], System.ComponentModel.ListSortDirection.Descending);
+            grid.CurrentCell = grid.Rows[0].Cells["ExecuteDate"];
+            answer = DialogResult.Yes;
+            Call("buttonX10_Click");
+
+            Assert.Equal(new[] { "1" }, Rows("SELECT PlanID FROM PlanCollections"));
+            Assert.Equal(new[] { "1" }, Rows("SELECT PlanID FROM PlanInspectorCollections"));
+            Assert.Equal(new[] { " Ann" }, grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["UserName"].Value));
         }
 
         /// <summary>
