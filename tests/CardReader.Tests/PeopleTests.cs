@@ -109,6 +109,27 @@ namespace CardReader.Tests
             Assert.Equal("1", Get<AdvTree>(plan, "advTree2").FindNodeByName("2").Parent.Name);
         }
 
+        /// <summary>
+        /// Removing a team takes its sub-team too; the members of both are left in no team and with
+        /// no membership, so a team made later starts empty.
+        /// </summary>
+        [Fact]
+        public void RemovingATeamTakesItsSubTeamAndTheirMemberships()
+        {
+            SeedTeam();
+            Sql("INSERT INTO PatrolTeam (TeamID, TeamName, ParentID) VALUES (2, 'Night', 1)");
+            Sql("INSERT INTO Users (UserID, UserName, CardID, TeamID, Remark, Orders, Removed) VALUES (3, 'Eve', '00000501', 2, '', 1, 0)");
+            Sql("INSERT INTO PatrolTeamMember (PatrolTeamID, MemberID, Orders) VALUES (2, 3, 1)");
+            EmployeeManage m = Open<EmployeeManage>();
+            ClickNode(m, "advTree1", "1");
+            answer = DialogResult.Yes;
+            Call(m, "buttonItem6_Click");
+
+            Assert.Empty(Rows("SELECT TeamID FROM PatrolTeam"));
+            Assert.Empty(Rows("SELECT MemberID FROM PatrolTeamMember"));
+            Assert.Equal(new[] { "0", "0" }, Rows("SELECT TeamID FROM Users WHERE UserID > 1"));
+        }
+
         [Fact]
         public void CardHeldByASpotIsRefused_AnEditKeepsItsOwnCard()
         {
