@@ -214,6 +214,16 @@ namespace CardReader.Tests
             Call(w, "btnUnbindFinger_Click", null, EventArgs.Empty);
             Assert.Equal("", list.Items[0].SubItems[2].Text);
             Assert.Equal(new[] { "3|0", "5|2" }, TestDb.Rows(cnn, "SELECT FingerListID, UserID FROM FingerData WHERE MeterID = 258 ORDER BY FingerListID"));
+
+            // A finger of reader 259 dropped on Bob, who is bound to 258, and the change of reader
+            // declined: nothing is bound or released on either reader.
+            Get<ComboBox>("cboFingerDevice").SelectedIndex = 1;
+            list.Items[0].Selected = true;
+            Set(w, "dragItem", list.Items[0]);
+            Set(w, "bCellDroped", true);
+            answer = DialogResult.No;
+            Call(w, "dataGridView1_CellMouseEnter", grid, new DataGridViewCellEventArgs(0, 0));
+            Assert.Equal(new[] { "258|3|0", "258|5|2", "259|4|2" }, TestDb.Rows(cnn, "SELECT MeterID, FingerListID, UserID FROM FingerData ORDER BY MeterID, FingerListID"));
         }
 
         [Fact]
