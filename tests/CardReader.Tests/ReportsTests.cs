@@ -134,5 +134,24 @@ namespace CardReader.Tests
             DataView result = (DataView)Get<Microsoft.Reporting.WinForms.ReportViewer>("reportViewer1").LocalReport.DataSources[0].Value;
             Assert.Equal(new[] { "1 S1", "2 S2" }, result.Cast<DataRowView>().Select(r => r["OriginID"] + " " + r["CardID"]).OrderBy(s => s));
         }
+
+        /// <summary>The period it opens on is this month up to the end of its last day.</summary>
+        [Fact]
+        public void OriginDataOpensOnThisMonthWithItsLastDayWhole()
+        {
+            DateTime first = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
+            Scan(1, "S1", 2, first.ToString("yyyy-MM-dd") + " 08:30:00");
+            Scan(2, "S2", 2, first.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd") + " 23:00:00");
+            UserInfo.DeviceType = G.DEVICE_TYPE.F1;
+            w = new OriginDataSGR();
+            w.Show();
+            Application.DoEvents();
+            ComboTree tree = Get<ComboTree>("comboTree1");
+            tree.SelectedNode = tree.AdvTree.FindNodeByName("2");
+            Click("buttonX1");
+
+            DataView result = (DataView)Get<Microsoft.Reporting.WinForms.ReportViewer>("reportViewer1").LocalReport.DataSources[0].Value;
+            Assert.Equal(new[] { "1 S1", "2 S2" }, result.Cast<DataRowView>().Select(r => r["OriginID"] + " " + r["CardID"]).OrderBy(s => s));
+        }
     }
 }
