@@ -247,6 +247,24 @@ namespace CardReader.Tests
             Assert.True(Math.Abs(off.TotalSeconds) < 60);
         }
 
+        /// <summary>
+        /// The newest crash stored for the reader is not among those it holds now (it was cleared
+        /// since), so all of them are new and are saved.
+        /// </summary>
+        [Fact]
+        public void CrashLogOfAReaderClearedSinceTheLastReadIsSavedWhole()
+        {
+            long earlier = (long)(new DateTime(2024, 2, 1) - new DateTime(2000, 1, 1)).TotalSeconds;
+            Sql("INSERT INTO CrashLog (DeviceID, CrashTime) VALUES (258, @p0)", earlier);
+            Open(G.DEVICE_TYPE.Z6500, "<Crash Time='2024-03-01 10:00:00'/><Crash Time='2024-03-02 11:00:00'/>");
+            PastSerialCheck(G.DEVICE_TYPE.Z6500);
+            XDevice xdd = Get<XDevice>("xdd");
+            Call(w, "WritePort", xdd.GetCrashLogCount(ID), xdd.lastCmd);
+            Pump(() => Get<ListView>("lstCrashLogs").Items.Count == 2 && !Get<System.Windows.Threading.DispatcherTimer>("tLoop").IsEnabled);
+
+            Assert.Equal(3, Count("SELECT COUNT(*) FROM CrashLog WHERE DeviceID = 258"));
+        }
+
         [Fact]
         public void ClearEmptiesTheReader()
         {
