@@ -597,7 +597,7 @@ namespace CardReader
                                     isReading = false;
                                     // Resending is capped by RetryCount. When the cap is reached,
                                     // nothing more is sent and the chain stops where it is.
-                                    if (lastRetry < 5)
+                                    if (lastRetry < MaxRetryCount)
                                     {
                                         WritePort(xdd.lastCmdData, xdd.lastCmd);
                                         RetryCount = lastRetry + 1;
@@ -680,7 +680,7 @@ namespace CardReader
                                 }
                                 else
                                 {
-                                    if (lastRetry < 5)
+                                    if (lastRetry < MaxRetryCount)
                                     {
                                         WritePort(xdd.lastCmdData, xdd.lastCmd);
                                         RetryCount = lastRetry + 1;
