@@ -141,7 +141,7 @@ namespace Comm6091
         /// fraction is subtracted for negatives. Example: 0xFFFFFFFD plus 5000 reads back as -3.5.
         /// </summary>
         private double GetValue(int ValueType) {
-            double a = (double)unchecked((int)bLimit[ValueType]);
+            double a = unchecked((int)bLimit[ValueType]);
             double b = (double)(((ushort)bOrder[ValueType << 1] << 8) + (ushort)bOrder[(ValueType << 1) + 1]);
             if (bLimit[ValueType] == 0x80000000) a = -0.0D;
             if (a < 0.0D || bLimit[ValueType] == 0x80000000) b = -b;
