@@ -982,7 +982,7 @@ namespace CardReader
         /// <summary>
         /// This looks up the newest stored CrashTime for the device. It returns 0 when the device
         /// has no stored rows. When the stored time is found in CrashLog, it returns the index just
-        /// after the match, so only later entries are saved.
+        /// after the match, so only later entries are saved; when it is not found, it returns 0.
         /// </summary>
         private long GetFinalSavedCrashLog()
         {
