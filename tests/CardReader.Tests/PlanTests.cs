@@ -19,6 +19,7 @@ namespace CardReader.Tests
         readonly string cnn = TestDb.Fresh();
         readonly List<string> boxes = new List<string>();
         readonly Timer closer = new Timer { Interval = 50 };
+        DialogResult answer = DialogResult.OK;
         Form w;
 
         public PlanTests()
@@ -40,7 +41,7 @@ namespace CardReader.Tests
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
                 {
                     FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                    if (text != null) { boxes.Add((string)text.GetValue(f)); f.DialogResult = DialogResult.OK; }
+                    if (text != null) { boxes.Add((string)text.GetValue(f)); f.DialogResult = answer; }
                 }
             };
             closer.Start();
@@ -117,6 +118,31 @@ namespace CardReader.Tests
         }
 
         /// <summary>
+        /// With the plans sorted newest first, the top row is plan 2: removing it takes plan 2 and
+        /// its rows and leaves plan 1.
+        /// </summary>
+        [Fact]
+        public void CommonPlanRemovesThePlanOfTheChosenRowWhateverTheGridsOrder()
+        {
+            Sql("INSERT INTO PlanCollections (PlanID, RouteID, ExecuteDate, PlanType, MinDelay, MaxDelay) VALUES (1, 2, '2024-03-04', 0, 5, 30), (2, 2, '2024-04-01', 0, 5, 30)");
+            Sql("INSERT INTO PlanInspectorCollections (PlanID, InspectID, Orders) VALUES (1, 2, 1), (2, 3, 1)");
+            w = new CommonPlan();
+            w.Show();
+            Application.DoEvents();
+            AdvTree routes = Get<AdvTree>("advTree1");
+            routes.SelectedNode = routes.FindNodeByName("2");
+            DataGridView grid = Get<DataGridView>("dataGridViewX1");
+            grid.Sort(grid.Columns["ExecuteDate"], System.ComponentModel.ListSortDirection.Descending);
+            grid.CurrentCell = grid.Rows[0].Cells["ExecuteDate"];
+            answer = DialogResult.Yes;
+            Call("buttonX10_Click");
+
+            Assert.Equal(new[] { "1" }, Rows("SELECT PlanID FROM PlanCollections"));
+            Assert.Equal(new[] { "1" }, Rows("SELECT PlanID FROM PlanInspectorCollections"));
+            Assert.Equal(new[] { " Ann" }, grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["UserName"].Value));
+        }
+
+        /// <summary>
         /// Daily 08:00-09:00 with 5 and 30 minutes of margin, due: Ann. S1 at 08:30 by Ann is on time,
         /// S2 at 09:20 by Ann late, S3 missed, S4 at 08:40 by Bob on time but by an agent.
         /// </summary>
@@ -141,6 +167,30 @@ namespace CardReader.Tests
             Assert.Equal(new[] { "S1 1 0", "S2 2 0", "S3 0 0", "S4 1 1" },
                 result.Cast<DataRowView>().Select(r => r["CardID"] + " " + r["StateIndex"] + " " + r["isAgent"]).OrderBy(s => s));
             Assert.True(Get<Button>("buttonX1").Enabled);
+        }
+
+        /// <summary>
+        /// Every 3 days from 2024-02-26 with Ann and Bob in turn: 2024-03-04 lies in the third cycle,
+        /// which is Ann's again, so its spots are due by her and her scan of S1 is not an agent's;
+        /// the row keeps the scan's Origin row.
+        /// </summary>
+        [Theory]
+        [InlineData(G.DEVICE_TYPE.F1)]
+        [InlineData(G.DEVICE_TYPE.Z6500F)]
+        public void CommomPlanDetailsGivesAnEveryFewDaysCycleToItsInspector(G.DEVICE_TYPE device)
+        {
+            Sql("INSERT INTO PlanCollections (PlanID, RouteID, ExecuteDate, PlanType, MinDelay, MaxDelay) VALUES (1, 2, '2024-02-26', 3, 5, 30)");
+            Sql("INSERT INTO PlanDayCollections (PlanID, [Day]) VALUES (1, 3)");
+            Sql("INSERT INTO PlanInspectorCollections (PlanID, InspectID, Orders) VALUES (1, 2, 1), (1, 3, 2)");
+            Sql("INSERT INTO Origin (OriginID, UserID, CardID, PatrolMan, [Time], MeterID, RouteID, isAgent) VALUES (7, 1, 'S1', 'U1', '2024-03-04 10:00:00', 258, 2, 0)");
+            UserInfo.DeviceType = device;
+            Query();
+
+            DataView result = (DataView)Get<Microsoft.Reporting.WinForms.ReportViewer>("rp").LocalReport.DataSources[0].Value;
+            Assert.Equal(new[] { "S1 1 0 2", "S2 0 0 2", "S3 0 0 2", "S4 0 0 2" },
+                result.Cast<DataRowView>().Select(r => r["CardID"] + " " + r["StateIndex"] + " " + r["isAgent"] + " " + r["PlanInspID"]).OrderBy(s => s));
+            if (device == G.DEVICE_TYPE.Z6500F)
+                Assert.Equal("7", result.Cast<DataRowView>().Single(r => r["CardID"].ToString() == "S1")["OriginID"].ToString());
         }
 
         [Fact]
