@@ -423,6 +423,10 @@ namespace CardReader
                 btnClearExceptions.Enabled = false;
                 btnMoveItemDown.Enabled = false;
                 btnMoveItemUp.Enabled = false;
+                btnAddItemG.Enabled = false;
+                btnRemoveItemG.Enabled = false;
+                btnMoveItemUpG.Enabled = false;
+                btnMoveItemDownG.Enabled = false;
             } 
             else 
             {

@@ -550,6 +550,28 @@ namespace CardReader.Tests
         }
 
         [Fact]
+        public void RouteExceptionButtonsAreOffWithNoRouteChosen()
+        {
+            SeedExceptionRoute();
+            Route010105 r = Open<Route010105>();
+            string[] routeButtons = { "btnAddItemG", "btnRemoveItemG", "btnMoveItemUpG", "btnMoveItemDownG" };
+            Pick("tvwRoute", "1");
+            Assert.All(routeButtons, b => Assert.True(Get<Control>(r, b).Enabled));
+            Pick("tvwRoute", "0");
+            Assert.All(routeButtons, b => Assert.False(Get<Control>(r, b).Enabled));
+
+            Pick("tvwRoute", "1");
+            dialog = f =>
+            {
+                Get<TextBox>(f, "textBoxX1").Text = "West";
+                Call(f, "buttonX2_Click", null);
+            };
+            Call(r, "btnAddNewRoute_Click");
+            Assert.Null(Get<AdvTree>(r, "tvwRoute").SelectedNode);
+            Assert.All(routeButtons, b => Assert.False(Get<Control>(r, b).Enabled));
+        }
+
+        [Fact]
         public void CopiedSpotExceptionsArePastedOnceOnAnotherSpot()
         {
             SeedExceptionRoute();
