@@ -177,6 +177,9 @@ namespace CardReader
 
                     case ClearDataType.typeTeam:
                         sql = "DELETE FROM PatrolTeam;";
+                        // The teams' memberships go with them, as when a team is removed in
+                        // EmployeeManage.
+                        sql += "DELETE FROM PatrolTeamMember;";
                         // Every remaining user's TeamID is reset to 0 so that no user still refers
                         // to a deleted team.
                         sql += "UPDATE Users SET TeamID=0;";

@@ -247,5 +247,18 @@ namespace CardReader.Tests
             Assert.Equal(2, Rows("SELECT ID FROM Cards").Count);
             Assert.Equal(new[] { "1" }, Rows("SELECT TeamID FROM PatrolTeam"));
         }
+
+        [Fact]
+        public void ClearingTeamsTakesTheirMemberships()
+        {
+            SeedTeam();
+            answer = DialogResult.Yes;
+            ClearAll f = Shown(new ClearAll());
+            Get<CheckBox>(f, "cbTeam").Checked = true;
+            Call(f, "buttonX1_Click");
+            Assert.Empty(Rows("SELECT TeamID FROM PatrolTeam"));
+            Assert.Empty(Rows("SELECT MemberID FROM PatrolTeamMember"));
+            Assert.Equal(new[] { "0" }, Rows("SELECT TeamID FROM Users WHERE UserID = 2"));
+        }
     }
 }
