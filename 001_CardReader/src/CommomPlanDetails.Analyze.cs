@@ -82,6 +82,15 @@ namespace CardReader
                         // TimeSpan.Days counts whole days and drops the rest. A dtLower 3 days and
                         // 20 hours after ExecutionDate gives 3.
                         DaysPlan = (dtLower - oSch.ExecutionDate).Days;
+                        // Weekly and monthly plans move the rotation only on their listed days,
+                        // so only those days since the plan started count.
+                        if ((int)oSch.PlanType == 1 || (int)oSch.PlanType == 2)
+                        {
+                            DaysPlan = 0;
+                            for (DateTime dtDay = oSch.ExecutionDate.Date; dtDay < dtLower.Date; dtDay = dtDay.AddDays(1))
+                                if (oSch.Days.Contains((int)oSch.PlanType == 1 ? (int)dtDay.DayOfWeek : dtDay.Day))
+                                    DaysPlan++;
+                        }
                         if ((int)oSch.PlanType != 3)
                         {
                             // Finds where the rotation stands at dtLower, counting one inspector
@@ -596,6 +605,10 @@ namespace CardReader
                                                 oMaxCD.isAgent = false;
                                                 oMaxCD.Inspector = Inspector > -1 ? oSch.Inspectors[Inspector].InspectorCard : "";
                                                 oMaxCD.InspID = Inspector > -1 ? oSch.Inspectors[Inspector].InspectorID : 0;
+                                                // A miss has no reading, so no item values: the
+                                                // visit gets the single ItemID -1 row of its spot,
+                                                // not the items of an earlier spot's reading.
+                                                oMaxCD.Items = new List<COriginItem>();
                                             }
 
                                             // In this branch of daily plans, rows follow the
@@ -947,8 +960,9 @@ namespace CardReader
                 foreach (string s in lstTmp)
                 { Mobiles = Mobiles + " " + s; }
                 Mobiles = Mobiles.Trim().Replace(" ", " OR CardID=");
+                // The states are bracketed so the spots restrict all of them, not only the last.
                 if (sb.Length > 0)
-                    sb.Append(" And (" + Mobiles + ")");
+                    sb.Insert(0, "(").Append(") And (CardID=" + Mobiles + ")");
                 else
                     sb.Append("CardID=" + Mobiles + "");
             }
@@ -984,6 +998,8 @@ namespace CardReader
             string iCheckValue = cStr.GetStr(Group, "CheckValue", "Check Value");
             string iUnit = cStr.GetStr(Group, "Unit", "Unit");
 
+            // The report shows the table's DefaultView, so the filter built above applies there.
+            dtDataTable.DefaultView.RowFilter = sb.ToString();
             this.GenRDLCReport(dtDataTable, gTitle, "", sHeaders[0], sHeaders[1], sHeaders[2], sHeaders[3], sHeaders[4], sHeaders[5], sResults, iItem, iCheckValue, iUnit);
         }
     }

@@ -119,6 +119,15 @@ namespace CardReader
                         // TimeSpan.Days counts whole days. It is 0 when the plan starts inside the
                         // range, because fromT then equals ExecutionDate.
                         days = (fromT - rt.ExecutionDate).Days;
+                        // Weekly and monthly plans move the rotation only on their listed days,
+                        // so only those days since the plan started count.
+                        if (rt.PlanType == 1 || rt.PlanType == 2)
+                        {
+                            days = 0;
+                            for (DateTime day = rt.ExecutionDate.Date; day < fromT.Date; day = day.AddDays(1))
+                                if (rt.Days.Contains(rt.PlanType == 1 ? (int)day.DayOfWeek : day.Day))
+                                    days++;
+                        }
                         if (rt.PlanType != 3)
                         {
                             // This is the rotation offset for the first analysed day. One
@@ -976,6 +985,8 @@ namespace CardReader
             string addAModeLabel = cStr.GetStr(cat0, "Item", "Check Item");
             string CheckValueM = cStr.GetStr(cat0, "CheckValue", "Check Value");
             string UnitM = cStr.GetStr(cat0, "Unit", "Unit");
+            // The report shows the table's DefaultView, so the filter built above applies there.
+            dtname.DefaultView.RowFilter = filter;
             GenRDLCReport(dtname, Title, "", astr[0], astr[1], astr[2], astr[3], astr[4],astr[5], TmpStateName, addAModeLabel, CheckValueM, UnitM);
             #endregion
         }

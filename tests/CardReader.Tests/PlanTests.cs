@@ -144,7 +144,8 @@ namespace CardReader.Tests
 
         /// <summary>
         /// Daily 08:00-09:00 with 5 and 30 minutes of margin, due: Ann. S1 at 08:30 by Ann is on time,
-        /// S2 at 09:20 by Ann late, S3 missed, S4 at 08:40 by Bob on time but by an agent.
+        /// S2 at 09:20 by Ann late (with a value), S3 missed, S4 at 08:40 by Bob on time but by an agent.
+        /// Then only the on-time and late visits of S1, S3 and S4 are asked for.
         /// </summary>
         [Theory]
         [InlineData(G.DEVICE_TYPE.F1)]
@@ -158,6 +159,7 @@ namespace CardReader.Tests
             for (int i = 0; i < 3; i++)
                 Sql("INSERT INTO Origin (OriginID, UserID, CardID, PatrolMan, [Time], MeterID, RouteID, isAgent) VALUES (@p0, 1, @p1, @p2, @p3, 258, 2, 0)",
                     i + 1, scans[i, 0], scans[i, 1], "2024-03-04 " + scans[i, 2] + ":00");
+            Sql("INSERT INTO OriginData (OriginID, RouteID, ItemID, PatrolData) VALUES (2, 2, 1, 1)");
             UserInfo.DeviceType = device;
             Query();
 
@@ -167,6 +169,34 @@ namespace CardReader.Tests
             Assert.Equal(new[] { "S1 1 0", "S2 2 0", "S3 0 0", "S4 1 1" },
                 result.Cast<DataRowView>().Select(r => r["CardID"] + " " + r["StateIndex"] + " " + r["isAgent"]).OrderBy(s => s));
             Assert.True(Get<Button>("buttonX1").Enabled);
+
+            Get<CheckBox>("checkBoxX1").Checked = Get<CheckBox>("checkBoxX2").Checked = true;
+            foreach (ListViewItem spot in Get<ListView>("listViewEx1").Items)
+                spot.Checked = spot.SubItems[1].Text != "S2";
+            Get<Button>("buttonX1").PerformClick();
+            Application.DoEvents();
+            result = (DataView)Get<Microsoft.Reporting.WinForms.ReportViewer>("rp").LocalReport.DataSources[0].Value;
+            Assert.Equal(new[] { "S1 1", "S4 1" }, result.Cast<DataRowView>().Select(r => r["CardID"] + " " + r["StateIndex"]).OrderBy(s => s));
+        }
+
+        /// <summary>
+        /// Weekly on Mondays and Wednesdays from Monday 2024-02-26, Ann and Bob in turn: two listed days
+        /// have passed by Monday 2024-03-04, so that day is Ann's again.
+        /// </summary>
+        [Theory]
+        [InlineData(G.DEVICE_TYPE.F1)]
+        [InlineData(G.DEVICE_TYPE.Z6500F)]
+        public void CommomPlanDetailsTurnsAWeeklyRotationOnlyOnItsListedDays(G.DEVICE_TYPE device)
+        {
+            Sql("INSERT INTO PlanCollections (PlanID, RouteID, ExecuteDate, PlanType, MinDelay, MaxDelay) VALUES (1, 2, '2024-02-26', 1, 5, 30)");
+            Sql("INSERT INTO PlanDayCollections (PlanID, [Day]) VALUES (1, 1), (1, 3)");
+            Sql("INSERT INTO PlanTimeCollections (PlanID, FromTime, ToTime) VALUES (1, '2000-01-01 08:00:00', '2000-01-01 09:00:00')");
+            Sql("INSERT INTO PlanInspectorCollections (PlanID, InspectID, Orders) VALUES (1, 2, 1), (1, 3, 2)");
+            UserInfo.DeviceType = device;
+            Query();
+
+            DataView result = (DataView)Get<Microsoft.Reporting.WinForms.ReportViewer>("rp").LocalReport.DataSources[0].Value;
+            Assert.Equal(new[] { "S1 2", "S2 2", "S3 2", "S4 2" }, result.Cast<DataRowView>().Select(r => r["CardID"] + " " + r["PlanInspID"]).OrderBy(s => s));
         }
 
         /// <summary>
