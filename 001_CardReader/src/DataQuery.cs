@@ -425,9 +425,9 @@ namespace CardReader
 				mAda.Fill(Origins);
 				if (Origins.Rows.Count > 0)
 				{
-					// This filters again with the same window as the SQL above. A row falls to the
-					// else branch only if the local comparison differs from the server's.
-					DataRow[] Rs = Origins.Select("Time>= '" + UserInfo.GetTimeAsDBFormat(BTime.AddMinutes(-Convert.ToInt32(PermitTime))) + "' And Time<='" + UserInfo.GetTimeAsDBFormat(ETime.AddMinutes(Convert.ToInt32(MissTime))) + "'");
+					// Scans from BTime to ETime are valid. The others fetched lie only within the
+					// Permit and Miss tolerances, and fall to the else branch as late.
+					DataRow[] Rs = Origins.Select("Time>= '" + UserInfo.GetTimeAsDBFormat(BTime) + "' And Time<='" + UserInfo.GetTimeAsDBFormat(ETime) + "'");
 
 					if (Rs.Length > 0)
 					{

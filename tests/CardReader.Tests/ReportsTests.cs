@@ -80,8 +80,8 @@ namespace CardReader.Tests
         }
 
         /// <summary>
-        /// Visits due 08:00-09:00 on 4 March, 10 minutes early and 15 late allowed: S1 at 08:30 and S2 at 09:10
-        /// are valid, S3 at 09:40 and S4 (no scan) missed; the plan of 2 April is outside the range.
+        /// Visits due 08:00-09:00 on 4 March, 10 minutes early and 15 late allowed: S1 at 08:30 is valid, S2 at
+        /// 09:10 late, S3 at 09:40 and S4 (no scan) missed; the plan of 2 April is outside the range.
         /// </summary>
         [Fact]
         public void DataQueryRatesThePlannedVisitsOfTheRange()
@@ -101,7 +101,7 @@ namespace CardReader.Tests
 
             Assert.Empty(boxes);
             DataTable report = Get<DataTable>("Report");
-            Assert.Equal(new[] { "S1 0 U1", "S2 0 U1", "S3 2 ", "S4 2 " },
+            Assert.Equal(new[] { "S1 0 U1", "S2 1 U1", "S3 2 ", "S4 2 " },
                 report.DefaultView.Cast<DataRowView>().Select(r => r["SpotCard"] + " " + r["State"] + " " + r["Inspector"]).OrderBy(s => s));
             CrystalDecisions.Windows.Forms.CrystalReportViewer viewer = Get<CrystalDecisions.Windows.Forms.CrystalReportViewer>("crystalReportViewer1");
             Assert.True(viewer.Visible);
