@@ -968,9 +968,11 @@ namespace CardReader
                         using (SqlDataAdapter ada = new SqlDataAdapter { SelectCommand = cmd })
                         {
                             ada.Fill(dt);
-                            // This replaces the route-wide item list in dgExceptions with this
-                            // checkpoint's items, which later check-item uploads read.
-                            dgExceptions.DataSource = dt;
+                            // The checkpoint's items go to the Check Items list beside the spots.
+                            // dgExceptions keeps the route-wide list that check-item uploads read.
+                            listViewEx1.Items.Clear();
+                            foreach (DataRow row in dt.Rows)
+                                listViewEx1.Items.Add(row["ExceptionName"].ToString());
                         }
                     }
                     dgSpots.Refresh();

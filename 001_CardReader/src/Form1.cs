@@ -272,8 +272,9 @@ namespace CardReader
                 this.Results.Columns.Add("Exceptions", typeof(string));
                 this.dataGridViewX1.DataSource = this.Results;
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                MessageBox.Show(exception.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
         }
 

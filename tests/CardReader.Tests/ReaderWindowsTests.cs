@@ -226,18 +226,35 @@ namespace CardReader.Tests
             Assert.Equal(new[] { "258|3|0", "258|5|2", "259|4|2" }, TestDb.Rows(cnn, "SELECT MeterID, FingerListID, UserID FROM FingerData ORDER BY MeterID, FingerListID"));
         }
 
+        /// <summary>Choosing the spot Gate lists its own item beside the spots; the upload still sends the whole route's.</summary>
         [Fact]
         public void Form1_ExceptionUploadStoresTheRouteExceptionsAsCheckItems()
         {
             SeedRoute();
+            Sql("INSERT INTO RouteSetting (SetID, RouteID, LocusID, Orders, isFingerCheck) VALUES (1, 1, 2, 1, 0)");
+            Sql("INSERT INTO SpotExceptions (RouteID, SpotID, RouteExceptionID, Orders) VALUES (1, 2, 8, 1)");
             Open(new Form1());
             PastSerialCheck();
             Call(w, "LoadRouteExceptions", 1UL);
+            Call(w, "LoadRouteSetting", 1UL);
+            Call(w, "dgSpots_SelectionChanged", null, EventArgs.Empty);
+            Assert.Equal(new[] { "Dirty" }, Get<ListView>("listViewEx1").Items.Cast<ListViewItem>().Select(i => i.Text));
             Get<DevComponents.DotNetBar.TabControl>("tabControl1").SelectedTabIndex = 3;
             Call(w, "btnUpload_Click", null, EventArgs.Empty);
             Pump(() => Get<XDevice>("xdd").lastCmd == XDevice.XCMD.cmdNone);
 
             Assert.Equal(new[] { "0:Undefined", "7:Broken", "8:Dirty" }, Reader().Elements("CheckItem").Select(s => s.Attribute("Slot").Value + ":" + s.Attribute("Name").Value));
+        }
+
+        /// <summary>An error once the database is open, here a missing PatrolTeam table, is shown.</summary>
+        [Fact]
+        public void Form1_SaysWhatFailedWhileItOpens()
+        {
+            Sql("DROP TABLE PatrolTeam");
+            closer.Start();
+            Open(new Form1());
+
+            Assert.Single(boxes);
         }
 
         [Fact]
