@@ -45,14 +45,12 @@ namespace CardReader
         #region Methods
         void Draw()
         {
-            System.Windows.Forms.Control PB = new System.Windows.Forms.Control();
-            System.Drawing.Graphics g = PB.CreateGraphics();
+            System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(m_Con);
             g.DrawImage(m_Img, 0, 0, m_Img.Width * CurrentZoom, m_Img.Height * CurrentZoom);
             for (int i = 0; i < SpotList.Count; i++)
             {
             }
             g.Dispose();
-            PB.Dispose();
         }
 
         /// <summary>

@@ -143,18 +143,19 @@ namespace CardReader
             pic.Image = img;
             txtSpot.Text = SpotName;
             txtUser.Text = UserName;
-            // Only the shown text is set here. The check time is turned into text with the current
-            // culture's default format.
+            // The check time is shown as text in the current culture's default format and kept
+            // in _CheckTime for the CheckTime property.
             txtTime.Text = CheckTime.ToString();
             txtRecordIndex.Text = RecordIndex.ToString();
             txtFile.Text = FileName;
             _RecordIndex = RecordIndex;
+            _CheckTime = CheckTime;
         }
 
         /// <summary>
         /// Sets up painting and focus, and routes each mouse and key event of all eleven children
-        /// to the same handler. A child added later must be wired the same way, or clicks on it
-        /// will not select the panel.
+        /// to the same handler, and the clicks, entering and leaving of the two grids. A child
+        /// added later must be wired the same way, or clicks on it will not select the panel.
         /// </summary>
         private void Init()
         {
@@ -182,6 +183,14 @@ namespace CardReader
             txtUser.Click += new EventHandler(PhotoInfoPanel_Click);
             txtTime.Click += new EventHandler(PhotoInfoPanel_Click);
             txtFile.Click += new EventHandler(PhotoInfoPanel_Click);
+            // The two grids fill the panel, so the strip and the empty cells are theirs: they
+            // select the panel and keep its hover state as the other children do.
+            tp1.Click += new EventHandler(PhotoInfoPanel_Click);
+            tp2.Click += new EventHandler(PhotoInfoPanel_Click);
+            tp1.MouseEnter += new EventHandler(PhotoInfoPanel_MouseEnter);
+            tp2.MouseEnter += new EventHandler(PhotoInfoPanel_MouseEnter);
+            tp1.MouseLeave += new EventHandler(PhotoInfoPanel_MouseLeave);
+            tp2.MouseLeave += new EventHandler(PhotoInfoPanel_MouseLeave);
            
             this.MouseDown += new MouseEventHandler(PhotoInfoPanel_MouseDown);
             lblRecordIndex.MouseDown += new MouseEventHandler(PhotoInfoPanel_MouseDown);

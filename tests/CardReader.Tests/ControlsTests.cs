@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -37,6 +38,35 @@ namespace CardReader.Tests
                 Press(ed, Keys.Escape);
                 Press(ed, Keys.Tab);
                 Assert.Equal("complete;cancel;", seen);
+            }
+        }
+
+        /// <summary>The two grids fill the panel: the pointer entering them lights it, and a click on the strip selects it.</summary>
+        [Fact]
+        public void PhotoInfoPanelIsLitAndSelectedThroughItsGrids()
+        {
+            using (PhotoInfoPanel panel = new PhotoInfoPanel())
+            {
+                TableLayoutPanel strip = Reflect.Get<TableLayoutPanel>(panel, "tp1");
+                Reflect.Call(strip, "OnMouseEnter", EventArgs.Empty);
+                Assert.Equal(1, Reflect.Get<int>(panel, "state"));
+                Reflect.Call(strip, "OnClick", EventArgs.Empty);
+                Assert.True(panel.IsSelected);
+            }
+        }
+
+        /// <summary>Draw paints the map, at its zoom, into the container image.</summary>
+        [Fact]
+        public void MapIsDrawnIntoItsContainer()
+        {
+            using (Bitmap map = new Bitmap(4, 4))
+            using (Bitmap container = new Bitmap(8, 8))
+            {
+                using (Graphics g = Graphics.FromImage(map)) g.Clear(Color.Red);
+                object m = typeof(Map).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(Bitmap), typeof(Image) }, null).Invoke(new object[] { map, container });
+                Reflect.Call(m, "Draw");
+                Assert.Equal(Color.Red.ToArgb(), container.GetPixel(2, 2).ToArgb());
+                Assert.Equal(0, container.GetPixel(6, 6).A);
             }
         }
     }
