@@ -76,7 +76,9 @@ namespace WebPatrolServer
                     // arrives across several callbacks, and each one is parsed on its own.
                     args.SetBuffer(new byte[1000], 0, 1000);
                     args.Completed += new EventHandler<SocketAsyncEventArgs>(args_Completed);
-                    clientSocket.ReceiveAsync(args);
+                    // A receive that completes at once raises no Completed, so it is handled here.
+                    if (!clientSocket.ReceiveAsync(args))
+                        args_Completed(clientSocket, args);
                 }
                 catch (Exception ex) 
                 {
@@ -367,14 +369,13 @@ namespace WebPatrolServer
                         bd[1] = 0x6e;
                         client.Send(bd);
                         ShowInfo("Send ok");
-                        return;
                     }
                     else if (dl.Length > 6)
                     {
                         #region 数据分析
                         // Test mode acknowledges by function ID without any database access.
-                        // Function 0x23 falls through to the block below, which does nothing while
-                        // NoCheck is set.
+                        // Every function then falls through to the block below, which does
+                        // nothing while NoCheck is set.
                         if (NoCheck)
                         {
                             ShowInfo("Working in test mode...");
@@ -431,7 +432,7 @@ namespace WebPatrolServer
 
                                         client.Send(a);
                                         ShowInfo("Send ok");
-                                        return;
+                                        break;
                                     }
                                 case 0x22:
                                     {
@@ -466,7 +467,7 @@ namespace WebPatrolServer
                                         }
                                         Console.WriteLine(sts);
                                         client.Send(dtdata);
-                                        return;
+                                        break;
                                     }
                             }
                         }
@@ -506,7 +507,7 @@ namespace WebPatrolServer
                                                 if (saveresult < 0)
                                                 {
                                                     ShowInfo("Save data error:" + saveresult);
-                                                    return;
+                                                    break;
                                                 }
                                                 ShowInfo("Saved");
                                                 CPatrolData cp = new CPatrolData();
@@ -696,13 +697,13 @@ namespace WebPatrolServer
                                             ShowInfo("Alarm...");
                                             if (dl.Length > 27)
                                             {
-                                                // The alarm fields are read from the raw receive
-                                                // buffer dt, not from the unescaped frame dl. The
-                                                // shift yields an int, so a top byte of 0x80 or
+                                                // The alarm fields are read from the unescaped
+                                                // frame dl, which the length test above checks.
+                                                // The shift yields an int, so a top byte of 0x80 or
                                                 // higher makes the value negative. It is then
                                                 // sign-extended to long and formats as 16 hex
                                                 // digits.
-                                                long pidper = (dt[10] << 24) | (dt[11] << 16) | (dt[12] << 8) | dt[13];
+                                                long pidper = (dl[10] << 24) | (dl[11] << 16) | (dl[12] << 8) | dl[13];
                                                 string sper = pidper.ToString("x").ToUpper();
                                                 // Keeping the last 8 hex digits undoes the sign
                                                 // extension. For example, FFFFFFFF80123456 becomes
@@ -719,7 +720,7 @@ namespace WebPatrolServer
                                                     sper = new string('0', (8 - sper.Length)) + sper;
                                                 }
 
-                                                long pidspotc = (dt[18] << 24) | (dt[19] << 16) | (dt[20] << 8) | dt[21];
+                                                long pidspotc = (dl[18] << 24) | (dl[19] << 16) | (dl[20] << 8) | dl[21];
                                                 string sspotc = pidspotc.ToString("x").ToUpper();
 
                                                 if (sspotc.Length > 8)
@@ -730,12 +731,12 @@ namespace WebPatrolServer
                                                 {
                                                     sspotc = new string('0', (8 - sspotc.Length)) + sspotc;
                                                 }
-                                                int year = (int)dt[22];
-                                                int month = (int)dt[23];
-                                                int day = (int)dt[24];
-                                                int hour = (int)dt[25];
-                                                int minute = (int)dt[26];
-                                                int second = (int)dt[27];
+                                                int year = (int)dl[22];
+                                                int month = (int)dl[23];
+                                                int day = (int)dl[24];
+                                                int hour = (int)dl[25];
+                                                int minute = (int)dl[26];
+                                                int second = (int)dl[27];
 
                                                 DateTime alarmTime;
                                                 // The device sends a two-digit year, so "20" is
@@ -868,7 +869,8 @@ namespace WebPatrolServer
                             list.Invoke(dgf1);
                         }
                     }
-                    client.ReceiveAsync(e);
+                    if (!client.ReceiveAsync(e))
+                        args_Completed(client, e);
                 }
                 #endregion
 

@@ -110,18 +110,37 @@ namespace CardReader.Tests
             Assert.Equal(new byte[] { 0xf1, 0xf2 }, Send(frame));
         }
 
-        [Fact]
-        public void AlarmWritesOriginAndReceiveEventAndGetsInOK()
+        /// <summary>The second person card has a 7E byte, which the frame carries escaped.</summary>
+        [Theory]
+        [InlineData(0x12345678u)]
+        [InlineData(0x127E5678u)]
+        public void AlarmWritesOriginAndReceiveEventAndGetsInOK(uint person)
         {
             BindDevice();
 
-            Assert.Equal("InOK", Encoding.ASCII.GetString(Send(GprsReader.Reader.Frame(Device, 0x45, GprsReader.Reader.Alarm(0x0A0B0C0D, 0x12345678, When)))));
+            Assert.Equal("InOK", Encoding.ASCII.GetString(Send(GprsReader.Reader.Frame(Device, 0x45, GprsReader.Reader.Alarm(0x0A0B0C0D, person, When)))));
             DataTable o = Query("SELECT OriginID, CardID, PatrolMan, [Time], MeterID, RouteID FROM Origin");
             Assert.Equal(1, o.Rows.Count);
-            Assert.Equal("0A0B0C0D|12345678|" + When + "|258|7", string.Join("|", o.Rows[0].ItemArray.Skip(1).Select(v => v is DateTime d ? d.ToString() : v.ToString())));
+            Assert.Equal("0A0B0C0D|" + person.ToString("X8") + "|" + When + "|258|7", string.Join("|", o.Rows[0].ItemArray.Skip(1).Select(v => v is DateTime d ? d.ToString() : v.ToString())));
             DataTable ev = Query("SELECT OriginID, DeviceID, EventType FROM ReceiveEvent");
             Assert.Equal(1, ev.Rows.Count);
             Assert.Equal(o.Rows[0]["OriginID"].ToString() + "|258|1", string.Join("|", ev.Rows[0].ItemArray));
+        }
+
+        /// <summary>In 3G mode and in test mode each frame is answered, and the connection reads on.</summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void EveryModeAnswersEachFrameOfAConnection(bool for3G)
+        {
+            Listen listen = Reflect.Get<Listen>(form, "listen");
+            if (for3G) listen.For3G = true; else listen.NoCheck = true;
+
+            using (GprsReader.Reader r = new GprsReader.Reader("127.0.0.1", port))
+            {
+                Assert.NotEmpty(r.Send(GprsReader.Reader.Frame(Device, 0x45, GprsReader.Reader.Alarm(0x0A0B0C0D, 0x12345678, When))));
+                Assert.NotEmpty(r.Send(GprsReader.Reader.Frame(Device, 0x22, new byte[0])));
+            }
         }
 
         [Fact]
