@@ -85,12 +85,7 @@ namespace CardReader
                         // Weekly and monthly plans move the rotation only on their listed days,
                         // so only those days since the plan started count.
                         if ((int)oSch.PlanType == 1 || (int)oSch.PlanType == 2)
-                        {
-                            DaysPlan = 0;
-                            for (DateTime dtDay = oSch.ExecutionDate.Date; dtDay < dtLower.Date; dtDay = dtDay.AddDays(1))
-                                if (oSch.Days.Contains((int)oSch.PlanType == 1 ? (int)dtDay.DayOfWeek : dtDay.Day))
-                                    DaysPlan++;
-                        }
+                            DaysPlan = ListedDays(oSch, dtLower);
                         if ((int)oSch.PlanType != 3)
                         {
                             // Finds where the rotation stands at dtLower, counting one inspector
@@ -1001,6 +996,19 @@ namespace CardReader
             // The report shows the table's DefaultView, so the filter built above applies there.
             dtDataTable.DefaultView.RowFilter = sb.ToString();
             this.GenRDLCReport(dtDataTable, gTitle, "", sHeaders[0], sHeaders[1], sHeaders[2], sHeaders[3], sHeaders[4], sHeaders[5], sResults, iItem, iCheckValue, iUnit);
+        }
+
+        /// <summary>
+        /// The days from the plan's start to the day before UpTo that a weekly or monthly plan lists
+        /// in Days: weekdays from Sunday 0 for PlanType 1, days of the month for PlanType 2.
+        /// </summary>
+        private static long ListedDays(CCommonSchedual Plan, DateTime UpTo)
+        {
+            long count = 0;
+            for (DateTime day = Plan.ExecutionDate.Date; day < UpTo.Date; day = day.AddDays(1))
+                if (Plan.Days.Contains(Plan.PlanType == 1 ? (int)day.DayOfWeek : day.Day))
+                    count++;
+            return count;
         }
     }
 }

@@ -122,12 +122,7 @@ namespace CardReader
                         // Weekly and monthly plans move the rotation only on their listed days,
                         // so only those days since the plan started count.
                         if (rt.PlanType == 1 || rt.PlanType == 2)
-                        {
-                            days = 0;
-                            for (DateTime day = rt.ExecutionDate.Date; day < fromT.Date; day = day.AddDays(1))
-                                if (rt.Days.Contains(rt.PlanType == 1 ? (int)day.DayOfWeek : day.Day))
-                                    days++;
-                        }
+                            days = ListedDays(rt, fromT);
                         if (rt.PlanType != 3)
                         {
                             // This is the rotation offset for the first analysed day. One

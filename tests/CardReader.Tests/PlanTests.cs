@@ -60,6 +60,9 @@ namespace CardReader.Tests
 
         T Get<T>(string name) { return Reflect.Get<T>(w, name); }
 
+        /// <summary>The rows the report was last given.</summary>
+        DataView Report() { return (DataView)Get<Microsoft.Reporting.WinForms.ReportViewer>("rp").LocalReport.DataSources[0].Value; }
+
         void Call(string name)
         {
             Reflect.Call(w, name);
@@ -165,7 +168,7 @@ namespace CardReader.Tests
 
             Assert.Empty(boxes);
             Assert.Equal(4, Get<ListView>("listViewEx1").Items.Count);
-            DataView result = (DataView)Get<Microsoft.Reporting.WinForms.ReportViewer>("rp").LocalReport.DataSources[0].Value;
+            DataView result = Report();
             Assert.Equal(new[] { "S1 1 0", "S2 2 0", "S3 0 0", "S4 1 1" },
                 result.Cast<DataRowView>().Select(r => r["CardID"] + " " + r["StateIndex"] + " " + r["isAgent"]).OrderBy(s => s));
             Assert.True(Get<Button>("buttonX1").Enabled);
@@ -175,7 +178,7 @@ namespace CardReader.Tests
                 spot.Checked = spot.SubItems[1].Text != "S2";
             Get<Button>("buttonX1").PerformClick();
             Application.DoEvents();
-            result = (DataView)Get<Microsoft.Reporting.WinForms.ReportViewer>("rp").LocalReport.DataSources[0].Value;
+            result = Report();
             Assert.Equal(new[] { "S1 1", "S4 1" }, result.Cast<DataRowView>().Select(r => r["CardID"] + " " + r["StateIndex"]).OrderBy(s => s));
         }
 
@@ -195,7 +198,7 @@ namespace CardReader.Tests
             UserInfo.DeviceType = device;
             Query();
 
-            DataView result = (DataView)Get<Microsoft.Reporting.WinForms.ReportViewer>("rp").LocalReport.DataSources[0].Value;
+            DataView result = Report();
             Assert.Equal(new[] { "S1 2", "S2 2", "S3 2", "S4 2" }, result.Cast<DataRowView>().Select(r => r["CardID"] + " " + r["PlanInspID"]).OrderBy(s => s));
         }
 
@@ -216,7 +219,7 @@ namespace CardReader.Tests
             UserInfo.DeviceType = device;
             Query();
 
-            DataView result = (DataView)Get<Microsoft.Reporting.WinForms.ReportViewer>("rp").LocalReport.DataSources[0].Value;
+            DataView result = Report();
             Assert.Equal(new[] { "S1 1 0 2", "S2 0 0 2", "S3 0 0 2", "S4 0 0 2" },
                 result.Cast<DataRowView>().Select(r => r["CardID"] + " " + r["StateIndex"] + " " + r["isAgent"] + " " + r["PlanInspID"]).OrderBy(s => s));
             if (device == G.DEVICE_TYPE.Z6500F)
